@@ -1,0 +1,36 @@
+using Common;
+using Common.Util;
+using Data.UI;
+using DG.Tweening;
+using DG.Tweening.Core;
+using DG.Tweening.Plugins.Core;
+using DG.Tweening.Plugins.Options;
+using DG.Tweening.Plugins;
+using Data;
+using Data.Const;
+using Data.Events;
+using Data.User;
+using Data.World;
+using EduUtils.Common;
+using EduUtils.Common.Logging;
+using EduUtils.Events;
+using EduUtils.GameUtil;
+using EduUtils.Levels;
+using EduUtils.ObjectCreator;
+using EduUtils.Visual;
+using InputUtils.Common;
+using UnityEngine;
+
+namespace Games.Cap3.Game4
+{
+    /// <summary>
+    /// Syllable options of one word on one flower; good entries must come before bad ones in
+    /// allWords.
+    /// </summary>
+    public class FlowerWord : MonoBehaviour
+    {
+        public GameObject[] allWords;
+        public int goodSyllablesCount;
+        public int badSyllablesCount;
+    }
+}

@@ -1,0 +1,379 @@
+using EduUtils.Visual;
+using EduUtils.Events;
+using System.Collections;
+using EduUtils.GameUtil;
+using System.Collections.Generic;
+using EduUtils.Visual.FadeScreen;
+using UnityEngine;
+using UnityEngine.Events;
+using DG.Tweening;
+using System.Linq;
+using EduUtils.Common;
+using EduUtils.Sound;
+
+namespace Games.Cap6.Game6
+{
+
+    /// <summary>
+    /// Star holding a number; row restricts which stars can swap, line records the place in the
+    /// equation after swaps.
+    /// </summary>
+    public class ClickableStar : ObjectSequenceNumberDisplay
+    {
+        public enum State { IDLE, SWAPING }
+
+        public SpriteRenderer border;
+        public float swapSpeed;
+
+        public bool Selected
+        {
+            get
+            {
+                // Selection is stored only as the border's alpha being exactly 1.
+                return border.color.a == 1f;
+            }
+            set
+            {
+                Color borderColor = border.color;
+                // The setter ignores its value and flips the alpha, so assigning true to an
+                // already selected star deselects it.
+                borderColor.a = borderColor.a == 1f ? 0f : 1f;
+                border.color = borderColor;
+            }
+        }
+
+        public int row;
+        public int line;
+
+        public State starState;
+
+        public void Swap(ClickableStar star)
+        {
+            // A star already moving ignores a new swap request.
+            if (starState == State.SWAPING)
+                return;
+
+            starState = State.SWAPING;
+
+            transform.DOMove(star.transform.position, swapSpeed).SetEase(Ease.OutExpo).OnComplete(()=>
+            {
+                // Raised before Selected is cleared and the state reset, so handlers still see the
+                // star as swapping.
+                OnSwapDone?.Invoke();
+
+                Selected = false;
+
+                starState = State.IDLE;
+            });
+        }
+
+        public event UnityAction OnSwapDone;
+    }
+
+    public class StarMouseEventSystem : GenericMouseEvent<ClickableStar>
+    {
+    }
+
+
+    public class SwapCalcGame : Clasa2MainGameScript<int>
+    {
+        public AudioClip goodFXClip;
+        public AudioClip badFXClip;
+        public AudioClip swapFXClip;
+        public AudioClip clickFXClip;
+
+        public GameObject checkButton;
+
+        public ParticleSystemEvent starsFX;
+
+        public ObjectSequenceNumberDisplay resultNumber;
+
+        public ClickableStar[] stars;
+
+        public int toAsk;
+
+        [ReadOnly]
+        public int asked;
+
+        public bool allowSwapBetweenAllElements;
+        public bool allowResultGreaterThan_10;
+
+        [ReadOnly]
+        public bool canClick = true;
+
+        List<string> UsedCalcs = new List<string>();
+
+        ClickableStar firsSelectedStar;
+
+        int iteration;
+        const int MAX_GEN_ITERATIONS = 54;
+        int calcResult;
+
+        SoundClip goodFXSoundClip;
+        SoundClip badFXSoundClip;
+        SoundClip swapFXSoundClip;
+        SoundClip clickFXSoundClip;
+
+        FadeScreen FSCreen;
+
+        public void Start()
+        {
+            EduUtils.Sound.SoundManager.reset();
+
+            goodFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(goodFXClip, EduUtils.Sound.SoundType.SFX.ToString());
+            badFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(badFXClip, EduUtils.Sound.SoundType.SFX.ToString());
+
+            clickFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(clickFXClip, EduUtils.Sound.SoundType.SFX.ToString());
+            swapFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(swapFXClip, EduUtils.Sound.SoundType.SFX.ToString());
+
+            FSCreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
+
+            FSCreen.FadeEvent += FSCreen_FadeEvent;
+
+            foreach (var star in stars)
+            {
+                star.gameObject.AddComponent<StarMouseEventSystem>().MouseEvent += OnStarClick;
+            }
+            
+            checkButton.AddComponent<MouseEventSystem>().MouseEvent += DoCheck;
+
+            CreateCalc();
+        }
+
+        private void FSCreen_FadeEvent(FadeScreen target, FadeState state)
+        {
+            if (state == FadeState.INVISIBLE)
+            {
+                canClick = true;
+            }
+
+            if (state == FadeState.MIDDLE)
+            {
+                CreateCalc();
+            }
+        }
+
+        private void DoCheck(GameObject target, MouseEventType type)
+        {
+            if(type == MouseEventType.MOUSE_DOWN && canClick)
+            {
+                VerifyMiddleEquation();
+            }
+        }
+
+        private void OnStarClick(ClickableStar target, MouseEventType type)
+        {
+            if (type == MouseEventType.MOUSE_DOWN && canClick)
+            {
+                clickFXSoundClip.Play();
+                if(firsSelectedStar != null)
+                {
+                    if(firsSelectedStar == target)
+                    {
+                        firsSelectedStar.Selected = false;
+                        firsSelectedStar = null;
+                        return;
+                    }
+
+                    // With swapping across rows off, a click on another row is ignored and the
+                    // first star stays selected.
+                    if(!allowSwapBetweenAllElements && firsSelectedStar.row != target.row)
+                    {
+                        return;
+                    }
+
+                    // If either star is still moving, the selection is dropped instead of starting
+                    // a second swap.
+                    if(firsSelectedStar.starState == ClickableStar.State.SWAPING || target.starState == ClickableStar.State.SWAPING)
+                    {
+                        firsSelectedStar.Selected = false;
+                        firsSelectedStar = null;
+                        return;
+                    }
+
+
+                    target.Selected = true;
+                    canClick = false;
+                    // Clicking is re-enabled only from the first star's swap-done event, so the
+                    // first star's own event ends the turn.
+                    firsSelectedStar.OnSwapDone += FirsSelectedStar_OnSwapDone;
+
+                    StartCoroutine(DoSwap(firsSelectedStar, target));
+
+                }
+                else
+                {
+                    firsSelectedStar = target;
+                    firsSelectedStar.Selected = true;
+                    
+                }
+            }
+        }
+
+        private void FirsSelectedStar_OnSwapDone()
+        {
+            canClick = true;
+
+            firsSelectedStar.OnSwapDone -= FirsSelectedStar_OnSwapDone;
+
+            firsSelectedStar = null;
+        }
+
+        IEnumerator DoSwap(ClickableStar firstStar, ClickableStar secondStar)
+        {
+            // The short pause lets the second star's highlight show before both move.
+            yield return new WaitForSeconds(0.25f);
+
+            swapFXSoundClip.Play();
+
+            firstStar.Swap(secondStar);
+            secondStar.Swap(firstStar);
+            // Only line is swapped; row stays with the star, so the row rule keeps applying to the
+            // star's original row.
+            var auxLine = firstStar.line;
+            firstStar.line = secondStar.line;
+            secondStar.line = auxLine;
+        }
+
+        void VerifyMiddleEquation()
+        {
+            List<int> l = new List<int>();
+
+            // The stars on line 1 form the equation being checked.
+            for(int i = 0; i < stars.Length; i++)
+            {
+                if (stars[i].line == 1)
+                    l.Add(stars[i].currentNumber);
+            }
+
+            // Aggregate throws on an empty list, so at least one star has to be on line 1.
+            var res = l.Aggregate((x, y) => x * y);
+
+            if (res == calcResult)
+            {
+                canClick = false;
+
+                Debug.Log("GOOD!");
+                goodFXSoundClip.Play();
+                RegisterAnswer(true, res);
+                Instantiate(starsFX, Vector3.zero, transform.rotation).ParticleSystemDone += SwapCalcGame_ParticleSystemDone;
+            }
+            else
+            {
+                if (IsUniqueBadAnswer(res))
+                {
+                    badFXSoundClip.Play();
+                    RegisterAnswer(false, res);
+                    Debug.Log("BAD!");
+                }
+                
+            }
+        }
+
+        private void SwapCalcGame_ParticleSystemDone(ParticleSystemEvent target)
+        {
+            if (asked >= toAsk)
+            {
+                Debug.Log("END GAME!");
+                die();
+            }
+            else
+                FSCreen.FadeInOut(0.7f, 0.5f);
+        }
+
+        void CreateCalc()
+        {
+            int a, b, c;
+
+            int down_limit = 1;
+            int up_limit = 9;
+            int max_calc_result = 90;
+
+            // Used with getRandom(true), a, b and c are drawn without repeats, so all three
+            // factors differ.
+            Randomizer r = new Randomizer(down_limit, up_limit);
+
+            a = r.getRandom(true);
+            b = r.getRandom(true);
+            c = r.getRandom(true);
+
+            // Key for the used list; 2, 3, 4 and 4, 3, 2 give different keys and both can appear.
+            string calcString = a.ToString() + b.ToString() + c.ToString();
+            int result = a * b * c;
+
+            bool goodCalc = true;
+
+            // max_calc_result 90 rejects for example 3 * 5 * 7 = 105.
+            if(result > max_calc_result || UsedCalcs.Contains(calcString))
+            {
+                goodCalc = false;
+            }
+
+            if(!allowResultGreaterThan_10)
+            {
+                //result greater than ten
+                if(a*b > 9 || a * c > 9 || b * c > 9)
+                {
+                    goodCalc = false;
+                }
+                
+            }
+
+
+            if (goodCalc)
+            {
+                Debug.Log(a + " * " + b + " * " + c + " = " + result);
+
+                // Filler stars draw from 1 to 9 with the three factors blocked, so no filler
+                // repeats a factor.
+                Randomizer r1 = new Randomizer(down_limit, up_limit);
+
+                r1.randomRule.addBlock(a);
+                r1.randomRule.addBlock(b);
+                r1.randomRule.addBlock(c);
+
+                int[] calcArray = { a, b, c };
+
+
+                // Shuffling the star array puts the three factors on random stars.
+                ArrayUtils.randomize(ref stars);
+
+                for (int i = 0; i < stars.Length; i++)
+                {
+                    if (i < calcArray.Length)
+                        stars[i].currentNumber = calcArray[i];
+                    else
+                        stars[i].currentNumber = r1.getRandom();
+                }
+
+                UsedCalcs.Add(calcString);
+
+                calcResult = result;
+
+                resultNumber.setNumber(result);
+
+                RegisterQuestion(false);
+
+                asked++;
+            }
+            else
+            {
+                iteration++;
+                // Once the count reaches MAX_GEN_ITERATIONS the used list is cleared on every
+                // later failed attempt, since iteration is never reset.
+                if(iteration >= MAX_GEN_ITERATIONS)
+                {
+                    Debug.LogError("MAX_GEN_ITTERATIONS reached! Clear buffer!");
+                    UsedCalcs.Clear();
+                }
+
+                // Retries by recursion; each rejected draw adds a stack frame until an accepted
+                // calculation is found.
+                CreateCalc();
+            }
+        }
+
+
+       
+    }
+}
