@@ -41,6 +41,7 @@ public class Outro : MonoBehaviour
     {
         starFXSoundClip = SoundManager.getInstance().addSound(starFXClip, "SFX");
         nextButton.GetOrAddComponent<MouseEventSystem>().MouseEvent += DoNext;
+        DisplayStars();
     }
 
     public void DisplayStars()

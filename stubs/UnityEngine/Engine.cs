@@ -15,7 +15,7 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<(MonoBehaviour owner, string method, double at)> invokes = new List<(MonoBehaviour, string, double)>();
         internal static readonly List<(Object target, double at)> destroyQueue = new List<(Object, double)>();
-        internal static string sceneToLoad;
+        internal static readonly Queue<string> scenesToLoad = new Queue<string>();
         internal static bool endOfFrame;
 
         static readonly Dictionary<(Type, string), MethodInfo> messageCache = new Dictionary<(Type, string), MethodInfo>();
@@ -27,7 +27,7 @@ namespace UnityEngine
             coroutines.Clear();
             invokes.Clear();
             destroyQueue.Clear();
-            sceneToLoad = null;
+            scenesToLoad.Clear();
             endOfFrame = false;
         }
 
@@ -127,7 +127,7 @@ namespace UnityEngine
             endOfFrame = false;
 
             ProcessDestroyQueue();
-            LoadPendingScene();
+            while (scenesToLoad.Count > 0) LoadScene(scenesToLoad.Dequeue());
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
@@ -216,13 +216,10 @@ namespace UnityEngine
             c.destroyed = true;
         }
 
-        static void LoadPendingScene()
+        static void LoadScene(string name)
         {
-            if (sceneToLoad == null) return;
-            string name = sceneToLoad;
-            sceneToLoad = null;
             foreach (GameObject go in objects.ToArray())
-                if (!go.destroyed && go.transform.parentTransform == null && !go.keptOnLoad) DestroyTree(go);
+                if (!go.destroyed && go.transform.parentTransform == null && !go.keptOnLoad && !go.isAsset) DestroyTree(go);
             SceneManager.SceneLoaded(name);
         }
     }

@@ -68,6 +68,7 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
+        internal bool isAsset;
         bool activeFlag = true;
 
         public GameObject() : this("New Game Object")
@@ -87,8 +88,11 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public bool activeSelf => activeFlag;
 
-        public bool activeInHierarchy =>
-            !destroyed && activeFlag && (transform.parentTransform == null || transform.parentTransform.gameObject.activeInHierarchy);
+        public bool activeInHierarchy => ActiveInTree && !transform.Root.gameObject.isAsset;
+
+        // Active by its own flag and its parents', also inside a prefab asset.
+        internal bool ActiveInTree =>
+            !destroyed && activeFlag && (transform.parentTransform == null || transform.parentTransform.gameObject.ActiveInTree);
 
         public void SetActive(bool value)
         {
@@ -126,7 +130,7 @@ namespace UnityEngine
         // Self first, then depth-first in sibling order; inactive objects only when asked for.
         public T[] GetComponentsInChildren<T>(bool includeInactive) =>
             transform.SelfAndDescendants()
-                .Where(t => includeInactive || t.gameObject.activeInHierarchy)
+                .Where(t => includeInactive || t.gameObject.ActiveInTree)
                 .SelectMany(t => t.gameObject.components.OfType<T>())
                 .ToArray();
     }
@@ -142,6 +146,7 @@ namespace UnityEngine
         public string tag { get => go.tag; set => go.tag = value; }
 
         public T GetComponent<T>() => go.GetComponent<T>();
+        public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
         public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();

@@ -26,6 +26,9 @@ namespace UnityEngine
 
         public static void Frame() => Engine.Frame();
 
+        /// <summary>A prefab asset: outside the scene, it gets no messages until Instantiate copies it into the scene.</summary>
+        public static GameObject Prefab(string name) => new GameObject(name) { isAsset = true };
+
         public static void Run(float seconds)
         {
             double end = Time.time + seconds - 1e-4;

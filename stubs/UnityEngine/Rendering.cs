@@ -30,7 +30,60 @@ namespace UnityEngine
     {
     }
 
+    // A placeholder clip holds no samples, so its length is 0.
     public sealed class AudioClip : Object
     {
+        public float length { get; }
+    }
+
+    public sealed class AudioSource : Behaviour
+    {
+        bool playing;
+        float startTime;
+
+        public AudioClip clip { get; set; }
+        public bool isPlaying => playing && clip != null && Time.time < startTime + clip.length;
+
+        public void Play()
+        {
+            playing = true;
+            startTime = Time.time;
+        }
+
+        public void Stop() => playing = false;
+    }
+
+    // A particle effect plays from the moment its object is enabled until its duration and the particles' lifetime have passed.
+    public sealed class ParticleSystem : Component
+    {
+        float duration = 5f;
+        float lifetime = 5f;
+        float playStart;
+
+        public MainModule main => new MainModule(this);
+
+        public bool IsAlive() => Time.time < playStart + duration + lifetime;
+
+        void OnEnable() => playStart = Time.time;
+
+        public struct MainModule
+        {
+            readonly ParticleSystem system;
+
+            internal MainModule(ParticleSystem system)
+            {
+                this.system = system;
+            }
+
+            public float duration { get => system.duration; set => system.duration = value; }
+            public ParticleSystemMinMaxCurve startLifetime { get => system.lifetime; set => system.lifetime = value.constant; }
+        }
+    }
+
+    public struct ParticleSystemMinMaxCurve
+    {
+        public float constant;
+
+        public static implicit operator ParticleSystemMinMaxCurve(float constant) => new ParticleSystemMinMaxCurve { constant = constant };
     }
 }

@@ -22,7 +22,7 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() => new Scene { name = activeScene };
 
-        public static void LoadScene(string sceneName) => Engine.sceneToLoad = sceneName;
+        public static void LoadScene(string sceneName) => Engine.scenesToLoad.Enqueue(sceneName);
 
         internal static void SceneLoaded(string sceneName)
         {

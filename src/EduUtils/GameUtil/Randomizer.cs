@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using EduUtils.GameUtil.RandomizerRules;
+
+namespace EduUtils.GameUtil
+{
+    /// <summary>
+    /// Draws ints in [min, max], or indexes into a collection, that its rule has not blocked; each
+    /// draw is blocked in turn, so values do not repeat. With the pool empty it refills when asked
+    /// to, and otherwise draws from the whole range.
+    /// </summary>
+    public class Randomizer
+    {
+        public IRandomizerRule<int> randomRule;
+
+        private readonly int min;
+        private readonly int max;
+        private readonly bool resetWhenEmpty;
+
+        public Randomizer(int min, int max) : this(min, max, false)
+        {
+        }
+
+        public Randomizer(int min, int max, bool resetWhenEmpty)
+        {
+            this.min = min;
+            this.max = max;
+            this.resetWhenEmpty = resetWhenEmpty;
+            randomRule = new UniqueRandom(min, max);
+        }
+
+        public static Randomizer CreateRandomizer<R>(int min, int max) where R : IRandomizerRule<int>
+        {
+            Randomizer randomizer = new Randomizer(min, max);
+            randomizer.randomRule = (R)Activator.CreateInstance(typeof(R), min, max);
+            return randomizer;
+        }
+
+        public int getRandom()
+        {
+            return getRandom(resetWhenEmpty);
+        }
+
+        public int getRandom(bool resetWhenEmpty)
+        {
+            if (!randomRule.hasNumbersLeft())
+            {
+                if (!resetWhenEmpty)
+                    return UnityEngine.Random.Range(min, max + 1);
+                randomRule.Reset();
+            }
+
+            List<int> free = new List<int>();
+            for (int value = min; value <= max; value++)
+            {
+                if (!randomRule.IsBlocked(value))
+                    free.Add(value);
+            }
+            if (free.Count == 0)
+                return UnityEngine.Random.Range(min, max + 1);
+
+            int drawn = free[UnityEngine.Random.Range(0, free.Count)];
+            randomRule.addBlock(drawn);
+            return drawn;
+        }
+    }
+}
