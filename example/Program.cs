@@ -21,19 +21,46 @@ namespace Clasa2.Example
                 Scenes.Build(scene.name);
             };
 
-            // What the book keeps for Intro and Outro when a game button is clicked.
-            Clasa2_DataHolder.lastSceneName = "Carte2";
-            Clasa2_DataHolder.gameName = Scenes.AbacusScene;
-            Clasa2_DataHolder.introImageIndex = 0;
-            Navigator.getInstance().LoadLevel("Intro");
-            Player.Frame();
+            Navigator.getInstance().LoadLevel("Meniu");
+            Player.Run(0.5f);
+            ChooseBook();
 
+            Player.Click(Scenes.OpenBookUnit.gameObject);
+            Player.Run(0.1f);
+            Debug.Log("Book open at page " + Scenes.Book.revista.pageNumberField.text);
+            Player.Click(Scenes.NavKeys.chapterKeyButtons[0].gameObject);
+            ShowPage();
+            Player.Click(Scenes.Book.workSheetsButtons[0]);
+            Player.Click(Scenes.Book.gameButtons[0]);
+
+            Player.Run(0.1f);
             Player.Click(Scenes.Intro.nextButton);
             PlayAbacus(Scenes.Abacus);
 
             Player.Run(2f);
             Debug.Log("Stars lit: " + Scenes.Outro.starSequence.Count(s => s.CurrentChildIndex == 1));
             Player.Click(Scenes.Outro.nextButton);
+            Player.Run(0.1f);
+            ShowPage();
+        }
+
+        static void ChooseBook()
+        {
+            InterfaceBookController menu = Scenes.Menu;
+            Player.Enter(menu.books[0]);
+            Debug.Log("Hovering the first book shows its overlay: " + menu.books[0].transform.GetChild(0).gameObject.activeSelf);
+            Player.Exit(menu.books[0]);
+            Player.Click(menu.books[0]);
+            Player.Run(1.2f);
+            Debug.Log("First book at " + menu.books[0].transform.position + ", its units at y = "
+                + string.Join(", ", menu.booksUnits[0].elements.Select(u => u.transform.localPosition.y)));
+        }
+
+        static void ShowPage()
+        {
+            Cl2_BookManager book = Scenes.Book;
+            Debug.Log("Page " + book.revista.pageNumberField.text + " offers: "
+                + string.Join(", ", book.gameButtons.Select((b, i) => b.activeSelf ? book.currentChapterDefinition.games[i] : null).Where(g => g != null)));
         }
 
         /// <summary>

@@ -71,7 +71,7 @@ public class NavKeyController : MonoBehaviour
         chapterKeyButtons[0].interactable = canGoNext();
 
         // The current chapter is the first whose start page is at or after the current page, so a
-        // page between two starts maps to the later chapter.
+        // page between two starts maps to the later chapter, which is then the next one to open.
         for (int i = 0; i < chapterPages.Length; i++)
         {
             if (chapterPages[i] >= currentPageIndex)
@@ -84,7 +84,7 @@ public class NavKeyController : MonoBehaviour
         if (currentChapterIndex < 0)
             currentChapterIndex = 0;
 
-        nextChapterIndex = currentChapterIndex + 1;
+        nextChapterIndex = chapterPages[currentChapterIndex] > currentPageIndex ? currentChapterIndex : currentChapterIndex + 1;
 
         // Past the last chapter start, each page change moves prevChapterIndex one step further,
         // capped at the last index.
@@ -153,8 +153,11 @@ public class NavKeyController : MonoBehaviour
         if (nextChapterIndex > chapterPages.Length - 1)
             nextChapterIndex = chapterPages.Length - 1;
 
-        v_Revista.LoadPage(chapterPages[canGoNext ? nextChapterIndex : prevChapterIndex]);
-        v_Revista.pageNumberField.text = chapterPages[canGoNext ? nextChapterIndex : prevChapterIndex].ToString();
+        // The page field is set before LoadPage, so PageChanged listeners read the new page; the
+        // target is taken first, since setting the field recomputes the chapter indexes.
+        int targetPage = chapterPages[canGoNext ? nextChapterIndex : prevChapterIndex];
+        v_Revista.pageNumberField.text = targetPage.ToString();
+        v_Revista.LoadPage(targetPage);
     }
 
     void Update()

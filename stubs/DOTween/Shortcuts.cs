@@ -166,4 +166,10 @@ namespace DG.Tweening
         public static Tweener DOColor(this SpriteRenderer target, Color endValue, float duration) =>
             Tweener.Make(target, () => target.color, v => target.color = v, endValue, duration, Color.LerpUnclamped);
     }
+
+    public static class DOTweenModuleUI
+    {
+        public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration, bool snapping = false) =>
+            Tweener.Make(target, () => target.anchoredPosition.y, v => target.anchoredPosition = new Vector2(target.anchoredPosition.x, v), endValue, duration, Tweener.Lerp);
+    }
 }

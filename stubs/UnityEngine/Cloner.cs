@@ -107,7 +107,9 @@ namespace UnityEngine
             if (type.IsValueType) return value;
             if (type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type))
             {
-                object copy = Activator.CreateInstance(type, true);
+                object copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
+                    ? Activator.CreateInstance(type, true)
+                    : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
                 CopyFields(value, copy, map);
                 return copy;
             }

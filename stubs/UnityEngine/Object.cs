@@ -104,6 +104,7 @@ namespace UnityEngine
 
         internal Component AddComponent(Type type)
         {
+            if (type == typeof(RectTransform) && !(transform is RectTransform)) return BecomeRect();
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (components.All(c => !req.m_Type0.IsInstanceOfType(c))) AddComponent(req.m_Type0);
 
@@ -111,6 +112,25 @@ namespace UnityEngine
             Attach(component);
             if (activeInHierarchy) Engine.Activate(component);
             return component;
+        }
+
+        // A UI object's RectTransform takes the place of its Transform.
+        RectTransform BecomeRect()
+        {
+            Transform old = transform;
+            RectTransform rect = new RectTransform
+            {
+                go = this, localPos = old.localPos, localRot = old.localRot, localScl = old.localScl, parentTransform = old.parentTransform
+            };
+            if (old.parentTransform != null) old.parentTransform.children[old.GetSiblingIndex()] = rect;
+            foreach (Transform child in old.children)
+            {
+                child.parentTransform = rect;
+                rect.children.Add(child);
+            }
+            components[components.IndexOf(old)] = rect;
+            transform = rect;
+            return rect;
         }
 
         internal void Attach(Component component)
