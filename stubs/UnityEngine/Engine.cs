@@ -31,24 +31,27 @@ namespace UnityEngine
             endOfFrame = false;
         }
 
-        internal static MethodInfo FindMethod(Type type, string name)
+        static readonly Dictionary<(Type, string), MethodInfo> messageWithArgumentCache = new Dictionary<(Type, string), MethodInfo>();
+
+        internal static MethodInfo FindMethod(Type type, string name, bool withArgument = false)
         {
-            if (messageCache.TryGetValue((type, name), out MethodInfo cached)) return cached;
+            var cache = withArgument ? messageWithArgumentCache : messageCache;
+            if (cache.TryGetValue((type, name), out MethodInfo cached)) return cached;
             MethodInfo found = null;
             for (Type t = type; t != null && found == null; t = t.BaseType)
-                found = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly,
-                    null, Type.EmptyTypes, null);
-            messageCache[(type, name)] = found;
+                found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == (withArgument ? 1 : 0));
+            cache[(type, name)] = found;
             return found;
         }
 
-        internal static void Send(Component c, string message)
+        internal static void Send(Component c, string message, object argument = null)
         {
-            MethodInfo m = FindMethod(c.GetType(), message);
+            MethodInfo m = FindMethod(c.GetType(), message, argument != null);
             if (m == null) return;
             try
             {
-                m.Invoke(c, null);
+                m.Invoke(c, argument == null ? null : new[] { argument });
             }
             catch (TargetInvocationException e)
             {
@@ -112,6 +115,8 @@ namespace UnityEngine
                     Send(c, "Start");
                 }
             }
+
+            Physics2D.Simulate(Time.deltaTime);
 
             foreach (Component c in LiveBehaviours().Where(c => c.started)) Send(c, "Update");
 

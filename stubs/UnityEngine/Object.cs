@@ -100,6 +100,9 @@ namespace UnityEngine
             Engine.ChangeActivation(this, () => activeFlag = value);
         }
 
+        public static GameObject[] FindGameObjectsWithTag(string tag) =>
+            Engine.objects.Where(o => o.activeInHierarchy && o.tag == tag).ToArray();
+
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         internal Component AddComponent(Type type)

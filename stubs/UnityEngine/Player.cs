@@ -21,6 +21,7 @@ namespace UnityEngine
             Input.Reset();
             Random.Seed(1234);
             SceneManagement.SceneManager.Reset();
+            Physics2D.Reset();
             pressed = null;
         }
 
@@ -62,6 +63,14 @@ namespace UnityEngine
         }
 
         public static void Enter(GameObject target) => SendMouse(target, "OnMouseEnter");
+
+        /// <summary>The mouse moves over this world point: Input.mousePosition, which Camera.ScreenToWorldPoint maps back.</summary>
+        public static void MouseTo(Vector3 world)
+        {
+            Camera camera = Camera.main;
+            Vector3 cam = camera == null ? Vector3.zero : camera.transform.position;
+            Input.mousePosition = new Vector3(world.x - cam.x, world.y - cam.y, world.z);
+        }
         public static void Exit(GameObject target) => SendMouse(target, "OnMouseExit");
 
         static void SendMouse(GameObject target, string message)
@@ -97,11 +106,14 @@ namespace UnityEngine
     {
         internal static int mouseDownFrame = -1;
 
+        public static Vector3 mousePosition { get; internal set; }
+
         public static bool GetMouseButtonDown(int button) => button == 0 && Time.frameCount == mouseDownFrame;
 
         internal static void Reset()
         {
             mouseDownFrame = -1;
+            mousePosition = Vector3.zero;
         }
     }
 

@@ -24,6 +24,7 @@ namespace UnityEngine
     {
         public Color color { get; set; } = Color.white;
         public Sprite sprite { get; set; }
+        public Vector2 size { get; set; } = new Vector2(1f, 1f);
     }
 
     public sealed class Sprite : Object

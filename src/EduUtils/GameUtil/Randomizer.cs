@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using EduUtils.GameUtil.RandomizerRules;
 
@@ -29,11 +30,32 @@ namespace EduUtils.GameUtil
             randomRule = new UniqueRandom(min, max);
         }
 
+        /// <summary>
+        /// Draws indexes into the collection.
+        /// </summary>
+        public Randomizer(ICollection collection) : this(0, collection.Count - 1, false)
+        {
+        }
+
+        public Randomizer(ICollection collection, bool resetWhenEmpty) : this(0, collection.Count - 1, resetWhenEmpty)
+        {
+        }
+
         public static Randomizer CreateRandomizer<R>(int min, int max) where R : IRandomizerRule<int>
         {
-            Randomizer randomizer = new Randomizer(min, max);
+            return CreateRandomizer<R>(min, max, false);
+        }
+
+        public static Randomizer CreateRandomizer<R>(int min, int max, bool resetWhenEmpty) where R : IRandomizerRule<int>
+        {
+            Randomizer randomizer = new Randomizer(min, max, resetWhenEmpty);
             randomizer.randomRule = (R)Activator.CreateInstance(typeof(R), min, max);
             return randomizer;
+        }
+
+        public static Randomizer CreateRandomizer<R>(ICollection collection) where R : IRandomizerRule<int>
+        {
+            return CreateRandomizer<R>(0, collection.Count - 1, false);
         }
 
         public int getRandom()

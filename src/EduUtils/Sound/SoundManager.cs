@@ -9,8 +9,6 @@ namespace EduUtils.Sound
     /// </summary>
     public class SoundManager : MonoBehaviour
     {
-        public const string SFX = "SFX";
-
         private static SoundManager instance;
 
         public static SoundManager getInstance()
@@ -30,7 +28,7 @@ namespace EduUtils.Sound
             instance = null;
         }
 
-        public SoundClip addSound(AudioClip clip, string group = SFX)
+        public SoundClip addSound(AudioClip clip, string group = "SFX")
         {
             return new SoundClip(clip, group, this);
         }

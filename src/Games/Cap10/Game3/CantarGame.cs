@@ -46,8 +46,8 @@ namespace Games.Cap10.Game3 {
 
         public void Start() {
             EduUtils.Sound.SoundManager.reset();
-            goodFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(goodFXClip, SoundManager.SFX);
-            badFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(badFXClip, SoundManager.SFX);
+            goodFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(goodFXClip, "SFX");
+            badFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(badFXClip, "SFX");
 
             fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
 

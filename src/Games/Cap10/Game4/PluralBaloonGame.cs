@@ -44,9 +44,9 @@ namespace Games.Cap10.Game4 {
 
         void Start() {
             EduUtils.Sound.SoundManager.reset();
-            goodFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(goodFXClip, SoundManager.SFX);
-            badFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(badFXClip, SoundManager.SFX);
-            clickFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(clickFXClip, SoundManager.SFX);
+            goodFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(goodFXClip, "SFX");
+            badFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(badFXClip, "SFX");
+            clickFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(clickFXClip, "SFX");
 
             foreach(var key in keys) {
                 key.gameObject.AddComponent<SequenceMouseEvent>().MouseEvent += new GenericMouseEvent<ObjectSequence>.MouseDelegate(doKeyClick);

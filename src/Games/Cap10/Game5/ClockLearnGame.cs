@@ -60,8 +60,8 @@ namespace Games.Cap10.Game5 {
 
         public void Start() {
             EduUtils.Sound.SoundManager.reset();
-            goodFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(goodFXClip, SoundManager.SFX);
-            badFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(badFXClip, SoundManager.SFX);
+            goodFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(goodFXClip, "SFX");
+            badFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(badFXClip, "SFX");
 
             minutes = GetMinutes();
             hours = GetHours();

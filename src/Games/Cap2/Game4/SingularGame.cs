@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using EduUtils.GameUtil;
 using EduUtils.Visual;
-using EduUtils.Interface.DRM.Common;
 using EduUtils.Events;
 using EduUtils;
 using EduUtils.Visual.FadeScreen;
@@ -60,7 +59,7 @@ namespace Games.Cap2.Game4
 
         private void doCheckClick(GameObject target, MouseEventType type)
         {
-            if (type == MouseEventType.LEFT_MOUSE_DOWN && canType && wordRenderer.Word.Length > 0)
+            if (type == MouseEventType.MOUSE_DOWN && canType && wordRenderer.Word.Length > 0)
             {
                 if(question.CurrentChild.name == wordRenderer.Word)
                 {
@@ -85,7 +84,7 @@ namespace Games.Cap2.Game4
 
         private void doEreaserClick(GameObject target, MouseEventType type)
         {
-            if (type == MouseEventType.LEFT_MOUSE_DOWN && canType && wordRenderer.Word.Length > 0)
+            if (type == MouseEventType.MOUSE_DOWN && canType && wordRenderer.Word.Length > 0)
             {
                 clickFXSoundClip.Play();
                 wordRenderer.Word = wordRenderer.Word.Remove(wordRenderer.Word.Length - 1);
@@ -113,7 +112,7 @@ namespace Games.Cap2.Game4
 
         private void doKeyClick(ObjectSequence target, MouseEventType type)
         {
-            if (type == MouseEventType.LEFT_MOUSE_DOWN && canType)
+            if (type == MouseEventType.MOUSE_DOWN && canType)
             {
                 clickFXSoundClip.Play();
                 // Letters past the renderer's slot count are ignored, although the click still

@@ -4,8 +4,8 @@ using UnityEngine;
 using EduUtils.GameUtil;
 using EduUtils.Events;
 using EduUtils;
-using EduUtils.RandomRulePacks;
 using EduUtils.Sound;
+using EduUtils.Visual;
 using EduUtils.Common;
 
 namespace Games.Cap2.Game5
@@ -64,7 +64,7 @@ namespace Games.Cap2.Game5
 
         private void doShapeClick(GameObject target, MouseEventType type)
         {
-            if (type == MouseEventType.LEFT_MOUSE_DOWN && canClick)
+            if (type == MouseEventType.MOUSE_DOWN && canClick)
             {
                 ObjectSequenceNumberDisplay nr = target.GetComponentInChildren<ObjectSequenceNumberDisplay>();
                 // The prompt's child index doubles as the NumberType value, so the sentence

@@ -7,10 +7,8 @@ using UnityEngine;
 using EduUtils.GameUtil;
 using EduUtils.Events;
 using EduUtils;
-using EduUtils.RandomRulePacks;
 using EduUtils.Common;
 using EduUtils.Visual.FadeScreen;
-using EduUtils.Data;
 using EduUtils.Visual;
 using EduUtils.Sound;
 
@@ -60,7 +58,7 @@ namespace Games.Cap2.Game6
 
         private void doCartClick(ObjectSequenceNumberDisplay target, MouseEventType type)
         {
-            if (canClick && type == MouseEventType.LEFT_MOUSE_DOWN)
+            if (canClick && type == MouseEventType.MOUSE_DOWN)
             {
                 if (target.currentNumber == correctAnswer)
                 {

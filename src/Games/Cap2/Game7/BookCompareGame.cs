@@ -1,17 +1,10 @@
-using Common.Events;
 using DG.Tweening;
-using EduUtils.Animation;
 using EduUtils.Common;
 using EduUtils.Events;
 using EduUtils.GameUtil;
-using EduUtils.Interface.DRM;
-using EduUtils.Interface.DRM.Annotations;
-using EduUtils.Interface.DRM.Interface.Measure;
 using EduUtils.Sound;
-using EduUtils.UI.Effects;
 using EduUtils.Visual;
 using EduUtils.Visual.FadeScreen;
-using Games.Cap2.Utils;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

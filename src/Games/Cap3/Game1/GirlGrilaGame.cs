@@ -1,17 +1,9 @@
-using Common.Animation;
-using Common.Events;
-using EduUtils.Animation;
 using EduUtils.Common;
 using EduUtils.Events;
 using EduUtils.GameUtil;
-using EduUtils.Interface.DRM;
-using EduUtils.Interface.DRM.Annotations;
-using EduUtils.Interface.DRM.Interface.Measure;
 using EduUtils.Sound;
-using EduUtils.UI.Effects;
 using EduUtils.Visual;
 using EduUtils.Visual.FadeScreen;
-using Games.Cap3.Geometric.Game1;
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -66,7 +66,7 @@ namespace Games.Cap3.Game11
 
         private void DoCalcCheck(GameObject target, MouseEventType type)
         {
-            if (type == MouseEventType.CLICKED && canType)
+            if (type == MouseEventType.CLICK && canType)
             {
                 // Finished sound instances are cleared before the good or bad sound is played.
                 SoundManager.getInstance().CleanUp();
@@ -109,7 +109,7 @@ namespace Games.Cap3.Game11
 
         private void FScreen_FadeEvent(FadeScreen target, FadeState state)
         {
-            if (state == FadeState.TRANSITIONING)
+            if (state == FadeState.VISIBLE)
             {
                 // The old digits are hidden while the screen is covered, before the new sum is
                 // built.

@@ -74,7 +74,7 @@ namespace Games.Cap3.Game12
 
         private void DoCalcCheck(GameObject target, MouseEventType type)
         {
-            if(type == MouseEventType.CLICKED && canType)
+            if(type == MouseEventType.CLICK && canType)
             {
                 // A correct answer stops input and waits for the stars to finish before moving to
                 // the next sum or ending the game.
@@ -122,7 +122,7 @@ namespace Games.Cap3.Game12
         {
             // CreateCalc runs while the screen is fully covered, so the old sum is never seen
             // mid-swap.
-            if (state == FadeState.TRANSITIONING)
+            if (state == FadeState.VISIBLE)
             {
                 CreateCalc();
             }

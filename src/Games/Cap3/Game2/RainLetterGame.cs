@@ -82,7 +82,7 @@ namespace Games.Cap3.Game2
         /// </summary>
         void doButtonClick(GameObject target, MouseEventType type)
         {
-            if(type == MouseEventType.CLICKED && canClick)
+            if(type == MouseEventType.CLICK && canClick)
             {
                 bool doneSomething = false;
                 // Button object names must match currentAnswer, either "vocale" or "consoane", or

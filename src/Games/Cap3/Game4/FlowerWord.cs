@@ -1,24 +1,12 @@
-using Common;
-using Common.Util;
-using Data.UI;
 using DG.Tweening;
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Core;
 using DG.Tweening.Plugins.Options;
 using DG.Tweening.Plugins;
-using Data;
-using Data.Const;
-using Data.Events;
-using Data.User;
-using Data.World;
 using EduUtils.Common;
-using EduUtils.Common.Logging;
 using EduUtils.Events;
 using EduUtils.GameUtil;
-using EduUtils.Levels;
-using EduUtils.ObjectCreator;
 using EduUtils.Visual;
-using InputUtils.Common;
 using UnityEngine;
 
 namespace Games.Cap3.Game4

@@ -162,7 +162,7 @@ namespace Games.Cap3.Game7
 
 		void doNumberButtonClick (ObjectSequenceNumberDisplay target, MouseEventType type)
 		{
-			if (type == MouseEventType.MOUSE_CLICK)
+			if (type == MouseEventType.CLICK)
 			{
 				if (canClick)
 				{

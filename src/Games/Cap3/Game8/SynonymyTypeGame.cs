@@ -249,7 +249,7 @@ namespace Games.Cap3.Game8
 
 		private void OnAnswerButtonClick (ObjectSequence target, MouseEventType type)
 		{
-			if (type == MouseEventType.MOUSE_CLICK)
+			if (type == MouseEventType.CLICK)
 			{
 				if (canClick)
 				{

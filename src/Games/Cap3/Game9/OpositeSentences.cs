@@ -76,7 +76,7 @@ namespace Games.Cap3.Game9
 
 		void ButtonClick (ObjectSequence target, MouseEventType type)
 		{
-			if (type == MouseEventType.MOUSE_CLICK)
+			if (type == MouseEventType.CLICK)
 			{
 				if (canClick)
 				{

@@ -1,6 +1,7 @@
 using DG.Tweening;
 using DG.Tweening.Plugins.Options;
 using EduUtils.Events;
+using EduUtils.GameUtil;
 using EduUtils.Sound;
 using EduUtils.Visual;
 using UnityEngine;

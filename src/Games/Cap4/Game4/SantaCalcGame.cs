@@ -56,7 +56,7 @@ namespace Games.Cap4.Game4
 		}
 
 		private void DoCalcCheck(GameObject target,MouseEventType type) {
-			if (type == MouseEventType.UP) {
+			if (type == MouseEventType.MOUSE_UP) {
                 // Ignores the check while the stars play or the screen fades, so one right answer
                 // counts once.
                 if (!canType) return;
@@ -88,7 +88,7 @@ namespace Games.Cap4.Game4
 
 		private void FScreen_FadeEvent (FadeScreen target, FadeState state)
 		{
-			if (state == FadeState.FULLY_VISIBLE) {
+			if (state == FadeState.VISIBLE) {
 				CreateCalc();
 			}
 			if (state == FadeState.INVISIBLE) {

@@ -4,7 +4,6 @@ using EduUtils.GameUtil;
 using DG.Tweening;
 using EduUtils.Events;
 using EduUtils.Sound;
-using EduUtils.Localization;
 
 namespace Games.Cap4.Game5
 {

@@ -34,7 +34,7 @@ namespace Games.Cap4.Game5
 		}
 
 		private void OnSymbolFrameClick(GameObject target,MouseEventType type) {
-			if (type == MouseEventType.UP && interactable) {
+			if (type == MouseEventType.MOUSE_UP && interactable) {
 				if (OnFrameClick != null) {
 					OnFrameClick (this, symbolType);
 				}

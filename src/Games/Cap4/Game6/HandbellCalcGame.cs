@@ -72,7 +72,7 @@ namespace Games.Cap4.Game6
         }
 
 		private void DoCalcCheck(GameObject target,MouseEventType type) {
-			if (type == MouseEventType.UP) {
+			if (type == MouseEventType.MOUSE_UP) {
                 // Ignores the check while the bell swings or the screen fades, so one right answer
                 // cannot be counted twice.
                 if (!canType) return;
@@ -135,7 +135,7 @@ namespace Games.Cap4.Game6
 			
 			// The new sum is built while the screen is fully covered, and the ball is stopped and
 			// moved back to its start.
-			if (state == FadeState.FULLY_VISIBLE) {
+			if (state == FadeState.VISIBLE) {
                 Rigidbody2D rg2d = ball.GetComponent<Rigidbody2D>();
                 rg2d.velocity = Vector2.zero;
                 rg2d.angularVelocity = 0;

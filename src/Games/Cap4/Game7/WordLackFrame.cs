@@ -35,7 +35,7 @@ namespace Games.Cap4.Game7
 		}
 
 		private void OnFrameClick(GameObject target, MouseEventType type) {
-			if (type == MouseEventType.UP) {
+			if (type == MouseEventType.MOUSE_UP) {
 				if(FrameClick!=null) FrameClick(wordType,this);
 			}
 			if (type == MouseEventType.ENTER) {

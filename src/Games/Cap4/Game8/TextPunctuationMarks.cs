@@ -61,7 +61,7 @@ namespace Games.Cap4.Game8
 
         void OnMarkClick(ObjectSequence target, MouseEventType type)
         {
-            if (type == MouseEventType.DOWN && canClick)
+            if (type == MouseEventType.MOUSE_DOWN && canClick)
             {
                 //good answer 
                 if (target.CurrentChildIndex == txtSequence.CurrentChild.transform.GetChild(markIndex).GetComponent<ObjectSequence>().CurrentChildIndex)

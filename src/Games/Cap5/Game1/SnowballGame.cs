@@ -67,7 +67,7 @@ namespace Games.Cap5.Game1
 
         void DoSnowballClick(ObjectSequence target, EduUtils.Events.MouseEventType type)
         {
-            if (type == MouseEventType.DOWN && canClick)
+            if (type == MouseEventType.MOUSE_DOWN && canClick)
             {
                 if (target.CurrentChild.name == correctAnswer)
                 {

@@ -36,7 +36,7 @@ namespace Games.Cap5.Game2
 
         private void TorchTrigger(GameObject target, MouseEventType type)
         {
-            if (type == MouseEventType.DOWN)
+            if (type == MouseEventType.MOUSE_DOWN)
             {
                 // The letter is the name of the current child of the attached ObjectSequence.
                 if (TorchTriggered != null) TorchTriggered(letter.CurrentChild.name.ToString(), this);

@@ -1,4 +1,3 @@
-using Math.Sums;
 using MathUtil;
 using SimpleCalc = MathUtil.SimpleCalc;
 using SimpleCalcGenerator = MathUtil.SimpleCalcGenerator;
@@ -55,7 +54,7 @@ namespace Games.Cap5.Game3
             // Reversed once at start so DoGoodAnim takes buttons from the other end; calling Start
             // again would flip it back.
             Array.Reverse(buttonSequences);
-            fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, Layers.layerName.foreground9);
+            fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
             calcGen.Configure();
             AskQuestion();
             checkButton.GetOrAddComponent<MouseEventSystem>().MouseEvent += CheckButtonClick;

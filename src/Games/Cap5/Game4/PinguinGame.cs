@@ -7,7 +7,6 @@ using System.Collections;
 using System.Collections.Generic;
 using EduUtils.Events;
 using DG.Tweening;
-using Math.Sums;
 using SimpleCalc = MathUtil.SimpleCalc;
 using SimpleCalcGenerator = MathUtil.SimpleCalcGenerator;
 using EduUtils.Sound;
@@ -50,7 +49,7 @@ namespace Games.Cap5.Game4
             SoundManager.reset();
             goodFXSoundClip = SoundManager.getInstance().addSound(goodFXClip);
             badFXSoundClip = SoundManager.getInstance().addSound(badFXClip);
-            fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, Layers.layerName.foreground9);
+            fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
             calcGen.Configure();
             AskQuestion(pinguins[currentPinguin]);
         }

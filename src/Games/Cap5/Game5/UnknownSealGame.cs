@@ -1,4 +1,3 @@
-using Math.Sums;
 using MathUtil;
 using SimpleCalc = MathUtil.SimpleCalc;
 using SimpleCalcGenerator = MathUtil.SimpleCalcGenerator;
@@ -6,7 +5,6 @@ using DG.Tweening;
 using EduUtils.Common;
 using EduUtils.Events;
 using EduUtils.GameUtil;
-using EduUtils.InternalTypes;
 using EduUtils.Visual;
 using EduUtils.Visual.FadeScreen;
 using System;
@@ -55,7 +53,7 @@ namespace Games.Cap5.Game5
             calcGen.Configure();
             AskQuestion();
             // Created after AskQuestion; only used later between questions.
-            fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, Layers.layerName.foreground9);
+            fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
             foreach (var ball in answerVariants)
             {
                 ball.gameObject.GetOrAddComponent<SealBallMouseEvent>().MouseEvent += DoAnswerClick;

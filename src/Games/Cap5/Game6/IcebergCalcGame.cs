@@ -1,4 +1,3 @@
-using Math.Sums;
 using MathUtil;
 using SimpleCalc = MathUtil.SimpleCalc;
 using SimpleCalcGenerator = MathUtil.SimpleCalcGenerator;

@@ -46,7 +46,7 @@ namespace Games.Cap6.Game1
 
         private void OnStarClick(ObjectSequence target, MouseEventType type)
         {
-            if (type == MouseEventType.MOUSE_RELEASE && canClick)
+            if (type == MouseEventType.MOUSE_UP && canClick)
             {
                 // The second ObjectSequence found under the star, index 1 after the star itself,
                 // holds the word item name.

@@ -62,7 +62,7 @@ namespace Games.Cap6.Game2
 
         private void doCheckClick(GameObject target, MouseEventType type)
         {
-            if (type == MouseEventType.MOUSE_RELEASE && canClick)
+            if (type == MouseEventType.MOUSE_UP && canClick)
             {
                 int typed = typer.Value;
 

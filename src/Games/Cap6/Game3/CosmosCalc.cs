@@ -90,7 +90,7 @@ namespace Games.Cap6.Game3
         {
             // canClick stays false from a correct click until the next calculation, so the flying
             // rocket cannot be redirected.
-            if (type == MouseEventType.MOUSE_RELEASE && canClick && !gameIsDead)
+            if (type == MouseEventType.MOUSE_UP && canClick && !gameIsDead)
             {
                 if (target.Result == currentCalc.getResult())
                 {

@@ -65,7 +65,7 @@ namespace Games.Cap6.Game4
 
         private void doCheckButtonClick(GameObject target, MouseEventType type)
         {
-            if (type == MouseEventType.MOUSE_RELEASE && canClick)
+            if (type == MouseEventType.MOUSE_UP && canClick)
             {
                 int result = resultTerm.Value;
                 if (currentCalc.getResult() == result)

@@ -6,7 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
-using EduUtils.Data;
 using EduUtils.Sound;
 
 namespace Games.Cap6.Game5
@@ -50,8 +49,8 @@ namespace Games.Cap6.Game5
         {
             EduUtils.Sound.SoundManager.reset();
 
-            goodFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(goodFXClip, EduUtils.Sound.SoundType.SFX.ToString());
-            badFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(badFXClip, EduUtils.Sound.SoundType.SFX.ToString());
+            goodFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(goodFXClip, "SFX");
+            badFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(badFXClip, "SFX");
 
             GenerateOrders();
 

@@ -120,11 +120,11 @@ namespace Games.Cap6.Game6
         {
             EduUtils.Sound.SoundManager.reset();
 
-            goodFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(goodFXClip, EduUtils.Sound.SoundType.SFX.ToString());
-            badFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(badFXClip, EduUtils.Sound.SoundType.SFX.ToString());
+            goodFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(goodFXClip, "SFX");
+            badFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(badFXClip, "SFX");
 
-            clickFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(clickFXClip, EduUtils.Sound.SoundType.SFX.ToString());
-            swapFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(swapFXClip, EduUtils.Sound.SoundType.SFX.ToString());
+            clickFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(clickFXClip, "SFX");
+            swapFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(swapFXClip, "SFX");
 
             FSCreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
 
@@ -147,7 +147,7 @@ namespace Games.Cap6.Game6
                 canClick = true;
             }
 
-            if (state == FadeState.MIDDLE)
+            if (state == FadeState.VISIBLE)
             {
                 CreateCalc();
             }

@@ -5,7 +5,6 @@ using EduUtils.Events;
 using EduUtils.Visual;
 using UnityEngine;
 using DG.Tweening;
-using IxreTor;
 using System;
 using EduUtils.Common;
 using EduUtils.Sound;
@@ -48,8 +47,8 @@ namespace Games.Cap7.Game1
 
             EduUtils.Sound.SoundManager.reset();
 
-            goodFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(goodFXClip, EduUtils.Sound.SoundType.SFX.ToString());
-            badFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(badFXClip, EduUtils.Sound.SoundType.SFX.ToString());
+            goodFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(goodFXClip, "SFX");
+            badFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(badFXClip, "SFX");
 
             FSCreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
 
@@ -65,7 +64,7 @@ namespace Games.Cap7.Game1
 
         private void FSCreen_FadeEvent(FadeScreen target, FadeState state)
         {
-            if(state == FadeState.MIDDLE)
+            if(state == FadeState.VISIBLE)
             {
                 DoAsk();
             }

@@ -41,8 +41,8 @@ namespace Games.Cap7.Game2
         {
             EduUtils.Sound.SoundManager.reset();
 
-            goodFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(goodFXClip, EduUtils.Sound.SoundType.SFX.ToString());
-            badFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(badFXClip, EduUtils.Sound.SoundType.SFX.ToString());
+            goodFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(goodFXClip, "SFX");
+            badFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(badFXClip, "SFX");
 
             // Typing stays off until AskQuestion sets up the first calculation.
             resultTyper.canType = false;

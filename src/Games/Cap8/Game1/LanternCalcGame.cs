@@ -38,8 +38,8 @@ namespace Games.Cap8.Game1
         void Start()
         {
             SoundManager.reset();
-            goodFXSoundClip = SoundManager.getInstance().addSound(goodFXClip, SoundClip.SoundType.SFX);
-            badFXSoundClip = SoundManager.getInstance().addSound(badFXClip, SoundClip.SoundType.SFX);
+            goodFXSoundClip = SoundManager.getInstance().addSound(goodFXClip, "SFX");
+            badFXSoundClip = SoundManager.getInstance().addSound(badFXClip, "SFX");
             calcGen.Configure();
             questionOrder = new List<int>();
             // Alternating 0 and 1 until at least toAsk entries; after shuffling, the extras are

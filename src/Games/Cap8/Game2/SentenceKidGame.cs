@@ -36,8 +36,8 @@ namespace Games.Cap8.Game2
         public void Start()
         {
             SoundManager.reset();
-            goodFXSoundClip = SoundManager.getInstance().addSound(goodFXClip, SoundClip.SoundType.SFX);
-            badFXSoundClip = SoundManager.getInstance().addSound(badFXClip, SoundClip.SoundType.SFX);
+            goodFXSoundClip = SoundManager.getInstance().addSound(goodFXClip, "SFX");
+            badFXSoundClip = SoundManager.getInstance().addSound(badFXClip, "SFX");
             foreach (ObjectSequence box in answerBox)
             {
                 box.gameObject.AddComponent<SequenceMouseEvent>().MouseEvent += DoBoxClick;
@@ -54,7 +54,7 @@ namespace Games.Cap8.Game2
         /// </summary>
         void FSCreen_FadeEvent(FadeScreen target, FadeState state)
         {
-            if (state == FadeState.FADED_OUT)
+            if (state == FadeState.VISIBLE)
             {
                 // asked is raised after each finished round, so the game ends after toAsk correct
                 // answers.

@@ -1,5 +1,4 @@
 using EduUtils.Common;
-using EduUtils.Data.Provider;
 using EduUtils.Events;
 using EduUtils.GameUtil;
 using EduUtils.Sound;
@@ -44,8 +43,8 @@ namespace Games.Cap8.Game3
         public void Start()
         {
             SoundManager.reset();
-            _goodFXSoundClip = SoundManager.getInstance().addSound(goodFXClip, SoundClip.SoundType.SFX);
-            _badFXSoundClip = SoundManager.getInstance().addSound(badFXClip, SoundClip.SoundType.SFX);
+            _goodFXSoundClip = SoundManager.getInstance().addSound(goodFXClip, "SFX");
+            _badFXSoundClip = SoundManager.getInstance().addSound(badFXClip, "SFX");
             FSCreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
             FSCreen.FadeEvent += FSCreen_FadeEvent;
             _calcGenerator.Configure();
@@ -73,7 +72,7 @@ namespace Games.Cap8.Game3
         {
             if (state == FadeState.INVISIBLE)
                 canClick = true;
-            if (state == FadeState.FADED_OUT)
+            if (state == FadeState.VISIBLE)
                 CreateCalc();
         }
 

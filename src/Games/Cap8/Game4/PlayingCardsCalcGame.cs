@@ -39,8 +39,8 @@ namespace Games.Cap8.Game4
         public void Start()
         {
             SoundManager.reset();
-            goodFXSoundClip = SoundManager.getInstance().addSound(goodFXClip, SoundClip.SoundType.SFX);
-            badFXSoundClip = SoundManager.getInstance().addSound(badFXClip, SoundClip.SoundType.SFX);
+            goodFXSoundClip = SoundManager.getInstance().addSound(goodFXClip, "SFX");
+            badFXSoundClip = SoundManager.getInstance().addSound(badFXClip, "SFX");
             calcGenerator.Configure();
             CreateCalc();
 
@@ -56,7 +56,7 @@ namespace Games.Cap8.Game4
         /// </summary>
         private void FSCreen_FadeEvent(FadeScreen target, FadeState state)
         {
-            if (state == FadeState.FADED_OUT)
+            if (state == FadeState.VISIBLE)
                 CreateCalc();
             if (state == FadeState.INVISIBLE)
                 canType = true;

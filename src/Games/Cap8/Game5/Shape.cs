@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Code.Events;
 using EduUtils.Events;
 using UnityEngine;
 
@@ -139,7 +138,7 @@ namespace Games.Cap8.Game5
         /// </summary>
         private void OnPartClick(GameObject target, MouseEventType type)
         {
-            if (type == MouseEventType.Click && canClick)
+            if (type == MouseEventType.CLICK && canClick)
             {
                 if (selectedShapes.Contains(target))
                 {

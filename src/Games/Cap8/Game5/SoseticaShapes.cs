@@ -74,7 +74,7 @@ namespace Games.Cap8.Game5
 
         private void FSCreen_FadeEvent(FadeScreen target, FadeState state)
         {
-            if (state == FadeState.WHOLE_CYCLE)
+            if (state == FadeState.VISIBLE)
             {
                 // asked is increased when the next question is loaded, so the first question is
                 // not counted until it is answered.
@@ -91,7 +91,7 @@ namespace Games.Cap8.Game5
 
         private void DoCheck(GameObject target, MouseEventType type)
         {
-            if (type == MouseEventType.Click && canClick)
+            if (type == MouseEventType.CLICK && canClick)
             {
 
                 if (currentShape.isGoodAnswer())

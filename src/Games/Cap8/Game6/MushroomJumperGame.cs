@@ -65,7 +65,7 @@ namespace Games.Cap8.Game6
         {
             // Mushrooms that are already marked as clicked are ignored, so each correct one counts
             // once.
-            if (type == EduUtils.Events.MouseEventType.Click && canClick && target.clicked == false)
+            if (type == EduUtils.Events.MouseEventType.CLICK && canClick && target.clicked == false)
             {
                 int result = character.nrDisplay.currentNumber;
 

@@ -117,7 +117,7 @@ namespace Games.Cap9.Game1
         /// </summary>
         private void FSCreen_FadeEvent(FadeScreen target, FadeState state)
         {
-            if (state == FadeState.WHOLE_CYCLE)
+            if (state == FadeState.VISIBLE)
             {
                 // A new layout and new calculations are generated only after every shape in the
                 // current layout has been asked. Otherwise the next unasked shape is used.
@@ -215,7 +215,7 @@ namespace Games.Cap9.Game1
         /// </summary>
         void Check(GameObject target, MouseEventType type)
         {
-            if (type == MouseEventType.Click && canClick)
+            if (type == MouseEventType.CLICK && canClick)
             {
                 
                 SimpleCalc calc;

@@ -1,0 +1,10 @@
+namespace MathUtil
+{
+    public enum MathOperation
+    {
+        ADDITION,
+        SUBSTRACTION,
+        MULTIPLICATION,
+        DIVISION
+    }
+}
