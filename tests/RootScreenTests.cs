@@ -1,7 +1,7 @@
 using DG.Tweening;
 using UnityEngine;
 using Xunit;
-using static Clasa2.Tests.SceneHelpers;
+using static Clasa2.Example.Scenes;
 
 namespace Clasa2.Tests
 {

@@ -1,3 +1,6 @@
+using System;
+using Clasa2.Example;
+using MathUtil;
 using UnityEngine;
 using Xunit;
 
@@ -7,34 +10,52 @@ using Xunit;
 namespace Clasa2.Tests
 {
     /// <summary>
-    /// Builds a scene's objects in code, as the scene file would hold them, with blank placeholders for art.
+    /// Builds the parts of a game's scene that many games share, beside example/Scenes.cs
+    /// (Make, Sprite, Sequence, NumberDisplay, ShownNumber, Effect).
     /// </summary>
     static class SceneHelpers
     {
-        public static GameObject Make(string name, Transform parent = null, float x = 0f, float y = 0f)
-        {
-            GameObject go = new GameObject(name);
-            if (parent != null) go.transform.SetParent(parent);
-            go.transform.position = new Vector3(x, y, 0f);
-            return go;
-        }
+        public static AudioClip Clip(string name) => new AudioClip { name = name };
 
-        public static GameObject Sprite(string name, Transform parent = null, float x = 0f, float y = 0f)
+        /// <summary>
+        /// Builds T on an inactive object, so that its Awake and Start see what configure sets, as
+        /// they would see a scene's values.
+        /// </summary>
+        public static T Build<T>(string name, Action<T> configure) where T : Component
         {
-            GameObject go = Make(name, parent, x, y);
-            go.AddComponent<SpriteRenderer>();
-            return go;
-        }
-
-        // Inactive while it is built, so Awake reads the fields the scene would have set.
-        public static T Build<T>(string name, System.Action<T> configure, Transform parent = null) where T : Component
-        {
-            GameObject go = Make(name, parent);
+            GameObject go = Scenes.Make(name);
             go.SetActive(false);
             T component = go.AddComponent<T>();
             configure(component);
             go.SetActive(true);
             return component;
+        }
+
+        /// <summary>
+        /// An on-screen keyboard with the digit keys and the named keys (such as "DELETE").
+        /// </summary>
+        public static MathKeyboard Keyboard(Transform parent, params string[] keys)
+        {
+            MathKeyboard keyboard = Scenes.Make("keyboard", parent).AddComponent<MathKeyboard>();
+            for (int digit = 0; digit <= 9; digit++)
+                Scenes.Sprite(digit.ToString(), keyboard.transform);
+            foreach (string key in keys)
+                Scenes.Sprite(key, keyboard.transform);
+            return keyboard;
+        }
+
+        /// <summary>
+        /// Clicks the keyboard's keys: each digit of text, or one named key.
+        /// </summary>
+        public static void Type(MathKeyboard keyboard, string text)
+        {
+            if (keyboard.transform.Find(text) != null && !int.TryParse(text, out _))
+            {
+                Player.Click(keyboard.transform.Find(text).gameObject);
+                return;
+            }
+            foreach (char c in text)
+                Player.Click(keyboard.transform.Find(c.ToString()).gameObject);
         }
     }
 }
