@@ -20,6 +20,8 @@ namespace UnityEngine
             GameObject copy = CloneTree(source, map);
             foreach (var pair in map.ToList())
                 if (pair.Key is Component from) CopyFields(from, pair.Value, map);
+            // The copy is a root object, also when the original is a child.
+            copy.transform.parentTransform = null;
 
             copy.name = source.name + "(Clone)";
             copy.transform.localPos = position ?? source.transform.position;
