@@ -108,9 +108,9 @@ namespace Games.Cap2.Game3
 			// slot.
 			position.x = GetNextTopPosition();
 			ObjectSequence newBook = Instantiate(topBookPrefab);
+			newBook.setCurrentChildIndex(bottomBook.CurrentChildIndex);
 			newBook.gameObject.GetComponentInChildren<ObjectSequenceNumberDisplay>()
 			       .setNumber(bottomBook.GetCurrentSavedComponent<ObjectSequenceNumberDisplay>().currentNumber);
-			newBook.setCurrentChildIndex(bottomBook.CurrentChildIndex);
 			newBook.transform.position = position;
 			topShelf.Add(newBook);
 
