@@ -84,12 +84,12 @@ namespace Games.Cap1.Game3
                 canType = false;
                 StartCoroutine(DoCorrectAnim());
             }
-            else if (IsUniqueBadAnswer(currentQuestion.getResult()))
+            else if (IsUniqueBadAnswer(resultTerm.currentNumber))
             {
+                RegisterAnswer(false, resultTerm.currentNumber);
                 resultTerm.setNumber(0);
                 resultTerm.gameObject.SetActive(false);
                 currentTypingPosition = 0;
-                RegisterAnswer(false, currentQuestion.getResult());
                 Debug.Log("Bad answer!");
                 badFXSoundClip.Play();
             }
