@@ -52,7 +52,7 @@ namespace Games.Cap7.Game1
 
             FSCreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
 
-            // A fade's MIDDLE state builds the next question while the screen is covered;
+            // A fade's VISIBLE state builds the next question while the screen is covered;
             // INVISIBLE turns clicking back on.
             FSCreen.FadeEvent += FSCreen_FadeEvent;
 
@@ -94,9 +94,9 @@ namespace Games.Cap7.Game1
                     child.SetActive(false);
             }
 
-            // The int overload of Random.Range excludes its upper bound, so the last ladybird is
-            // never chosen to hold the correct group.
-            int r = UnityEngine.Random.Range(0, lady_birds.Length - 1);
+            // The int overload of Random.Range excludes its upper bound, so any ladybird may hold
+            // the correct group.
+            int r = UnityEngine.Random.Range(0, lady_birds.Length);
 
             var Randomizer1 = new Randomizer(words.children);
 
