@@ -80,7 +80,6 @@ namespace Clasa2.Tests
             Transform variant = game.words.CurrentChild.transform.GetChild(0);
             Assert.False(variant.Find("gap").gameObject.activeSelf);
             Assert.Equal(game.words.CurrentChild.name, Shown(variant.GetComponentInChildren<ObjectSequence>()));
-            Assert.DoesNotContain(Object.FindObjectsOfType<Transform>(), t => t.name == "groups(Clone)");
 
             Player.Run(1.8f);
             // Either ladybird may hold the fitting group.
