@@ -1,0 +1,118 @@
+using System.Linq;
+using Clasa2.Example;
+using EduUtils.Events;
+using EduUtils.Sound;
+using EduUtils.Visual;
+using Games.Cap3.Game1;
+using Games.Cap3.Game2;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using static Clasa2.Tests.SceneHelpers;
+
+namespace Clasa2.Tests
+{
+    public class Cap3FirstHalfTests
+    {
+        public Cap3FirstHalfTests()
+        {
+            Player.Reset();
+        }
+
+        [Fact]
+        public void GirlQuizScoresAWrongOptionOnceAndEndsAfterTheLastStars()
+        {
+            GirlGrilaGame game = Build<GirlGrilaGame>("game", g =>
+            {
+                g.toAsk = 2;
+                g.goodFXClip = Clip("good");
+                g.badFXClip = Clip("bad");
+                g.starsFx = Scenes.Effect<ParticleSystemEvent>("stars");
+                g.question = Scenes.Sequence("question", g.transform, "q0", "q1", "q2");
+                g.answerButtons = new ObjectSequence[3];
+                for (int b = 0; b < 3; b++)
+                {
+                    g.answerButtons[b] = Scenes.Make("button" + b, g.transform).AddComponent<ObjectSequence>();
+                    for (int q = 0; q < 3; q++)
+                        Scenes.Sequence("q" + q, g.answerButtons[b].transform, "good", "good", "bad", "bad", "bad");
+                }
+            });
+            Player.Frame();
+            uint first = game.question.CurrentChildIndex;
+
+            Player.Click(Option(game, "bad"));
+            Player.Click(Option(game, "bad"));
+            Player.Click(Option(game, "good"));
+            Player.Click(Option(game, "good"));
+            Assert.Equal(1, Played("bad"));
+            Assert.Equal(1, Played("good"));
+
+            Player.Run(2.1f);
+            Assert.NotEqual(first, game.question.CurrentChildIndex);
+            Assert.Single(game.answerButtons, b => b.GetCurrentSavedComponent<ObjectSequence>().CurrentChild.name == "good");
+            Player.Click(Option(game, "good"));
+            Player.Run(0.6f);
+
+            AssertOutro(50);
+        }
+
+        [Fact]
+        public void RainLettersTakeOneAnswerACloudOnlyOnceItHasArrived()
+        {
+            RainLetterGame game = Build<RainLetterGame>("game", g =>
+            {
+                g.toAsk = 2;
+                g.goodFXClip = Clip("good");
+                g.badFXClip = Clip("bad");
+                g.cloudPrefab = Player.Prefab("cloud").AddComponent<RainCloud>();
+                g.cloudPrefab.letters = Enumerable.Range(0, 4).Select(i => Scenes.Sequence("letter" + i, g.cloudPrefab.transform,
+                    "aăâbcdefghiîjklmnopqrsștțuvwxyz".Select(c => c.ToString()).ToArray())).ToArray();
+                g.cloudPrefab.rain = Scenes.Make("rain", g.cloudPrefab.transform);
+                g.cloudPrefab.rain.SetActive(false);
+                g.character = Scenes.Sequence("character", g.transform, "idle", "sad", "happy", "happy");
+                g.buttons = new[] { Scenes.Sprite("vocale", g.transform), Scenes.Sprite("consoane", g.transform) };
+                g.cloudPath = new[] { Scenes.Make("p0", null, -8f).transform, Scenes.Make("p1").transform, Scenes.Make("p2", null, 8f).transform };
+            });
+            Player.Frame();
+            Player.Click(game.buttons[0]);
+            Player.Click(game.buttons[1]);
+            Assert.Equal(0, Played("bad") + Played("good"));
+
+            Player.Run(1.2f);
+            Player.Click(LetterButton(game, false));
+            Player.Click(LetterButton(game, true));
+            Assert.Equal(1, Played("bad"));
+            Player.Run(1.3f);
+            Assert.Equal("sad", game.character.CurrentChild.name);
+            Assert.True(Object.FindObjectsOfType<RainCloud>().Single().rain.activeSelf);
+
+            Player.Run(1.7f + 1.2f);
+            Assert.Equal(0f, Object.FindObjectsOfType<RainCloud>().Single().transform.position.x, 2);
+            Player.Click(LetterButton(game, true));
+            Assert.Equal("happy", game.character.CurrentChild.name);
+            Player.Run(3f);
+
+            AssertOutro(50);
+        }
+
+        static GameObject Option(GirlGrilaGame game, string shown) =>
+            game.answerButtons.First(b => b.GetCurrentSavedComponent<ObjectSequence>().CurrentChild.name == shown).gameObject;
+
+        /// <summary>The button of the letters' group on the cloud, or of the other group.</summary>
+        static GameObject LetterButton(RainLetterGame game, bool right)
+        {
+            RainCloud cloud = Object.FindObjectsOfType<RainCloud>().Single();
+            bool vowels = cloud.letters.All(l => "aăâeiîou".Contains(l.CurrentChild.name));
+            return game.buttons[vowels == right ? 0 : 1];
+        }
+
+        static int Played(string clip) =>
+            SoundManager.getInstance().GetComponents<AudioSource>().Count(s => s.clip.name == clip);
+
+        static void AssertOutro(int score)
+        {
+            Assert.Equal("Outro", SceneManager.GetActiveScene().name);
+            Assert.Equal(score, Clasa2ScoreHolder.LastScore);
+        }
+    }
+}
