@@ -5,6 +5,8 @@ using EduUtils.Sound;
 using EduUtils.Visual;
 using Games.Cap3.Game1;
 using Games.Cap3.Game2;
+using Games.Cap3.Game3;
+using MathUtil;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -95,6 +97,53 @@ namespace Clasa2.Tests
             AssertOutro(50);
         }
 
+        [Fact]
+        public void BootsScoreARepeatedWrongSumOnceAndTheRightBootFliesToTheBox()
+        {
+            BootBoxGame game = Build<BootBoxGame>("game", g =>
+            {
+                g.toAsk = 2;
+                g.goodFXClip = Clip("good");
+                g.badFXClip = Clip("bad");
+                g.calcGen = new SimpleCalcGenerator { firstTermRange = new NumberRange(1, 9), secondTermRange = new NumberRange(1, 9), canHaveTrecere = true };
+                g.boots = Enumerable.Range(0, 3).Select(i =>
+                {
+                    Boots boot = Scenes.Make("boot" + i, g.transform, i * 3f).AddComponent<Boots>();
+                    boot.boot = Scenes.Sequence("look", boot.transform, "red", "blue", "green");
+                    boot.firstTerm = Scenes.NumberDisplay("first", 2, boot.transform);
+                    boot.secondTerm = Scenes.NumberDisplay("second", 2, boot.transform);
+                    return boot;
+                }).ToArray();
+                g.boxNumber = Scenes.NumberDisplay("box", 2, g.transform);
+                g.smallBootSpawnPoint = Scenes.Make("spawn").transform;
+                g.smallBootTargetPoint = Scenes.Make("target", null, 5f).transform;
+                g.smallBootPrefab = Player.Prefab("smallBoot").AddComponent<ObjectSequence>();
+                foreach (string look in new[] { "red", "blue", "green" })
+                    Scenes.Sprite(look, g.smallBootPrefab.transform);
+            });
+            Player.Frame();
+            Boots wrong = game.boots.First(b => BootSum(b) != Scenes.ShownNumber(game.boxNumber));
+            Player.Click(wrong.gameObject);
+            Player.Click(wrong.gameObject);
+            Assert.Equal(1, Played("bad"));
+
+            Boots right = game.boots.First(b => BootSum(b) == Scenes.ShownNumber(game.boxNumber));
+            Player.Click(right.gameObject);
+            Player.Run(0.6f);
+            Assert.All(right.GetComponentsInChildren<SpriteRenderer>(), s => Assert.Equal(0f, s.color.a));
+            ObjectSequence small = Object.FindObjectsOfType<ObjectSequence>().Single(s => s.name == "smallBoot(Clone)");
+            Assert.Equal(right.boot.CurrentChild.name, small.CurrentChild.name);
+
+            Player.Run(1.8f);
+            Assert.True(small == null);
+            right = game.boots.First(b => BootSum(b) == Scenes.ShownNumber(game.boxNumber));
+            Assert.Equal(1f, right.boot.CurrentChild.GetComponent<SpriteRenderer>().color.a);
+            Player.Click(right.gameObject);
+            Player.Run(1.7f);
+
+            AssertOutro(50);
+        }
+
         static GameObject Option(GirlGrilaGame game, string shown) =>
             game.answerButtons.First(b => b.GetCurrentSavedComponent<ObjectSequence>().CurrentChild.name == shown).gameObject;
 
@@ -105,6 +154,9 @@ namespace Clasa2.Tests
             bool vowels = cloud.letters.All(l => "aăâeiîou".Contains(l.CurrentChild.name));
             return game.buttons[vowels == right ? 0 : 1];
         }
+
+        static string BootSum(Boots boot) =>
+            (int.Parse(Scenes.ShownNumber(boot.firstTerm)) + int.Parse(Scenes.ShownNumber(boot.secondTerm))).ToString();
 
         static int Played(string clip) =>
             SoundManager.getInstance().GetComponents<AudioSource>().Count(s => s.clip.name == clip);
