@@ -6,6 +6,7 @@ using EduUtils.Visual;
 using Games.Cap3.Game1;
 using Games.Cap3.Game2;
 using Games.Cap3.Game3;
+using Games.Cap3.Game4;
 using MathUtil;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -144,6 +145,57 @@ namespace Clasa2.Tests
             AssertOutro(50);
         }
 
+        [Fact]
+        public void FlowersScoreEachGoodSyllableAsAQuestionAndIgnoreRepeatedClicks()
+        {
+            FlowerGame game = Build<FlowerGame>("game", g =>
+            {
+                g.toAsk = 2;
+                g.goodFXClip = Clip("good");
+                g.badFXClip = Clip("bad");
+                g.word = Scenes.Sequence("word", g.transform, "mama", "casa");
+                g.image = Scenes.Sequence("image", g.transform, "mama", "casa");
+                g.flowers = Enumerable.Range(0, 4).Select(i =>
+                {
+                    Flower flower = Scenes.Sprite("flower" + i, g.transform, i * 2f).AddComponent<Flower>();
+                    flower.words = new[] { new[] { "ma good", "ma good", "pe", "lu" }, new[] { "ca good", "sa good", "no", "ri" } }.Select(syllables =>
+                    {
+                        FlowerWord word = Scenes.Make("word", flower.transform).AddComponent<FlowerWord>();
+                        word.allWords = syllables.Select(syllable => Scenes.Sprite(syllable, word.transform)).ToArray();
+                        word.goodSyllablesCount = 2;
+                        return word;
+                    }).ToArray();
+                    return flower;
+                }).ToArray();
+            });
+            Player.Frame();
+            Flower bad = Flowers(game, false).First();
+            Player.Click(bad.gameObject);
+            Player.Click(bad.gameObject);
+            Flower[] good = Flowers(game, true);
+            Player.Click(good[0].gameObject);
+            Player.Click(good[0].gameObject);
+            Assert.Equal(1, Played("bad"));
+            Assert.Equal(1, Played("good"));
+            Assert.Equal(0.7f, good[0].GetComponent<SpriteRenderer>().color.a);
+            Assert.Equal(0f, game.word.CurrentChild.GetComponent<SpriteRenderer>().color.a);
+
+            Player.Click(good[1].gameObject);
+            Player.Run(0.7f);
+            Assert.Equal(1f, game.word.CurrentChild.GetComponent<SpriteRenderer>().color.a);
+            Assert.Equal(game.image.transform.position, good[1].transform.position);
+            string first = game.word.CurrentChild.name;
+
+            Player.Run(0.8f);
+            Assert.NotEqual(first, game.word.CurrentChild.name);
+            Assert.Equal(game.word.CurrentChild.name, game.image.CurrentChild.name);
+            foreach (Flower flower in Flowers(game, true))
+                Player.Click(flower.gameObject);
+            Player.Run(1.5f);
+
+            AssertOutro(75);
+        }
+
         static GameObject Option(GirlGrilaGame game, string shown) =>
             game.answerButtons.First(b => b.GetCurrentSavedComponent<ObjectSequence>().CurrentChild.name == shown).gameObject;
 
@@ -157,6 +209,11 @@ namespace Clasa2.Tests
 
         static string BootSum(Boots boot) =>
             (int.Parse(Scenes.ShownNumber(boot.firstTerm)) + int.Parse(Scenes.ShownNumber(boot.secondTerm))).ToString();
+
+        /// <summary>The shown flowers whose shown syllable is of the word, or not.</summary>
+        static Flower[] Flowers(FlowerGame game, bool good) =>
+            game.flowers.Where(f => f.gameObject.activeSelf
+                && f.GetComponentsInChildren<FlowerWord>().SelectMany(w => w.allWords).Single(s => s.activeSelf).name.EndsWith("good") == good).ToArray();
 
         static int Played(string clip) =>
             SoundManager.getInstance().GetComponents<AudioSource>().Count(s => s.clip.name == clip);
