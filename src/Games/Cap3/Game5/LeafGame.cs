@@ -264,12 +264,13 @@ namespace Games.Cap3.Game5
                 }
             }
 
-            maxAnim.OnComplete(LeafAnimDone);
+            var animatedHolder = leafHolder;
+            maxAnim.OnComplete(() => LeafAnimDone(animatedHolder));
         }
 
-        void LeafAnimDone()
+        void LeafAnimDone(Transform holder)
         {
-            Destroy(leafHolder.gameObject);
+            Destroy(holder.gameObject);
         }
     }
 }
