@@ -7,6 +7,7 @@ using Games.Cap3.Game1;
 using Games.Cap3.Game2;
 using Games.Cap3.Game3;
 using Games.Cap3.Game4;
+using Games.Cap3.Game5;
 using MathUtil;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -196,6 +197,56 @@ namespace Clasa2.Tests
             AssertOutro(75);
         }
 
+        [Fact]
+        public void LeavesTakeTheSumUnitsFirstAndFallAgainAfterAQuickRightAnswer()
+        {
+            LeafGame game = Build<LeafGame>("game", g =>
+            {
+                g.toAsk = 2;
+                g.goodFXClip = Clip("good");
+                g.badFXClip = Clip("bad");
+                g.clickFXClip = Clip("click");
+                g.windClip = Clip("wind");
+                g.checkBtn = Scenes.Sprite("check", g.transform);
+                g.mathKeyboard = Keyboard(g.transform, "BACKSPACE");
+                g.firstTerm = Scenes.NumberDisplay("first", 2, g.transform);
+                g.secondTerm = Scenes.NumberDisplay("second", 2, g.transform);
+                g.resultTerm = Scenes.NumberDisplay("result", 2, g.transform);
+                g.calcGen = new SimpleCalcGenerator { firstTermRange = new NumberRange(11, 49), secondTermRange = new NumberRange(11, 49) };
+                g.carrets = new[] { "units", "tens" }.Select(c => Scenes.Sprite(c, g.transform).AddComponent<Blinker>()).ToArray();
+                g.leafHolderPrefab = Player.Prefab("leaves").transform;
+                for (int i = 0; i < 3; i++)
+                    Scenes.Sequence("leaf" + i, g.leafHolderPrefab, "green", "red").transform.position = new Vector3(i, 4f);
+            });
+            Player.Frame();
+            Player.Click(game.checkBtn);
+            string sum = Sum(game), wrong = (int.Parse(sum) + 1).ToString();
+            Type(game.mathKeyboard, "9");
+            Type(game.mathKeyboard, "BACKSPACE");
+            Assert.False(game.resultTerm.gameObject.activeSelf);
+            Assert.True(game.carrets[0].gameObject.activeSelf);
+            Type(game.mathKeyboard, Reversed(wrong));
+            Assert.Equal(wrong, Scenes.ShownNumber(game.resultTerm));
+            Player.Click(game.checkBtn);
+            Player.Click(game.checkBtn);
+            Assert.Equal(1, Played("bad"));
+            Assert.False(game.resultTerm.gameObject.activeSelf);
+
+            Type(game.mathKeyboard, Reversed(sum));
+            Player.Click(game.checkBtn);
+            Player.Run(1.3f);
+            Assert.NotEqual(sum, Sum(game));
+            Assert.Contains(Leaves(), l => l.position.y > -5.8f);
+            Player.Run(3f);
+            Assert.Empty(Leaves());
+
+            Type(game.mathKeyboard, Reversed(Sum(game)));
+            Player.Click(game.checkBtn);
+            Player.Run(0.7f);
+
+            AssertOutro(50);
+        }
+
         static GameObject Option(GirlGrilaGame game, string shown) =>
             game.answerButtons.First(b => b.GetCurrentSavedComponent<ObjectSequence>().CurrentChild.name == shown).gameObject;
 
@@ -214,6 +265,14 @@ namespace Clasa2.Tests
         static Flower[] Flowers(FlowerGame game, bool good) =>
             game.flowers.Where(f => f.gameObject.activeSelf
                 && f.GetComponentsInChildren<FlowerWord>().SelectMany(w => w.allWords).Single(s => s.activeSelf).name.EndsWith("good") == good).ToArray();
+
+        static string Sum(LeafGame game) =>
+            (int.Parse(Scenes.ShownNumber(game.firstTerm)) + int.Parse(Scenes.ShownNumber(game.secondTerm))).ToString();
+
+        static string Reversed(string digits) => new string(digits.Reverse().ToArray());
+
+        static Transform[] Leaves() =>
+            Object.FindObjectsOfType<ObjectSequence>().Where(l => l.transform.parent.name == "leaves(Clone)").Select(l => l.CurrentChild.transform).ToArray();
 
         static int Played(string clip) =>
             SoundManager.getInstance().GetComponents<AudioSource>().Count(s => s.clip.name == clip);
