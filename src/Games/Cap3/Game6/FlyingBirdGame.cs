@@ -85,6 +85,7 @@ namespace Games.Cap3.Game6
                         }
                         else
                         {
+                            canClick = false;
                             StartCoroutine(CheckBirds());
                         }
                     }
