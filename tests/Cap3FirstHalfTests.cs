@@ -8,6 +8,7 @@ using Games.Cap3.Game2;
 using Games.Cap3.Game3;
 using Games.Cap3.Game4;
 using Games.Cap3.Game5;
+using Games.Cap3.Game6;
 using MathUtil;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -247,6 +248,47 @@ namespace Clasa2.Tests
             AssertOutro(50);
         }
 
+        [Fact]
+        public void BirdsNeedOneMoreWordEachLevelAndIgnoreClicksOnceASentenceIsDone()
+        {
+            string[][] sentences = { new[] { "Ana", "cântă bad", "azi" }, new[] { "Ion", "citește bad", "scrie bad" } };
+            FlyingBirdGame game = Build<FlyingBirdGame>("game", g =>
+            {
+                g.toAskPerLevel = 1;
+                g.goodFXClip = Clip("good");
+                g.badFXClip = Clip("bad");
+                g.birds = Enumerable.Range(0, 3).Select(i =>
+                {
+                    FlyingBird bird = Scenes.Make("bird" + i, g.transform, i * 2f).AddComponent<FlyingBird>();
+                    bird.gameObject.AddComponent<UnityEngine.Rendering.SortingGroup>();
+                    bird.BirdHolder = Scenes.Sprite("perched", bird.transform);
+                    bird.BirdFlying = Scenes.Sprite("flying", bird.transform);
+                    bird.BirdFlying.SetActive(false);
+                    bird.flyTarget = Scenes.Make("sky", null, 10f, 10f).transform;
+                    bird.Levels = new[] { Scenes.Make("levels", bird.transform).AddComponent<ObjectSequence>() };
+                    foreach (string[] words in sentences)
+                        Scenes.Sequence("sentence", Scenes.Make("level", bird.Levels[0].transform).AddComponent<ObjectSequence>().transform, words);
+                    return bird;
+                }).ToArray();
+            });
+            Player.Frame();
+            FlyingBird right = Bird(game, true);
+            Player.Click(right.gameObject);
+            Player.Click(Bird(game, false).gameObject);
+            Assert.True(right.BirdFlying.activeSelf && !right.BirdHolder.activeSelf);
+            Assert.Equal(0, Played("bad"));
+
+            Player.Run(3.3f);
+            Assert.Equal(sentences[1], game.birds.Select(b => b.Word.CurrentChild.name));
+            Player.Click(Bird(game, false).gameObject);
+            Player.Click(Bird(game, true).gameObject);
+            Player.Click(Bird(game, true).gameObject);
+            Assert.Equal(1, Played("bad"));
+            Player.Run(3.3f);
+
+            AssertOutro(50);
+        }
+
         static GameObject Option(GirlGrilaGame game, string shown) =>
             game.answerButtons.First(b => b.GetCurrentSavedComponent<ObjectSequence>().CurrentChild.name == shown).gameObject;
 
@@ -273,6 +315,10 @@ namespace Clasa2.Tests
 
         static Transform[] Leaves() =>
             Object.FindObjectsOfType<ObjectSequence>().Where(l => l.transform.parent.name == "leaves(Clone)").Select(l => l.CurrentChild.transform).ToArray();
+
+        /// <summary>A perched bird whose word is a target word, or not.</summary>
+        static FlyingBird Bird(FlyingBirdGame game, bool target) =>
+            game.birds.First(b => b.gameObject.activeSelf && b.BirdHolder.activeSelf && b.Word.CurrentChild.name.EndsWith("bad") == target);
 
         static int Played(string clip) =>
             SoundManager.getInstance().GetComponents<AudioSource>().Count(s => s.clip.name == clip);
