@@ -32,7 +32,7 @@ namespace Clasa2.Tests
                 g.toAsk = 2;
                 g.goodFXClip = Clip("good");
                 g.badFXClip = Clip("bad");
-                g.starsFx = Scenes.Effect<ParticleSystemEvent>("stars");
+                g.starsFx = Scenes.Effect<ParticleSystemCleaner>("stars");
                 g.question = Scenes.Sequence("question", g.transform, "q0", "q1", "q2");
                 g.answerButtons = new ObjectSequence[3];
                 for (int b = 0; b < 3; b++)
@@ -91,7 +91,7 @@ namespace Clasa2.Tests
             Assert.Equal("sad", game.character.CurrentChild.name);
             Assert.True(Object.FindObjectsOfType<RainCloud>().Single().rain.activeSelf);
 
-            Player.Run(1.7f + 1.2f);
+            Player.Run(2.9f);
             Assert.Equal(0f, Object.FindObjectsOfType<RainCloud>().Single().transform.position.x, 2);
             Player.Click(LetterButton(game, true));
             Assert.Equal("happy", game.character.CurrentChild.name);
@@ -314,7 +314,7 @@ namespace Clasa2.Tests
         static string Reversed(string digits) => new string(digits.Reverse().ToArray());
 
         static Transform[] Leaves() =>
-            Object.FindObjectsOfType<ObjectSequence>().Where(l => l.transform.parent.name == "leaves(Clone)").Select(l => l.CurrentChild.transform).ToArray();
+            Object.FindObjectsOfType<ObjectSequence>().Where(l => l.name.StartsWith("leaf")).Select(l => l.CurrentChild.transform).ToArray();
 
         /// <summary>A perched bird whose word is a target word, or not.</summary>
         static FlyingBird Bird(FlyingBirdGame game, bool target) =>
