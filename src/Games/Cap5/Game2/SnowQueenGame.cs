@@ -131,8 +131,8 @@ namespace Games.Cap5.Game2
             {
                 // A wrong torch is recorded and sounded only once per distinct answer; repeats
                 // stay silent.
-                if (IsUniqueBadAnswer(name)) {
-                    RegisterAnswer(false, name);
+                if (IsUniqueBadAnswer(letter)) {
+                    RegisterAnswer(false, letter);
                     Debug.Log("BAD!");
                     badFXSoundClip.Play();
                 }
