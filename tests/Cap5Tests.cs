@@ -337,7 +337,7 @@ namespace Clasa2.Tests
             Player.Click(wrong.gameObject);
             Player.Click(wrong.gameObject);
             Player.Click(right.gameObject);
-            Player.Click(Berg(game, false).gameObject);
+            Player.Click(right.gameObject);
             Assert.Equal((1, 1), (Sounds("bad"), Sounds("good")));
             Player.Run(3f);
             Assert.Equal(right.transform, game.bear.transform.parent);
