@@ -115,6 +115,7 @@ namespace Games.Cap6.Game1
             // A new word object is made at each path point, so earlier words stay on the path.
             wordSequence = Instantiate(wordSequencePrefab, path[pointIndex].position, Quaternion.identity);
 
+            wordSequence.setCurrentChildIndex(wordRandom.getRandom(false));
             foreach (SpriteRenderer r in wordSequence.CurrentChild.GetComponentsInChildren<SpriteRenderer>())
             {
                 Color c = r.color;
@@ -126,7 +127,6 @@ namespace Games.Cap6.Game1
                 r.DOFade(1, 0.5f).SetDelay(1);
             }
 
-            wordSequence.setCurrentChildIndex(wordRandom.getRandom(false));
             // starIndex sets which star variant the word and every answer star show, so all of
             // them must have at least as many children as path points.
             wordSequence.CurrentChild.GetComponentInChildren<ObjectSequence>().setCurrentChildIndex(starIndex);
