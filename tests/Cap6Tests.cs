@@ -3,6 +3,7 @@ using Clasa2.Example;
 using EduUtils.Events;
 using EduUtils.Sound;
 using EduUtils.Visual;
+using MathUtil;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -77,6 +78,61 @@ namespace Clasa2.Tests
                 Player.Run(1f);
             }
             AssertEnd(50);
+        }
+
+        [Fact]
+        public void RoboCalcFillsARobotWithThreeSumsThenBringsAnother()
+        {
+            var game = Build<Games.Cap6.Game2.RoboCalcGame>("Cap6_Game2", g =>
+            {
+                g.toAsk = 4;
+                g.goodFXClip = Clip("good");
+                g.badFXClip = Clip("bad");
+                g.typer = Scenes.Make("typer", g.transform).AddComponent<MathNumberTyper>();
+                g.typer.keyboard = Keyboard(g.transform);
+                g.typer.display = Scenes.NumberDisplay("typed", 2, g.transform);
+                g.robots = Scenes.Make("robots", g.transform).AddComponent<ObjectSequence>();
+                for (int i = 0; i < 2; i++)
+                    Scenes.Sequence("robot" + i, g.robots.transform, "0", "1", "2", "3");
+                g.checkButton = Scenes.Sprite("check", g.transform);
+                g.calcGen = new SimpleCalcGenerator { resultRange = new NumberRange(0, 99) };
+                g.firstTerm = Scenes.NumberDisplay("first", 2, g.transform);
+                g.secondTerm = Scenes.NumberDisplay("second", 2, g.transform);
+                g.storedResults = Enumerable.Range(0, 3).Select(i => Scenes.NumberDisplay("stored" + i, 2, g.transform)).ToArray();
+                foreach (var stored in g.storedResults)
+                    stored.gameObject.SetActive(false);
+            });
+            Player.Frame();
+            GameObject robot = game.robots.CurrentChild;
+
+            for (int q = 0; q < 4; q++)
+            {
+                int sum = int.Parse(Scenes.ShownNumber(game.firstTerm)) + int.Parse(Scenes.ShownNumber(game.secondTerm));
+                if (q == 0)
+                {
+                    for (int i = 0; i < 2; i++)
+                    {
+                        Type(game.typer.keyboard, (sum + 1).ToString());
+                        Player.Click(game.checkButton);
+                        Assert.Equal("0", Scenes.ShownNumber(game.typer.display));
+                    }
+                    Assert.Equal(1, Played("bad"));
+                }
+                Type(game.typer.keyboard, sum.ToString());
+                Player.Click(game.checkButton);
+                if (q < 3)
+                {
+                    Assert.Equal(sum.ToString(), Scenes.ShownNumber(game.storedResults[q]));
+                    Assert.Equal((q + 1).ToString(), robot.GetComponent<ObjectSequence>().CurrentChild.name);
+                }
+                if (q == 2)
+                {
+                    Player.Run(1.8f);
+                    Assert.All(game.storedResults, s => Assert.False(s.gameObject.activeSelf));
+                    Assert.NotSame(robot, game.robots.CurrentChild);
+                }
+            }
+            AssertEnd(75);
         }
     }
 }
