@@ -134,5 +134,55 @@ namespace Clasa2.Tests
             }
             AssertEnd(75);
         }
+
+        [Fact]
+        public void CosmosCalcFliesTheRocketToThePlanetWhoseProductItShows()
+        {
+            var game = Build<Games.Cap6.Game3.CosmosCalc>("Cap6_Game3", g =>
+            {
+                g.toAsk = 2;
+                g.goodFXClip = Clip("good");
+                g.badFXClip = Clip("bad");
+                g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars", 2f);
+                g.rocket = Scenes.Sprite("rocket", g.transform, 0f, -4f).AddComponent<Games.Cap6.Game3.Rocket>();
+                g.rocket.flyDuration = 1f;
+                Scenes.NumberDisplay("number", 2, g.rocket.transform);
+                g.planets = new Games.Cap6.Game3.Planet[3];
+                for (int i = 0; i < 3; i++)
+                {
+                    var planet = Scenes.Make("planet" + i, g.transform, i * 4f - 4f, 3f).AddComponent<Games.Cap6.Game3.Planet>();
+                    foreach (string look in new[] { "red", "blue", "green" })
+                        Scenes.Sprite(look, planet.transform);
+                    planet.Runway = Scenes.Make("runway" + i, g.transform, i * 4f - 4f, 2f).transform;
+                    planet.firstNumber = Scenes.NumberDisplay("first" + i, 1, g.transform);
+                    planet.secondNumber = Scenes.NumberDisplay("second" + i, 1, g.transform);
+                    planet.op = Scenes.Sprite("op" + i, g.transform);
+                    g.planets[i] = planet;
+                }
+                g.calcGenerator = new SimpleCalcGenerator { useAddition = false, useMultiplication = true,
+                    firstTermRange = new NumberRange(1, 9), secondTermRange = new NumberRange(1, 9) };
+            });
+            SpriteRenderer rocket = game.rocket.GetComponent<SpriteRenderer>();
+
+            for (int q = 0; q < 2; q++)
+            {
+                Player.Run(0.6f);
+                Assert.Equal(new Vector3(0f, -4f), game.rocket.transform.position);
+                Assert.Equal(1f, rocket.color.a);
+                int shown = int.Parse(Scenes.ShownNumber(game.rocket.Number));
+                var right = game.planets.First(p => int.Parse(Scenes.ShownNumber(p.firstNumber)) * int.Parse(Scenes.ShownNumber(p.secondNumber)) == shown);
+                var wrong = game.planets.First(p => p != right);
+                if (q == 0)
+                    Player.Click(wrong.gameObject);
+                Player.Click(right.gameObject);
+                Player.Click(wrong.gameObject);
+                Assert.Equal(1, Played("bad"));
+                Assert.False(right.firstNumber.gameObject.activeSelf);
+                Player.Run(2f);
+                Assert.Equal(right.Runway.position.x, game.rocket.transform.position.x, 3);
+                Player.Run(2f);
+            }
+            AssertEnd(50);
+        }
     }
 }
