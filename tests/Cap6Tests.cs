@@ -184,5 +184,59 @@ namespace Clasa2.Tests
             }
             AssertEnd(50);
         }
+
+        [Fact]
+        public void AstronautClothesDressesABoyItemByItemThenTheNextBoy()
+        {
+            var game = Build<Games.Cap6.Game4.AstronautClothesGame>("Cap6_Game4", g =>
+            {
+                g.toAsk = 5;
+                g.goodFXClip = Clip("good");
+                g.badFXClip = Clip("bad");
+                g.calcGen = new SimpleCalcGenerator { resultRange = new NumberRange(0, 99) };
+                g.keyboard = Keyboard(g.transform);
+                g.firstTerm = Scenes.NumberDisplay("first", 2, g.transform);
+                g.secondTerm = Scenes.NumberDisplay("second", 2, g.transform);
+                g.resultTerm = Scenes.Make("result", g.transform).AddComponent<MathNumberTyper>();
+                g.resultTerm.keyboard = g.keyboard;
+                g.resultTerm.canType = true;
+                g.cQuestion = Scenes.Sequence("question", g.transform, "casca_q", "costum_q", "cizme_q", "manusi_q");
+                g.clothesOnBoys = Scenes.Make("clothes", g.transform).AddComponent<Games.Cap6.Game4.AstronautClothes>();
+                Transform clothes = g.clothesOnBoys.transform;
+                g.clothesOnBoys.Suit = Scenes.Sprite("costum", clothes);
+                g.clothesOnBoys.Boots = Scenes.Sprite("cizme", clothes);
+                g.clothesOnBoys.Gloves = Scenes.Sprite("manusi", clothes);
+                g.clothesOnBoys.Helmets = new[] { Scenes.Sprite("casca0", clothes), Scenes.Sprite("casca1", clothes) };
+                g.boys = new[] { Scenes.Sprite("boy0", g.transform), Scenes.Sprite("boy1", g.transform) };
+                g.checkButton = Scenes.Sprite("check", g.transform);
+                g.goodEffectPrefab = Scenes.Effect<ParticleSystemCleaner>("stars");
+            });
+            Player.Frame();
+            GameObject boy = game.boys.Single(b => b.activeSelf);
+
+            for (int q = 0; q < 5; q++)
+            {
+                int sum = int.Parse(Scenes.ShownNumber(game.firstTerm)) + int.Parse(Scenes.ShownNumber(game.secondTerm));
+                if (q == 0)
+                {
+                    for (int i = 0; i < 2; i++)
+                    {
+                        Type(game.keyboard, (sum + 1).ToString());
+                        Player.Click(game.checkButton);
+                    }
+                    Assert.Equal(1, Played("bad"));
+                    Assert.Equal(0, game.resultTerm.Value);
+                }
+                Type(game.keyboard, sum.ToString());
+                Player.Click(game.checkButton);
+                Player.Run(0.5f);
+                Assert.Equal(q % 4 + 1, game.clothesOnBoys.GetComponentsInChildren<SpriteRenderer>().Length);
+                if (q % 4 == 0)
+                    Assert.True(game.clothesOnBoys.Helmets[System.Array.IndexOf(game.boys, game.boys.Single(b => b.activeSelf))].activeSelf);
+                Assert.Equal(q == 4, !boy.activeSelf);
+                Player.Run(3.3f);
+            }
+            AssertEnd(75);
+        }
     }
 }
