@@ -238,5 +238,51 @@ namespace Clasa2.Tests
             }
             AssertEnd(75);
         }
+
+        [Fact]
+        public void SaQuizGivesAStarToTheChildWhoseBubbleFillsTheGap()
+        {
+            string[] forms = { "s-a", "sa" };
+            var game = Build<Games.Cap6.Game5.SaQuizGame>("Cap6_Game5", g =>
+            {
+                g.toAsk = 2;
+                g.goodFXClip = Clip("good");
+                g.badFXClip = Clip("bad");
+                g.sentences = Scenes.Make("sentences", g.transform).AddComponent<ObjectSequence>();
+                foreach (string form in forms)
+                    foreach (Transform sentence in Scenes.Sequence(form, g.sentences.transform, "p0", "p1").transform)
+                        Scenes.Sequence("gap", sentence, "s-a", "sa", "...").setCurrentChildIndex(2);
+                g.children = new[] { Scenes.Sprite("kid0", g.transform, -5f).transform, Scenes.Sprite("kid1", g.transform, 5f).transform };
+                g.answerBubbles = new[] { Scenes.Sequence("bubble0", g.transform, forms), Scenes.Sequence("bubble1", g.transform, forms) };
+                g.boyFaces = new[] { Scenes.Sequence("face0", g.transform, "neutral", "happy", "sad"), Scenes.Sequence("face1", g.transform, "neutral", "happy", "sad") };
+                g.stars0 = new[] { Scenes.Sprite("star00", g.transform).transform, Scenes.Sprite("star01", g.transform).transform };
+                g.stars1 = new[] { Scenes.Sprite("star10", g.transform).transform, Scenes.Sprite("star11", g.transform).transform };
+                foreach (Transform star in g.stars0.Concat(g.stars1))
+                    star.gameObject.SetActive(false);
+                g.endGameEffectPrefab = Scenes.Effect<ParticleSystemCleaner>("end");
+            });
+            Player.Frame();
+
+            int kid = 0;
+            for (int q = 0; q < 2; q++)
+            {
+                string form = game.sentences.CurrentChild.name;
+                kid = System.Array.FindIndex(game.answerBubbles, b => b.CurrentChild.name == form);
+                if (q == 0)
+                    Player.Click(game.answerBubbles[1 - kid].gameObject);
+                Player.Click(game.answerBubbles[kid].gameObject);
+                Player.Click(game.answerBubbles[1 - kid].gameObject);
+                Assert.Equal(1, Played("bad"));
+                Assert.Equal(form, game.sentences.CurrentChild.GetComponent<ObjectSequence>().CurrentChild.transform.GetChild(0).GetComponent<ObjectSequence>().CurrentChild.name);
+                Assert.Equal("happy", game.boyFaces[kid].CurrentChild.name);
+                Assert.Equal("sad", game.boyFaces[1 - kid].CurrentChild.name);
+                Assert.True((kid == 0 ? game.stars0 : game.stars1)[q].gameObject.activeSelf);
+                Player.Run(2.2f);
+            }
+            Assert.False(game.answerBubbles[0].gameObject.activeSelf);
+            Player.Run(2f);
+            Assert.Equal(0f, game.children[kid].position.x);
+            AssertEnd(50);
+        }
     }
 }
