@@ -284,5 +284,65 @@ namespace Clasa2.Tests
             Assert.Equal(0f, game.children[kid].position.x);
             AssertEnd(50);
         }
+
+        [Fact]
+        public void SwapCalcChecksTheProductOfTheStarsSwappedOntoTheMiddleLine()
+        {
+            var game = Build<Games.Cap6.Game6.SwapCalcGame>("Cap6_Game6", g =>
+            {
+                g.toAsk = 2;
+                g.allowSwapBetweenAllElements = true;
+                g.allowResultGreaterThan_10 = true;
+                g.goodFXClip = Clip("good");
+                g.badFXClip = Clip("bad");
+                g.swapFXClip = Clip("swap");
+                g.clickFXClip = Clip("click");
+                g.checkButton = Scenes.Sprite("check", g.transform);
+                g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars");
+                g.resultNumber = Scenes.NumberDisplay("result", 2, g.transform);
+                g.stars = Enumerable.Range(0, 6).Select(i =>
+                {
+                    var star = Scenes.Sprite("star" + i, g.transform, i % 3 * 3f, i / 3 * 3f).AddComponent<Games.Cap6.Game6.ClickableStar>();
+                    star.numbers = new[] { Scenes.Sequence("digit", star.transform, "0", "1", "2", "3", "4", "5", "6", "7", "8", "9") };
+                    star.border = Scenes.Sprite("border", star.transform).GetComponent<SpriteRenderer>();
+                    star.border.color = new Color(1f, 1f, 1f, 0f);
+                    star.swapSpeed = 0.3f;
+                    star.row = i % 3;
+                    star.line = 1 - i / 3;
+                    return star;
+                }).ToArray();
+            });
+            var stars = game.stars.ToArray();
+            Player.Frame();
+
+            for (int q = 0; q < 2; q++)
+            {
+                int result = int.Parse(Scenes.ShownNumber(game.resultNumber));
+                int[] n = stars.Select(s => int.Parse(Scenes.ShownNumber(s))).ToArray();
+                var six = Enumerable.Range(0, 6);
+                var factors = (from i in six from j in six from k in six
+                               where i < j && j < k && n[i] * n[j] * n[k] == result
+                               select new[] { stars[i], stars[j], stars[k] }).First();
+                var middle = stars.Where(s => s.transform.position.y < 1f).ToArray();
+                if (q == 0)
+                {
+                    Player.Click(game.checkButton);
+                    Player.Click(game.checkButton);
+                    Assert.Equal(1, Played("bad"));
+                }
+                foreach (var (off, on) in middle.Except(factors).Zip(factors.Except(middle)))
+                {
+                    Player.Click(off.gameObject);
+                    Player.Click(on.gameObject);
+                    Player.Run(0.6f);
+                }
+                Assert.Equal(factors.OrderBy(s => s.name), stars.Where(s => s.transform.position.y < 1f).OrderBy(s => s.name));
+                Assert.All(stars, s => Assert.False(s.Selected));
+                Player.Click(game.checkButton);
+                Assert.Equal(q + 1, Played("good"));
+                Player.Run(2f);
+            }
+            AssertEnd(50);
+        }
     }
 }
