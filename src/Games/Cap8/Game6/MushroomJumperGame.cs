@@ -93,7 +93,7 @@ namespace Games.Cap8.Game6
                         canClick = false;
                         StartCoroutine(DoGoodAnim());
                         Debug.Log("all good!");
-                        badFXSoundClip.Play();
+                        goodFXSoundClip.Play();
                     }
                     else
                     {
