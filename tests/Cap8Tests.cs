@@ -214,7 +214,8 @@ namespace Clasa2.Tests
             SoseticaShapes game = Build<SoseticaShapes>("game", g =>
             {
                 Sounds(g);
-                g.toAsk = 2;
+                // asked counts a shape only when the next one loads, so toAsk 1 asks two shapes.
+                g.toAsk = 1;
                 g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars");
                 g.bubble = Scenes.Sequence("bubble", g.transform, keys);
                 g.soseticaFace = Scenes.Sequence("face", g.transform, "calm", "happy", "sad");
