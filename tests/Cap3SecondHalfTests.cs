@@ -1,0 +1,105 @@
+using System.Linq;
+using Clasa2.Example;
+using EduUtils.Sound;
+using EduUtils.Visual;
+using Games.Cap3.Game7;
+using MathUtil;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Clasa2.Tests
+{
+    public class Cap3SecondHalfTests
+    {
+        public Cap3SecondHalfTests()
+        {
+            Player.Reset();
+        }
+
+        [Fact]
+        public void NutProblemsTakeTheMissingTermFromTheButtonsProblemByProblem()
+        {
+            NutProblemaGame game = SceneHelpers.Build<NutProblemaGame>("Cap3_Game7", g =>
+            {
+                g.toAskPerLevel = 1;
+                Clips(out g.goodFXClip, out g.badFXClip);
+                g.probleme = new[] { Problem(), Problem() };
+                g.numberButtons = Enumerable.Range(0, 3).Select(i => Display("answer" + i, 4, i * 3f, -4f)).ToArray();
+                foreach (ObjectSequenceNumberDisplay button in g.numberButtons)
+                    button.gameObject.AddComponent<SpriteRenderer>();
+            });
+            Player.Frame();
+
+            for (int q = 0; q < 2; q++)
+            {
+                NutProblema problem = game.probleme[q];
+                Assert.False(game.probleme[1 - q].gameObject.activeSelf);
+                bool firstHidden = problem.questionMarks[0].activeSelf;
+                int missing = Shown(problem.resultTerm) - Shown(firstHidden ? problem.secondTerm : problem.firstTerm);
+                ObjectSequenceNumberDisplay right = game.numberButtons.Single(b => Shown(b) == missing);
+                if (q == 0)
+                {
+                    GameObject wrong = game.numberButtons.First(b => b != right).gameObject;
+                    Player.Click(wrong);
+                    Player.Click(wrong);
+                    Assert.Equal(1, Played("bad"));
+                }
+                Player.Click(right.gameObject);
+                Player.Click(right.gameObject);
+                Assert.Equal(q + 1, Played("good"));
+                Player.Run(1f);
+                Assert.Equal(problem.questionMarks[firstHidden ? 0 : 1].transform.position, right.transform.position);
+                Assert.DoesNotContain(problem.questionMarks, m => m.activeSelf);
+                Player.Run(2.2f);
+            }
+
+            AssertOutro(50);
+        }
+
+        static NutProblema Problem()
+        {
+            return SceneHelpers.Build<NutProblema>("problem", p =>
+            {
+                p.firstTerm = Display("first", 2, -3f);
+                p.secondTerm = Display("second", 2, 0f);
+                p.resultTerm = Display("result", 2, 3f);
+                p.questionMarks = new[] { Scenes.Sprite("?", p.transform, -3f, 1f), Scenes.Sprite("?", p.transform, 0f, 1f) };
+                p.calcGen = Calcs();
+            });
+        }
+
+        static SimpleCalcGenerator Calcs()
+        {
+            return new SimpleCalcGenerator
+            {
+                firstTermRange = new NumberRange(11, 48),
+                secondTermRange = new NumberRange(11, 48),
+                resultRange = new NumberRange(20, 99)
+            };
+        }
+
+        static ObjectSequenceNumberDisplay Display(string name, int slots, float x = 0f, float y = 0f)
+        {
+            ObjectSequenceNumberDisplay display = Scenes.NumberDisplay(name, slots);
+            display.transform.position = new Vector3(x, y);
+            return display;
+        }
+
+        static int Shown(ObjectSequenceNumberDisplay display) => int.Parse(Scenes.ShownNumber(display));
+
+        static void Clips(out AudioClip good, out AudioClip bad)
+        {
+            good = SceneHelpers.Clip("good");
+            bad = SceneHelpers.Clip("bad");
+        }
+
+        static int Played(string clip) => SoundManager.getInstance().GetComponents<AudioSource>().Count(s => s.clip.name == clip);
+
+        static void AssertOutro(int score)
+        {
+            Assert.Equal(score, Clasa2ScoreHolder.LastScore);
+            Assert.Equal("Outro", SceneManager.GetActiveScene().name);
+        }
+    }
+}
