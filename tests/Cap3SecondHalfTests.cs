@@ -1,8 +1,10 @@
 using System.Linq;
 using Clasa2.Example;
+using EduUtils.Events;
 using EduUtils.Sound;
 using EduUtils.Visual;
 using Games.Cap3.Game7;
+using Games.Cap3.Game8;
 using MathUtil;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -55,6 +57,60 @@ namespace Clasa2.Tests
             }
 
             AssertOutro(50);
+        }
+
+        [Fact]
+        public void SynonymsAreFoundForPicThenPocAndADoubleClickCountsOnce()
+        {
+            SynonymyTypeGame game = SceneHelpers.Build<SynonymyTypeGame>("Cap3_Game8", g =>
+            {
+                g.toAsk = 2;
+                Clips(out g.goodFXClip, out g.badFXClip);
+                g.blinkRenderers = new[] { Scenes.Sprite("arrow0").GetComponent<SpriteRenderer>(), Scenes.Sprite("arrow1").GetComponent<SpriteRenderer>() };
+                g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars");
+                g.pic_ric_bubbleSequence = new[] { Words("pic"), Words("ric") };
+                g.poc_roc_bubbleSequence = new[] { Words("poc"), Words("roc") };
+                g.answerButtonsSequences = Enumerable.Range(0, 4).Select(i => Words("answer" + i)).ToArray();
+            });
+            Player.Run(0.6f);
+
+            for (int q = 0; q < 2; q++)
+            {
+                Assert.All(game.answerButtonsSequences, b => Assert.True(b.CurrentChild.activeSelf));
+                GameObject pic = Synonym(game, game.pic_ric_bubbleSequence[0]);
+                GameObject poc = Synonym(game, game.poc_roc_bubbleSequence[0]);
+                if (q == 0)
+                {
+                    GameObject wrong = game.answerButtonsSequences.First(b => b.gameObject != pic && b.gameObject != poc).gameObject;
+                    Player.Click(wrong);
+                    Player.Click(wrong);
+                    Assert.Equal(1, Played("bad"));
+                }
+                Player.Click(pic);
+                Player.Click(pic);
+                Player.Run(0.8f);
+                Assert.Equal(1f, game.pic_ric_bubbleSequence[1].CurrentChild.GetComponent<SpriteRenderer>().color.a);
+                Player.Click(poc);
+                Assert.Equal(2 * q + 2, Played("good"));
+                Player.Run(2f);
+            }
+
+            AssertOutro(50);
+        }
+
+        static ObjectSequence Words(string name)
+        {
+            ObjectSequence words = Scenes.Sequence(name, null, "big_1", "large_2", "fast_1", "quick_2", "small_1", "little_2", "glad_1", "happy_2");
+            foreach (GameObject word in words.children)
+                word.AddComponent<WordType>();
+            return words;
+        }
+
+        static GameObject Synonym(SynonymyTypeGame game, ObjectSequence bubble)
+        {
+            int index = System.Array.IndexOf(game.answerButtonsSequences[0].children.Select(w => w.name).ToArray(), bubble.CurrentChild.name);
+            string synonym = game.answerButtonsSequences[0].children[index ^ 1].name;
+            return game.answerButtonsSequences.Single(b => b.CurrentChild.name == synonym).gameObject;
         }
 
         static NutProblema Problem()

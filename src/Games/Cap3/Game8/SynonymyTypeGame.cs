@@ -259,6 +259,7 @@ namespace Games.Cap3.Game8
 						// daca e pe pic
 						if (target.CurrentChildIndex == picSynonymeIndex)
 						{
+							canClick = false;
 							goodFXSoundClip.Play ();
 
 							Debug.Log ("Good answer!");
@@ -270,10 +271,11 @@ namespace Games.Cap3.Game8
 								sprite.DOFade (0f, 0.5f); 
 							}
 
-							// stepIndex advances only when the move completes, so a quick second
-							// click during the tween is still judged against pic.
+							// Clicks stay locked until the move completes and stepIndex advances, so
+							// a quick second click is not judged against pic again.
 							target.transform.DOMove (newPos, 0.5f).OnComplete (() =>
 							{
+								canClick = true;
 								picChildRenderer.DOFade (1f, 0.2f); 
 
 								blinkRenderers [stepIndex].DOKill ();
@@ -304,7 +306,7 @@ namespace Games.Cap3.Game8
 					{
 						if (target.CurrentChildIndex == pocSynonymIndex)
 						{
-							// Clicks are locked only on the final step; the round then ends when
+							// Clicks stay locked after the final step; the round then ends when
 							// the stars effect finishes.
 							canClick = false;
 
