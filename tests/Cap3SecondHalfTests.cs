@@ -5,6 +5,7 @@ using EduUtils.Sound;
 using EduUtils.Visual;
 using Games.Cap3.Game7;
 using Games.Cap3.Game8;
+using Games.Cap3.Game9;
 using MathUtil;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -97,6 +98,54 @@ namespace Clasa2.Tests
 
             AssertOutro(50);
         }
+
+        [Fact]
+        public void OppositeSentencesFillTheGapWithTheRightButton()
+        {
+            OpositeSentences game = SceneHelpers.Build<OpositeSentences>("Cap3_Game9", g =>
+            {
+                g.toAsk = 2;
+                Clips(out g.goodFXClip, out g.badFXClip);
+                g.sentences = Scenes.Make("sentences").AddComponent<ObjectSequence>();
+                for (int i = 0; i < 3; i++)
+                    Variants("gap", Scenes.Make("sentence" + i, g.sentences.transform).transform).transform.position = new Vector3(2f, 3f);
+                g.buttons = Enumerable.Range(0, 3).Select(i => Variants("button" + i, null)).ToArray();
+            });
+            Player.Frame();
+
+            for (int q = 0; q < 2; q++)
+            {
+                ObjectSequence gap = game.sentences.CurrentChild.transform.GetChild(0).GetComponent<ObjectSequence>();
+                Assert.False(gap.CurrentChild.activeSelf);
+                ObjectSequence right = game.buttons.Single(b => Word(b) == "right");
+                if (q == 0)
+                {
+                    GameObject wrong = game.buttons.First(b => b != right).gameObject;
+                    Player.Click(wrong);
+                    Player.Click(wrong);
+                    Assert.Equal(1, Played("bad"));
+                }
+                Player.Click(right.gameObject);
+                Player.Run(0.5f);
+                Assert.Equal(gap.transform.position, right.transform.position);
+                Player.Click(right.gameObject);
+                Assert.Equal(q + 1, Played("good"));
+                Player.Run(1.3f);
+            }
+
+            AssertOutro(50);
+        }
+
+        // A sequence of three sentences, each a sequence of its three words: the right opposite first.
+        static ObjectSequence Variants(string name, Transform parent)
+        {
+            ObjectSequence sequence = Scenes.Make(name, parent).AddComponent<ObjectSequence>();
+            for (int i = 0; i < 3; i++)
+                Scenes.Sequence("sentence" + i, sequence.transform, "right", "wrong", "other");
+            return sequence;
+        }
+
+        static string Word(ObjectSequence button) => button.GetCurrentSavedComponent<ObjectSequence>().CurrentChild.name;
 
         static ObjectSequence Words(string name)
         {
