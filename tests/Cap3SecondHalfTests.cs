@@ -6,6 +6,7 @@ using EduUtils.Visual;
 using Games.Cap3.Game7;
 using Games.Cap3.Game8;
 using Games.Cap3.Game9;
+using Games.Cap3.Game11;
 using MathUtil;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -146,6 +147,55 @@ namespace Clasa2.Tests
         }
 
         static string Word(ObjectSequence button) => button.GetCurrentSavedComponent<ObjectSequence>().CurrentChild.name;
+
+        [Fact]
+        public void AccountantMouseTakesTheSumUnitsFirstAndRefusesAResultOfAHundred()
+        {
+            AccountantMouseCalcGame game = SceneHelpers.Build<AccountantMouseCalcGame>("Cap3_Game11", g => SumScene(g, "DELETE"));
+            Player.Frame();
+
+            TypeSum(game, 1);
+            Player.Click(game.checkButton);
+            Assert.Equal(1, Played("bad"));
+            Assert.False(game.resultTerm.gameObject.activeSelf);
+
+            int sum = TypeSum(game, 0);
+            SceneHelpers.Type(game.keyboard, "5");
+            Assert.Equal(sum, Shown(game.resultTerm));
+            Player.Click(game.checkButton);
+            Player.Run(1.8f);
+            Assert.False(game.resultTerm.gameObject.activeSelf);
+            Assert.True(Shown(game.firstTerm) % 10 + Shown(game.secondTerm) % 10 >= 10);
+
+            TypeSum(game, 0);
+            Player.Click(game.checkButton);
+            Player.Run(0.6f);
+            AssertOutro(50);
+        }
+
+        // The sum games' shared scene: terms, a three-digit result, keyboard, check button, blinkers.
+        static void SumScene(dynamic game, string eraseKey)
+        {
+            game.goodFXClip = SceneHelpers.Clip("good");
+            game.badFXClip = SceneHelpers.Clip("bad");
+            game.toAsk = 2;
+            game.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars");
+            game.calcGenerator = Calcs();
+            game.firstTerm = Display("first", 2);
+            game.secondTerm = Display("second", 2);
+            game.resultTerm = Display("result", 3);
+            game.keyboard = SceneHelpers.Keyboard(null, eraseKey);
+            game.checkButton = Scenes.Sprite("check");
+            game.numberBlinker = Enumerable.Range(0, 3).Select(i => Scenes.Sprite("blink" + i).AddComponent<Blinker>()).ToArray();
+        }
+
+        // Reads the sum off the screen and types it, plus extra, units first.
+        static int TypeSum(dynamic game, int extra)
+        {
+            int sum = Shown(game.firstTerm) + Shown(game.secondTerm) + extra;
+            SceneHelpers.Type(game.keyboard, new string(sum.ToString().Reverse().ToArray()));
+            return sum;
+        }
 
         static ObjectSequence Words(string name)
         {
