@@ -7,6 +7,7 @@ using Games.Cap3.Game7;
 using Games.Cap3.Game8;
 using Games.Cap3.Game9;
 using Games.Cap3.Game11;
+using Games.Cap3.Game12;
 using MathUtil;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -151,7 +152,11 @@ namespace Clasa2.Tests
         [Fact]
         public void AccountantMouseTakesTheSumUnitsFirstAndRefusesAResultOfAHundred()
         {
-            AccountantMouseCalcGame game = SceneHelpers.Build<AccountantMouseCalcGame>("Cap3_Game11", g => SumScene(g, "DELETE"));
+            AccountantMouseCalcGame game = SceneHelpers.Build<AccountantMouseCalcGame>("Cap3_Game11", g =>
+            {
+                SumScene(g, "DELETE");
+                g.clickFXClip = SceneHelpers.Clip("click");
+            });
             Player.Frame();
 
             TypeSum(game, 1);
@@ -165,6 +170,36 @@ namespace Clasa2.Tests
             Player.Click(game.checkButton);
             Player.Run(1.8f);
             Assert.False(game.resultTerm.gameObject.activeSelf);
+            Assert.True(Shown(game.firstTerm) % 10 + Shown(game.secondTerm) % 10 >= 10);
+
+            TypeSum(game, 0);
+            Player.Click(game.checkButton);
+            Player.Run(0.6f);
+            AssertOutro(50);
+        }
+
+        [Fact]
+        public void GrapesStopTheClicksForTheWrongSoundAndShowOnlyTheRetypedDigits()
+        {
+            GrapesCalcGame game = SceneHelpers.Build<GrapesCalcGame>("Cap3_Game12", g =>
+            {
+                SumScene(g, "DELETE");
+                g.clickFXClip = SceneHelpers.Clip("click");
+            });
+            Player.Frame();
+
+            SceneHelpers.Type(game.keyboard, "DELETE");
+            Assert.False(game.resultTerm.gameObject.activeSelf);
+            TypeSum(game, 1);
+            Player.Click(game.checkButton);
+            Assert.Equal(0, Played("click"));
+            Assert.Equal(1, Played("bad"));
+
+            int sum = TypeSum(game, 0);
+            Assert.Equal(sum, Shown(game.resultTerm));
+            Assert.All(game.resultTerm.numbers, n => Assert.Equal(n.gameObject.activeSelf ? 1f : 0f, n.CurrentChild.GetComponent<SpriteRenderer>().color.a));
+            Player.Click(game.checkButton);
+            Player.Run(1.8f);
             Assert.True(Shown(game.firstTerm) % 10 + Shown(game.secondTerm) % 10 >= 10);
 
             TypeSum(game, 0);
