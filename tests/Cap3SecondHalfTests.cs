@@ -6,6 +6,7 @@ using EduUtils.Visual;
 using Games.Cap3.Game7;
 using Games.Cap3.Game8;
 using Games.Cap3.Game9;
+using Games.Cap3.Game10;
 using Games.Cap3.Game11;
 using Games.Cap3.Game12;
 using MathUtil;
@@ -138,16 +139,56 @@ namespace Clasa2.Tests
             AssertOutro(50);
         }
 
-        // A sequence of three sentences, each a sequence of its three words: the right opposite first.
-        static ObjectSequence Variants(string name, Transform parent)
+        [Fact]
+        public void TruckWaitsAtTheMarkerBacksUpAfterAWrongSumAndDrivesOnAfterTheRightOne()
         {
-            ObjectSequence sequence = Scenes.Make(name, parent).AddComponent<ObjectSequence>();
-            for (int i = 0; i < 3; i++)
-                Scenes.Sequence("sentence" + i, sequence.transform, "right", "wrong", "other");
-            return sequence;
-        }
+            TruckCalcGame game = SceneHelpers.Build<TruckCalcGame>("Cap3_Game10", g =>
+            {
+                SumScene(g, "BACKSPACE");
+                g.bornaRenderer = Scenes.Make("road").AddComponent<BornaRenderer>();
+                g.bornaRenderer.middleBorna = Scenes.Make("middle").transform;
+                g.bornaRenderer.lastBorna = Scenes.Make("last", null, 10f).transform;
+                g.bornaRenderer.firstTerm = g.firstTerm;
+                g.bornaRenderer.secondTerm = g.secondTerm;
+                g.maxTruckTorque = 100f;
+                g.maxSpeed = -600f;
+                g.truck = Player.Prefab("truck").AddComponent<Truck>();
+                GameObject look = Scenes.Make("look", g.truck.transform);
+                g.truck.transform.position = new Vector3(-8f, 0f);
+                look.AddComponent<Rigidbody2D>().gravityScale = 0f;
+                look.AddComponent<BoxCollider2D>().isTrigger = true;
+                look.AddComponent<WheelJoint2D>();
+                look.AddComponent<WheelJoint2D>();
+                Point("firstPoint", -4f);
+                Point("endPoint", 8f);
+                g.badPoint = Point("badPoint", 2f, false);
+                g.backPoint = Point("backPoint", -1f, false);
+            });
+            Player.Frame();
+            Player.Click(game.checkButton);
+            Player.Run(1f);
+            Assert.Equal(-5f, TruckX(), 0);
 
-        static string Word(ObjectSequence button) => button.GetCurrentSavedComponent<ObjectSequence>().CurrentChild.name;
+            TypeSum(game, 1);
+            Player.Click(game.checkButton);
+            Assert.Equal(1, Played("bad"));
+            Assert.True(game.badPoint.activeSelf);
+            Player.Run(1.5f);
+            Assert.Equal(0f, TruckX(), 0);
+            Assert.False(game.badPoint.activeSelf || game.backPoint.activeSelf || game.resultTerm.gameObject.activeSelf);
+
+            SceneHelpers.Type(game.keyboard, "BACKSPACE");
+            TypeSum(game, 0);
+            Player.Click(game.checkButton);
+            Player.Run(2.2f);
+            Assert.True(Shown(game.firstTerm) % 10 + Shown(game.secondTerm) % 10 >= 10);
+            Player.Run(1f);
+            Assert.Equal(-5f, TruckX(), 0);
+            TypeSum(game, 0);
+            Player.Click(game.checkButton);
+            Player.Run(1.5f);
+            AssertOutro(50);
+        }
 
         [Fact]
         public void AccountantMouseTakesTheSumUnitsFirstAndRefusesAResultOfAHundred()
@@ -246,6 +287,27 @@ namespace Clasa2.Tests
             string synonym = game.answerButtonsSequences[0].children[index ^ 1].name;
             return game.answerButtonsSequences.Single(b => b.CurrentChild.name == synonym).gameObject;
         }
+
+        // A sequence of three sentences, each a sequence of its three words: the right opposite first.
+        static ObjectSequence Variants(string name, Transform parent)
+        {
+            ObjectSequence sequence = Scenes.Make(name, parent).AddComponent<ObjectSequence>();
+            for (int i = 0; i < 3; i++)
+                Scenes.Sequence("sentence" + i, sequence.transform, "right", "wrong", "other");
+            return sequence;
+        }
+
+        static string Word(ObjectSequence button) => button.GetCurrentSavedComponent<ObjectSequence>().CurrentChild.name;
+
+        static GameObject Point(string name, float x, bool active = true)
+        {
+            GameObject point = Scenes.Make(name, null, x);
+            point.AddComponent<BoxCollider2D>().isTrigger = true;
+            point.SetActive(active);
+            return point;
+        }
+
+        static float TruckX() => Object.FindObjectsOfType<Truck>().Single().CurrentChild.transform.position.x;
 
         static NutProblema Problem()
         {
