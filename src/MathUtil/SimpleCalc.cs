@@ -56,8 +56,7 @@ namespace MathUtil
         }
 
         /// <summary>
-        /// Reads a bare number, taken as that number plus 0, or a calculation such as "50-8",
-        /// optionally ending in "=".
+        /// Reads a calculation such as "50-8", optionally ending in "="; a bare number is not one.
         /// </summary>
         public static ParseResult FromString(string text, out SimpleCalc calc)
         {
@@ -65,17 +64,11 @@ namespace MathUtil
             if (string.IsNullOrEmpty(text))
                 return ParseResult.EMPTY;
 
-            Match match = Regex.Match(text, @"^(\d+)(?:([-+*/])(\d+))?=?$");
+            Match match = Regex.Match(text, @"^(\d+)([-+*/])(\d+)=?$");
             if (!match.Success)
                 return ParseResult.BAD_FORMAT;
 
             int first = int.Parse(match.Groups[1].Value);
-            if (!match.Groups[2].Success)
-            {
-                calc = new SimpleCalc(first, 0, MathOperation.ADDITION);
-                return ParseResult.OK;
-            }
-
             MathOperation op = (MathOperation)System.Array.IndexOf(symbols, match.Groups[2].Value);
             int second = int.Parse(match.Groups[3].Value);
             if (op == MathOperation.DIVISION && (second == 0 || first % second != 0))
