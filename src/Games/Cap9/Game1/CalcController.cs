@@ -16,7 +16,7 @@ namespace Games.Cap9.Game1
         public MathKeyboard keyboard;
 
         [SerializeField]
-        private int currentTermIndex;
+        private int currentTermIndex = -1;
 
         public bool canType;
 
