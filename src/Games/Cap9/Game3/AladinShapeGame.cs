@@ -160,6 +160,8 @@ namespace Games.Cap9.Game3
                                 {
                                     Instantiate(starsFX, target.transform.position, transform.rotation).ParticleSystemDone += AladinShapeGame_ParticleSystemDone;
                                 });
+                                clickedShape = null;
+                                shapeSequence = null;
 
                                 RegisterAnswer(true, target.name);
 
