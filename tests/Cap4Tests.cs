@@ -1,0 +1,150 @@
+using System.Linq;
+using Clasa2.Example;
+using EduUtils.Events;
+using EduUtils.Sound;
+using EduUtils.Visual;
+using DG.Tweening;
+using Games.Cap4.Game1;
+using Games.Cap4.Game2;
+using MathUtil;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using static Clasa2.Tests.SceneHelpers;
+
+namespace Clasa2.Tests
+{
+    /// <summary>
+    /// The chapter 4 games, each played from Start as a pupil would, to Outro.
+    /// </summary>
+    public class Cap4Tests
+    {
+        public Cap4Tests()
+        {
+            Player.Reset();
+        }
+
+        [Fact]
+        public void BrownieBubblesAreAnsweredByTheirFramesInTurnAndOneWrongFrameABubbleCounts()
+        {
+            GameObject sentences = Player.Prefab("sentences");
+            GameObject sentence = Scenes.Sprite("sentence", sentences.transform);
+            sentence.AddComponent<_2dxFX_NewTeleportation>()._Fade = 1f;
+            foreach (BrownieQuestion.Question q in new[] { BrownieQuestion.Question.UNDE, BrownieQuestion.Question.CAND, BrownieQuestion.Question.CINE })
+                Scenes.Sprite(q.ToString(), sentence.transform).AddComponent<QuestionFrame>().question = q;
+            BrownieQuestions game = Build<BrownieQuestions>("Cap4_Game1", g =>
+            {
+                Sounds(out g.goodFXClip, out g.badFXClip);
+                g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars");
+                g.sentencePrefab = sentences.AddComponent<ObjectSequence>();
+                g.bubbleQuestions = new ObjectSequence[2];
+                g.mouthSequences = new ObjectSequence[2];
+                for (int b = 0; b < 2; b++)
+                {
+                    g.bubbleQuestions[b] = Scenes.Sequence("bubble" + b, g.transform, "UNDE", "CAND", "CINE");
+                    g.bubbleQuestions[b].gameObject.AddComponent<SpriteRenderer>();
+                    foreach (GameObject word in g.bubbleQuestions[b].children)
+                        word.AddComponent<BrownieQuestion>().question = System.Enum.Parse<BrownieQuestion.Question>(word.name);
+                    g.mouthSequences[b] = Scenes.Sequence("mouth" + b, g.transform, "still", "glad", "sad");
+                }
+                g.toAsk = 1;
+            });
+
+            Player.Run(0.2f);
+            // Before the sentence has faded in, its frames take no clicks.
+            Player.Click(Frame(game.bubbleQuestions[0].CurrentChild.name));
+            Assert.Equal("still", game.mouthSequences[0].CurrentChild.name);
+            Player.Run(1.4f);
+
+            Player.Click(Object.FindObjectsOfType<QuestionFrame>().First(f => f.name != game.bubbleQuestions[0].CurrentChild.name).gameObject);
+            Player.Click(Object.FindObjectsOfType<QuestionFrame>().Last(f => f.name != game.bubbleQuestions[0].CurrentChild.name).gameObject);
+            Assert.Equal("sad", game.mouthSequences[0].CurrentChild.name);
+            Assert.Equal(1, Played("bad"));
+            for (int round = 0; round < 2; round++)
+            {
+                Assert.Equal(0f, Object.FindObjectsOfType<_2dxFX_NewTeleportation>().Single()._Fade);
+                foreach (ObjectSequence bubble in game.bubbleQuestions)
+                    Player.Click(Frame(bubble.CurrentChild.name));
+                Assert.All(game.mouthSequences, m => Assert.Equal("glad", m.CurrentChild.name));
+                Assert.Equal(Color.white, game.bubbleQuestions[1].GetComponent<SpriteRenderer>().color);
+                Player.Run(2.7f);
+            }
+            EndsWith(50);
+        }
+
+        [Fact]
+        public void LoanToTensTakesTheToyWithTheSumGreysAWrongToyOnceAndSlidesTheToysOutAndIn()
+        {
+            LoanToTensGame game = Build<LoanToTensGame>("Cap4_Game2", g =>
+            {
+                Sounds(out g.goodFXClip, out g.badFXClip);
+                g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars");
+                g.calcGenerator = new SimpleCalcGenerator { canHaveTrecere = true, mustHaveTrecere = true, firstTermRange = new NumberRange(10, 80), resultRange = new NumberRange(20, 99) };
+                g.firstTerm = Scenes.NumberDisplay("first", 2, g.transform);
+                g.secondTerm = Scenes.NumberDisplay("second", 2, g.transform);
+                g.resultTerm = Scenes.NumberDisplay("result", 2, g.transform);
+                g.calcTween = Slide(Scenes.Make("calc", g.transform));
+                g.toys = new GameObject[3];
+                for (int t = 0; t < 3; t++)
+                {
+                    g.toys[t] = Scenes.Sprite("toy" + t, g.transform, t * 3f);
+                    Scenes.NumberDisplay("number", 3, g.toys[t].transform);
+                }
+                g.toysTweens = g.toys.Select(Slide).ToArray();
+                g.toAsk = 2;
+            });
+
+            Player.Run(1.5f);
+            GameObject wrong = game.toys.First(t => Shown(t) != Sum(game.firstTerm, game.secondTerm));
+            Player.Click(wrong);
+            Player.Click(wrong);
+            Assert.Equal(1, Played("bad"));
+            Assert.All(wrong.GetComponentsInChildren<SpriteRenderer>(), s => Assert.NotNull(s.GetComponent<_2dxFX_GrayScale>()));
+            Assert.False(game.resultTerm.gameObject.activeSelf);
+            for (int question = 0; question < 2; question++)
+            {
+                Assert.All(game.toys, t => Assert.Equal(1f, t.transform.localScale.x));
+                Assert.Equal(question == 0, Object.FindObjectsOfType<_2dxFX_GrayScale>().Any());
+                int sum = Sum(game.firstTerm, game.secondTerm);
+                Player.Click(game.toys.First(t => Shown(t) == sum));
+                Assert.Equal(sum.ToString(), Scenes.ShownNumber(game.resultTerm));
+                Player.Run(3.5f);
+            }
+
+            EndsWith(50);
+        }
+
+        static GameObject Frame(string question) =>
+            Object.FindObjectsOfType<QuestionFrame>().First(f => f.name == question).gameObject;
+
+        static DOTweenAnimation Slide(GameObject go)
+        {
+            go.transform.localScale = Vector3.zero;
+            DOTweenAnimation slide = go.AddComponent<DOTweenAnimation>();
+            slide.animationType = DOTweenAnimation.AnimationType.Scale;
+            slide.endValueV3 = Vector3.one;
+            slide.autoKill = false;
+            return slide;
+        }
+
+        static int Sum(ObjectSequenceNumberDisplay first, ObjectSequenceNumberDisplay second) =>
+            int.Parse(Scenes.ShownNumber(first)) + int.Parse(Scenes.ShownNumber(second));
+
+        static int Shown(GameObject toy) => int.Parse(Scenes.ShownNumber(toy.GetComponentInChildren<ObjectSequenceNumberDisplay>()));
+
+        static void Sounds(out AudioClip good, out AudioClip bad)
+        {
+            good = Clip("good");
+            bad = Clip("bad");
+        }
+
+        static int Played(string clip) =>
+            SoundManager.getInstance().GetComponents<AudioSource>().Count(s => s.clip.name == clip);
+
+        static void EndsWith(int score)
+        {
+            Assert.Equal(score, Clasa2ScoreHolder.LastScore);
+            Assert.Equal("Outro", SceneManager.GetActiveScene().name);
+        }
+    }
+}
