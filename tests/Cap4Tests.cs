@@ -6,6 +6,7 @@ using EduUtils.Visual;
 using DG.Tweening;
 using Games.Cap4.Game1;
 using Games.Cap4.Game2;
+using Games.Cap4.Game3;
 using MathUtil;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -113,6 +114,77 @@ namespace Clasa2.Tests
 
             EndsWith(50);
         }
+
+        [Fact]
+        public void BulbsLightTheHiddenLettersInTurnAndPlayALevel2WordAfterLevel1()
+        {
+            BulbsWordGame game = Build<BulbsWordGame>("Cap4_Game3", g =>
+            {
+                Sounds(out g.goodFXClip, out g.badFXClip);
+                g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars");
+                g.bulbPrefab = Bulb(Player.Prefab("bulb"));
+                g.questionBulbs = new[] { Bulb(Scenes.Make("î", g.transform)), Bulb(Scenes.Make("â", g.transform)) };
+                foreach (GameObject q in g.questionBulbs)
+                {
+                    Letter(q.transform).setCurrentChildIndex(Letters.IndexOf(q.name));
+                    q.transform.GetChild(0).GetComponent<ObjectSequence>().setCurrentChildIndex(2);
+                }
+                g.X_MIN = -5;
+                g.X_MAX = 5;
+                g.toAsk_level1 = 1;
+                g.toAsk_level2 = 1;
+            });
+
+            Player.Run(1.5f);
+            Assert.Single(Broken());
+            GameObject wrong = game.questionBulbs.First(q => q.name != Letter(Broken()[0].transform.parent).CurrentChild.name);
+            Player.Click(wrong);
+            Player.Click(wrong);
+            Assert.Equal(1, Played("bad"));
+            Assert.Equal("dark", wrong.transform.GetChild(0).GetComponent<ObjectSequence>().CurrentChild.name);
+            foreach (int letters in new[] { 1, 2 })
+            {
+                Assert.Equal(letters, Broken().Length);
+                for (int l = 0; l < letters; l++)
+                {
+                    // The pupil knows the word: the letter hidden in the leftmost broken bulb.
+                    ObjectSequence bulb = Broken()[0];
+                    GameObject letter = Letter(bulb.transform.parent).CurrentChild;
+                    Player.Click(game.questionBulbs.First(q => q.name == letter.name));
+                    Assert.Equal(Color.white, letter.GetComponent<SpriteRenderer>().color);
+                    Assert.StartsWith("lit", bulb.CurrentChild.name);
+                    Player.Run(0.7f);
+                }
+                Player.Run(2.5f);
+            }
+
+            EndsWith(50);
+        }
+
+        const string Letters = "aăâbcdefghiîjklmnopqrsștțuvwxyz";
+
+        static GameObject Bulb(GameObject bulb)
+        {
+            ObjectSequence states = Scenes.Sequence("anim", bulb.transform, "dark", "broken", "lit1", "lit2");
+            states.tag = "bulb";
+            foreach (GameObject state in states.children)
+            {
+                DOTweenAnimation pulse = state.AddComponent<DOTweenAnimation>();
+                pulse.animationType = DOTweenAnimation.AnimationType.Scale;
+                pulse.endValueV3 = new Vector3(1.1f, 1.1f, 1f);
+                pulse.loops = -1;
+                pulse.loopType = LoopType.Yoyo;
+                pulse.autoPlay = false;
+            }
+            Scenes.Sequence("letters", bulb.transform, Letters.Select(c => c.ToString()).ToArray());
+            return bulb;
+        }
+
+        static ObjectSequence Letter(Transform bulb) => bulb.GetChild(1).GetComponent<ObjectSequence>();
+
+        /// <summary>The row's broken bulbs, left to right.</summary>
+        static ObjectSequence[] Broken() => Object.FindObjectsOfType<ObjectSequence>()
+            .Where(s => s.name == "anim" && s.CurrentChild.name == "broken").OrderBy(s => s.transform.position.x).ToArray();
 
         static GameObject Frame(string question) =>
             Object.FindObjectsOfType<QuestionFrame>().First(f => f.name == question).gameObject;
