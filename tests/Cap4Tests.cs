@@ -7,6 +7,8 @@ using DG.Tweening;
 using Games.Cap4.Game1;
 using Games.Cap4.Game2;
 using Games.Cap4.Game3;
+using Games.Cap4.Game4;
+using Games.Cap4.Game6;
 using MathUtil;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -159,6 +161,110 @@ namespace Clasa2.Tests
             }
 
             EndsWith(50);
+        }
+
+        [Fact]
+        public void SantaTakesTheTypedSumUnitsFirstRefusesAHundredsDigitAndFadesToTheNextSum()
+        {
+            SantaCalcGame game = Build<SantaCalcGame>("Cap4_Game4", g =>
+            {
+                Sounds(out g.goodFXClip, out g.badFXClip);
+                g.clickFXClip = Clip("click");
+                g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars");
+                g.calcGenerator = Carrying();
+                CalcScene(g.transform, out g.firstTerm, out g.secondTerm, out g.resultTerm, out g.numberBlinker, out g.keyboard, out g.checkButton);
+                g.toAsk = 2;
+            });
+
+            Player.Run(0.1f);
+            int sum = Sum(game.firstTerm, game.secondTerm);
+            Answer(game.keyboard, game.checkButton, sum - 1);
+            Assert.Equal("", Scenes.ShownNumber(game.resultTerm));
+            Assert.Equal(1, Played("bad"));
+            // A third digit would make a hundred: it is refused.
+            Type(game.keyboard, Units(sum) + "1");
+            Assert.Equal(sum.ToString(), Scenes.ShownNumber(game.resultTerm));
+            Player.Click(game.checkButton);
+            Player.Run(2f);
+
+            Assert.Equal("", Scenes.ShownNumber(game.resultTerm));
+            Assert.True(game.numberBlinker[0].blink);
+            Answer(game.keyboard, game.checkButton, Sum(game.firstTerm, game.secondTerm));
+            Player.Run(0.7f);
+            EndsWith(50);
+        }
+
+        [Fact]
+        public void HandbellRingsWhenTheRightSumSwingsItsWallsIntoTheBallAndResetsTheBallForTheNextSum()
+        {
+            HandbellCalcGame game = Build<HandbellCalcGame>("Cap4_Game6", g =>
+            {
+                Sounds(out g.goodFXClip, out g.badFXClip);
+                g.clickFXClip = Clip("click");
+                g.bellFXClip = Clip("bell");
+                g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars");
+                g.calcGenerator = Carrying();
+                CalcScene(g.transform, out g.firstTerm, out g.secondTerm, out g.resultTerm, out g.numberBlinker, out g.keyboard, out g.checkButton);
+                g.bell = Scenes.Sprite("bell", g.transform, -2.27f).transform;
+                foreach (float x in new[] { -2.87f, -1.67f })
+                {
+                    GameObject wall = Scenes.Make("wall", g.bell, x, -2.16f);
+                    wall.tag = "wall";
+                    wall.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, 1f);
+                }
+                g.ball = Scenes.Sprite("ball", g.transform, -2.27f, -2.16f).transform;
+                g.ball.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+                g.ball.gameObject.AddComponent<Rigidbody2D>().gravityScale = 0f;
+                g.toAsk = 2;
+            });
+
+            Player.Run(0.1f);
+            int sum = Sum(game.firstTerm, game.secondTerm);
+            Answer(game.keyboard, game.checkButton, sum + 1);
+            Answer(game.keyboard, game.checkButton, sum + 1);
+            Assert.Equal(1, Played("bad"));
+            Answer(game.keyboard, game.checkButton, sum);
+            Player.Run(1.5f);
+            Assert.Equal(1, Played("bell"));
+            Assert.NotEqual(-2.27f, game.ball.position.x);
+            Player.Run(3f);
+
+            Assert.Equal(new Vector3(-2.27f, -2.16f), game.ball.position);
+            Assert.Equal(0f, game.bell.eulerAngles.z, 2);
+            Answer(game.keyboard, game.checkButton, Sum(game.firstTerm, game.secondTerm));
+            Player.Run(3.1f);
+            EndsWith(50);
+        }
+
+        static SimpleCalcGenerator Carrying() => new SimpleCalcGenerator
+        {
+            canHaveTrecere = true, mustHaveTrecere = true, firstTermRange = new NumberRange(10, 80), resultRange = new NumberRange(20, 99)
+        };
+
+        /// <summary>The sum's displays, a blinking box under each of the result's slots, the keyboard and the check button.</summary>
+        static void CalcScene(Transform root, out ObjectSequenceNumberDisplay first, out ObjectSequenceNumberDisplay second,
+            out ObjectSequenceNumberDisplay result, out Blinker[] blinkers, out MathKeyboard keyboard, out GameObject check)
+        {
+            first = Scenes.NumberDisplay("first", 2, root);
+            second = Scenes.NumberDisplay("second", 2, root);
+            result = Scenes.NumberDisplay("result", 3, root);
+            blinkers = new Blinker[3];
+            for (int i = 0; i < 3; i++)
+            {
+                blinkers[i] = Scenes.Sprite("box" + i, root).AddComponent<Blinker>();
+                blinkers[i].blinkerRenderer = blinkers[i].GetComponent<SpriteRenderer>();
+            }
+            keyboard = Keyboard(root, "DELETE");
+            check = Scenes.Sprite("check", root);
+        }
+
+        static string Units(int value) => new string(value.ToString().Reverse().ToArray());
+
+        /// <summary>Types the value units first, as the result fills, and checks it.</summary>
+        static void Answer(MathKeyboard keyboard, GameObject check, int value)
+        {
+            Type(keyboard, Units(value));
+            Player.Click(check);
         }
 
         const string Letters = "aăâbcdefghiîjklmnopqrsștțuvwxyz";
