@@ -8,6 +8,7 @@ using Games.Cap4.Game1;
 using Games.Cap4.Game2;
 using Games.Cap4.Game3;
 using Games.Cap4.Game4;
+using Games.Cap4.Game5;
 using Games.Cap4.Game6;
 using MathUtil;
 using UnityEngine;
@@ -233,6 +234,55 @@ namespace Clasa2.Tests
             Assert.Equal(0f, game.bell.eulerAngles.z, 2);
             Answer(game.keyboard, game.checkButton, Sum(game.firstTerm, game.secondTerm));
             Player.Run(3.1f);
+            EndsWith(50);
+        }
+
+        [Fact]
+        public void ExclamationTakesTheFrameOfTheSentencesTypeGreysAWrongOneAndSlidesTheFramesBackForTheNext()
+        {
+            ExclamationSymbolGame game = Build<ExclamationSymbolGame>("Cap4_Game5", g =>
+            {
+                Sounds(out g.goodFXClip, out g.badFXClip);
+                g.spofFX = Scenes.Effect<ParticleSystemCleaner>("spof");
+                g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars", 1f);
+                g.brownie = Scenes.Sequence("brownie", g.transform, "brownie0", "brownie1");
+                g.bubbleSentence = Scenes.Sequence("sentences", g.transform, "SFAT", "URARE");
+                foreach (GameObject sentence in g.bubbleSentence.children)
+                {
+                    sentence.AddComponent<SymbolType>().symbolType = System.Enum.Parse<SymbolType.Type>(sentence.name);
+                    sentence.AddComponent<_2dxFX_NewTeleportation>()._Fade = 1f;
+                }
+                g.symbolFrames = new[] { "SALUT", "SFAT", "URARE" }.Select((type, i) =>
+                {
+                    SymbolFrame frame = Scenes.Sprite(type, g.transform, i * 3f, -6f).AddComponent<SymbolFrame>();
+                    frame.symbolType = System.Enum.Parse<SymbolType.Type>(type);
+                    frame.SCREEN_Y = -3f;
+                    Scenes.Sprite("label", frame.transform);
+                    Scenes.Sprite("symbol", frame.transform);
+                    return frame;
+                }).ToArray();
+                g.toAsk = 1;
+            });
+
+            // The frames take no clicks while they slide in.
+            Player.Click(game.symbolFrames[0].gameObject);
+            Player.Run(1f);
+            SymbolFrame wrong = game.symbolFrames.First(f => f.name != game.bubbleSentence.CurrentChild.name);
+            Player.Click(wrong.gameObject);
+            Assert.Equal(1, Played("bad"));
+            Assert.All(wrong.GetComponentsInChildren<SpriteRenderer>(), s => Assert.NotNull(s.GetComponent<_2dxFX_AL_GrayScale>()));
+            for (int sentence = 0; sentence < 2; sentence++)
+            {
+                Assert.All(game.symbolFrames, f => Assert.Equal(-3f, f.transform.position.y, 3));
+                Assert.Equal(0f, game.bubbleSentence.GetCurrentSavedComponent<_2dxFX_NewTeleportation>()._Fade);
+                Assert.Equal(sentence == 0, Object.FindObjectsOfType<_2dxFX_AL_GrayScale>().Any());
+                Player.Click(game.symbolFrames.First(f => f.name == game.bubbleSentence.CurrentChild.name).gameObject);
+                Player.Run(0.6f);
+                Assert.Equal(Vector3.zero, GameObject.FindGameObjectsWithTag("Untagged").Single(o => o.name == "symbol(Clone)").transform.position);
+                Assert.All(game.symbolFrames, f => Assert.Equal(-6f, f.transform.position.y, 3));
+                Player.Run(2.5f);
+            }
+
             EndsWith(50);
         }
 
