@@ -1,15 +1,17 @@
 using System.Linq;
 using Clasa2.Example;
+using DG.Tweening;
 using EduUtils.Events;
 using EduUtils.Sound;
 using EduUtils.Visual;
-using DG.Tweening;
 using Games.Cap4.Game1;
 using Games.Cap4.Game2;
 using Games.Cap4.Game3;
 using Games.Cap4.Game4;
 using Games.Cap4.Game5;
 using Games.Cap4.Game6;
+using Games.Cap4.Game7;
+using Games.Cap4.Game8;
 using MathUtil;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -60,8 +62,9 @@ namespace Clasa2.Tests
             Assert.Equal("still", game.mouthSequences[0].CurrentChild.name);
             Player.Run(1.4f);
 
-            Player.Click(Object.FindObjectsOfType<QuestionFrame>().First(f => f.name != game.bubbleQuestions[0].CurrentChild.name).gameObject);
-            Player.Click(Object.FindObjectsOfType<QuestionFrame>().Last(f => f.name != game.bubbleQuestions[0].CurrentChild.name).gameObject);
+            // Only the first wrong frame for a bubble counts.
+            foreach (QuestionFrame wrong in Object.FindObjectsOfType<QuestionFrame>().Where(f => f.name != game.bubbleQuestions[0].CurrentChild.name))
+                Player.Click(wrong.gameObject);
             Assert.Equal("sad", game.mouthSequences[0].CurrentChild.name);
             Assert.Equal(1, Played("bad"));
             for (int round = 0; round < 2; round++)
@@ -73,8 +76,12 @@ namespace Clasa2.Tests
                 Assert.Equal(Color.white, game.bubbleQuestions[1].GetComponent<SpriteRenderer>().color);
                 Player.Run(2.7f);
             }
+
             EndsWith(50);
         }
+
+        static GameObject Frame(string question) =>
+            Object.FindObjectsOfType<QuestionFrame>().First(f => f.name == question).gameObject;
 
         [Fact]
         public void LoanToTensTakesTheToyWithTheSumGreysAWrongToyOnceAndSlidesTheToysOutAndIn()
@@ -83,7 +90,7 @@ namespace Clasa2.Tests
             {
                 Sounds(out g.goodFXClip, out g.badFXClip);
                 g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars");
-                g.calcGenerator = new SimpleCalcGenerator { canHaveTrecere = true, mustHaveTrecere = true, firstTermRange = new NumberRange(10, 80), resultRange = new NumberRange(20, 99) };
+                g.calcGenerator = Carrying();
                 g.firstTerm = Scenes.NumberDisplay("first", 2, g.transform);
                 g.secondTerm = Scenes.NumberDisplay("second", 2, g.transform);
                 g.resultTerm = Scenes.NumberDisplay("result", 2, g.transform);
@@ -117,6 +124,21 @@ namespace Clasa2.Tests
 
             EndsWith(50);
         }
+
+        static DOTweenAnimation Slide(GameObject go)
+        {
+            go.transform.localScale = Vector3.zero;
+            DOTweenAnimation slide = go.AddComponent<DOTweenAnimation>();
+            slide.animationType = DOTweenAnimation.AnimationType.Scale;
+            slide.endValueV3 = Vector3.one;
+            slide.autoKill = false;
+            return slide;
+        }
+
+        static int Sum(ObjectSequenceNumberDisplay first, ObjectSequenceNumberDisplay second) =>
+            int.Parse(Scenes.ShownNumber(first)) + int.Parse(Scenes.ShownNumber(second));
+
+        static int Shown(GameObject toy) => int.Parse(Scenes.ShownNumber(toy.GetComponentInChildren<ObjectSequenceNumberDisplay>()));
 
         [Fact]
         public void BulbsLightTheHiddenLettersInTurnAndPlayALevel2WordAfterLevel1()
@@ -164,6 +186,31 @@ namespace Clasa2.Tests
             EndsWith(50);
         }
 
+        const string Letters = "aăâbcdefghiîjklmnopqrsștțuvwxyz";
+
+        static GameObject Bulb(GameObject bulb)
+        {
+            ObjectSequence states = Scenes.Sequence("anim", bulb.transform, "dark", "broken", "lit1", "lit2");
+            states.tag = "bulb";
+            foreach (GameObject state in states.children)
+            {
+                DOTweenAnimation pulse = state.AddComponent<DOTweenAnimation>();
+                pulse.animationType = DOTweenAnimation.AnimationType.Scale;
+                pulse.endValueV3 = new Vector3(1.1f, 1.1f, 1f);
+                pulse.loops = -1;
+                pulse.loopType = LoopType.Yoyo;
+                pulse.autoPlay = false;
+            }
+            Scenes.Sequence("letters", bulb.transform, Letters.Select(c => c.ToString()).ToArray());
+            return bulb;
+        }
+
+        static ObjectSequence Letter(Transform bulb) => bulb.GetChild(1).GetComponent<ObjectSequence>();
+
+        /// <summary>The row's broken bulbs, left to right.</summary>
+        static ObjectSequence[] Broken() => Object.FindObjectsOfType<ObjectSequence>()
+            .Where(s => s.name == "anim" && s.CurrentChild.name == "broken").OrderBy(s => s.transform.position.x).ToArray();
+
         [Fact]
         public void SantaTakesTheTypedSumUnitsFirstRefusesAHundredsDigitAndFadesToTheNextSum()
         {
@@ -192,48 +239,6 @@ namespace Clasa2.Tests
             Assert.True(game.numberBlinker[0].blink);
             Answer(game.keyboard, game.checkButton, Sum(game.firstTerm, game.secondTerm));
             Player.Run(0.7f);
-            EndsWith(50);
-        }
-
-        [Fact]
-        public void HandbellRingsWhenTheRightSumSwingsItsWallsIntoTheBallAndResetsTheBallForTheNextSum()
-        {
-            HandbellCalcGame game = Build<HandbellCalcGame>("Cap4_Game6", g =>
-            {
-                Sounds(out g.goodFXClip, out g.badFXClip);
-                g.clickFXClip = Clip("click");
-                g.bellFXClip = Clip("bell");
-                g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars");
-                g.calcGenerator = Carrying();
-                CalcScene(g.transform, out g.firstTerm, out g.secondTerm, out g.resultTerm, out g.numberBlinker, out g.keyboard, out g.checkButton);
-                g.bell = Scenes.Sprite("bell", g.transform, -2.27f).transform;
-                foreach (float x in new[] { -2.87f, -1.67f })
-                {
-                    GameObject wall = Scenes.Make("wall", g.bell, x, -2.16f);
-                    wall.tag = "wall";
-                    wall.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, 1f);
-                }
-                g.ball = Scenes.Sprite("ball", g.transform, -2.27f, -2.16f).transform;
-                g.ball.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
-                g.ball.gameObject.AddComponent<Rigidbody2D>().gravityScale = 0f;
-                g.toAsk = 2;
-            });
-
-            Player.Run(0.1f);
-            int sum = Sum(game.firstTerm, game.secondTerm);
-            Answer(game.keyboard, game.checkButton, sum + 1);
-            Answer(game.keyboard, game.checkButton, sum + 1);
-            Assert.Equal(1, Played("bad"));
-            Answer(game.keyboard, game.checkButton, sum);
-            Player.Run(1.5f);
-            Assert.Equal(1, Played("bell"));
-            Assert.NotEqual(-2.27f, game.ball.position.x);
-            Player.Run(3f);
-
-            Assert.Equal(new Vector3(-2.27f, -2.16f), game.ball.position);
-            Assert.Equal(0f, game.bell.eulerAngles.z, 2);
-            Answer(game.keyboard, game.checkButton, Sum(game.firstTerm, game.secondTerm));
-            Player.Run(3.1f);
             EndsWith(50);
         }
 
@@ -286,6 +291,48 @@ namespace Clasa2.Tests
             EndsWith(50);
         }
 
+        [Fact]
+        public void HandbellRingsWhenTheRightSumSwingsItsWallsIntoTheBallAndResetsTheBallForTheNextSum()
+        {
+            HandbellCalcGame game = Build<HandbellCalcGame>("Cap4_Game6", g =>
+            {
+                Sounds(out g.goodFXClip, out g.badFXClip);
+                g.clickFXClip = Clip("click");
+                g.bellFXClip = Clip("bell");
+                g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars");
+                g.calcGenerator = Carrying();
+                CalcScene(g.transform, out g.firstTerm, out g.secondTerm, out g.resultTerm, out g.numberBlinker, out g.keyboard, out g.checkButton);
+                g.bell = Scenes.Sprite("bell", g.transform, -2.27f).transform;
+                foreach (float x in new[] { -2.87f, -1.67f })
+                {
+                    GameObject wall = Scenes.Make("wall", g.bell, x, -2.16f);
+                    wall.tag = "wall";
+                    wall.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, 1f);
+                }
+                g.ball = Scenes.Sprite("ball", g.transform, -2.27f, -2.16f).transform;
+                g.ball.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+                g.ball.gameObject.AddComponent<Rigidbody2D>().gravityScale = 0f;
+                g.toAsk = 2;
+            });
+
+            Player.Run(0.1f);
+            int sum = Sum(game.firstTerm, game.secondTerm);
+            Answer(game.keyboard, game.checkButton, sum + 1);
+            Answer(game.keyboard, game.checkButton, sum + 1);
+            Assert.Equal(1, Played("bad"));
+            Answer(game.keyboard, game.checkButton, sum);
+            Player.Run(1.5f);
+            Assert.Equal(1, Played("bell"));
+            Assert.NotEqual(-2.27f, game.ball.position.x);
+            Player.Run(3f);
+
+            Assert.Equal(new Vector3(-2.27f, -2.16f), game.ball.position);
+            Assert.Equal(0f, game.bell.eulerAngles.z, 2);
+            Answer(game.keyboard, game.checkButton, Sum(game.firstTerm, game.secondTerm));
+            Player.Run(3.1f);
+            EndsWith(50);
+        }
+
         static SimpleCalcGenerator Carrying() => new SimpleCalcGenerator
         {
             canHaveTrecere = true, mustHaveTrecere = true, firstTermRange = new NumberRange(10, 80), resultRange = new NumberRange(20, 99)
@@ -317,48 +364,102 @@ namespace Clasa2.Tests
             Player.Click(check);
         }
 
-        const string Letters = "aăâbcdefghiîjklmnopqrsștțuvwxyz";
-
-        static GameObject Bulb(GameObject bulb)
+        [Fact]
+        public void WordLackRevealsEachSentencesWordOnItsFrameAndGreysAWrongFrameOnce()
         {
-            ObjectSequence states = Scenes.Sequence("anim", bulb.transform, "dark", "broken", "lit1", "lit2");
-            states.tag = "bulb";
-            foreach (GameObject state in states.children)
+            string[] types = { "DINTR_O", "DINTR_UN", "INTR_O", "INTR_UN" };
+            SentenceWordLack game = Build<SentenceWordLack>("Cap4_Game7", g =>
             {
-                DOTweenAnimation pulse = state.AddComponent<DOTweenAnimation>();
-                pulse.animationType = DOTweenAnimation.AnimationType.Scale;
-                pulse.endValueV3 = new Vector3(1.1f, 1.1f, 1f);
-                pulse.loops = -1;
-                pulse.loopType = LoopType.Yoyo;
-                pulse.autoPlay = false;
+                Sounds(out g.goodFXClip, out g.badFXClip);
+                g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars");
+                g.frames = types.Select((type, i) =>
+                {
+                    GameObject frame = Scenes.Sprite(type, g.transform, i * 3f);
+                    frame.AddComponent<EDUGrayscale>();
+                    Words(frame.transform);
+                    return frame.AddComponent<WordLackFrame>();
+                }).ToArray();
+                g.sentence = Scenes.Make("sentences", g.transform).AddComponent<ObjectSequence>();
+                foreach (string type in types)
+                {
+                    // A sentence's blank line is the first renderer of its words, and stays shown.
+                    GameObject sentence = Scenes.Sprite(type, g.sentence.transform);
+                    Words(sentence.transform).gameObject.AddComponent<SpriteRenderer>();
+                    sentence.AddComponent<WordLackType>();
+                }
+                foreach (WordLackType t in g.GetComponentsInChildren<WordLackType>(true))
+                    t.wordType = System.Enum.Parse<WordLackType.WordType>(t.name);
+            });
+
+            Player.Run(0.1f);
+            for (int asked = 0; asked < 4; asked++)
+            {
+                GameObject shown = game.sentence.CurrentChild;
+                SpriteRenderer word = shown.GetComponentInChildren<ObjectSequence>().CurrentChild.GetComponent<SpriteRenderer>();
+                Assert.Equal(0f, word.color.a);
+                Assert.All(game.frames, f => Assert.Equal(0f, f.GetComponent<EDUGrayscale>().Intensity));
+                WordLackFrame wrong = game.frames.First(f => f.name != shown.name);
+                for (int click = 0; click < 2 && asked == 0; click++)
+                    Player.Click(wrong.gameObject);
+                Player.Click(game.frames.First(f => f.name == shown.name).gameObject);
+                Assert.Equal(asked == 0 ? 1f : 0f, wrong.GetComponent<EDUGrayscale>().Intensity);
+                Assert.Equal(1, Played("bad"));
+                Player.Run(0.4f);
+                Assert.Equal(1f, word.color.a);
+                Player.Run(0.4f);
             }
-            Scenes.Sequence("letters", bulb.transform, Letters.Select(c => c.ToString()).ToArray());
-            return bulb;
+
+            EndsWith(75);
         }
 
-        static ObjectSequence Letter(Transform bulb) => bulb.GetChild(1).GetComponent<ObjectSequence>();
+        static ObjectSequence Words(Transform parent) => Scenes.Sequence("words", parent, "dintr-o", "dintr-un", "într-o", "într-un");
 
-        /// <summary>The row's broken bulbs, left to right.</summary>
-        static ObjectSequence[] Broken() => Object.FindObjectsOfType<ObjectSequence>()
-            .Where(s => s.name == "anim" && s.CurrentChild.name == "broken").OrderBy(s => s.transform.position.x).ToArray();
-
-        static GameObject Frame(string question) =>
-            Object.FindObjectsOfType<QuestionFrame>().First(f => f.name == question).gameObject;
-
-        static DOTweenAnimation Slide(GameObject go)
+        [Fact]
+        public void PunctuationShowsEachSlotsSignWhenItsButtonIsPressedAndTheTextsPictureGoesWithIt()
         {
-            go.transform.localScale = Vector3.zero;
-            DOTweenAnimation slide = go.AddComponent<DOTweenAnimation>();
-            slide.animationType = DOTweenAnimation.AnimationType.Scale;
-            slide.endValueV3 = Vector3.one;
-            slide.autoKill = false;
-            return slide;
+            TextPunctuationMarks game = Build<TextPunctuationMarks>("Cap4_Game8", g =>
+            {
+                Sounds(out g.goodFXClip, out g.badFXClip);
+                g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars");
+                g.imageSequence = Scenes.Sequence("pictures", g.transform, "picture0", "picture1");
+                g.txtSequence = Scenes.Sequence("texts", g.transform, "text0", "text1");
+                foreach (GameObject text in g.txtSequence.children)
+                    for (int slot = 0; slot < 2; slot++)
+                        Signs("slot" + slot, text.transform, text.name == "text0" ? slot : 2 - slot).gameObject.AddComponent<SpriteRenderer>();
+                g.markButtons = new[] { Signs("point", g.transform, 0), Signs("question", g.transform, 1), Signs("exclamation", g.transform, 2) };
+                g.toAsk = 2;
+            });
+
+            Player.Run(0.1f);
+            for (int text = 0; text < 2; text++)
+            {
+                Assert.Equal(game.txtSequence.CurrentChildIndex, game.imageSequence.CurrentChildIndex);
+                foreach (Transform slot in game.txtSequence.CurrentChild.transform)
+                {
+                    Player.Run(0.2f);
+                    Assert.True(slot.GetComponent<SpriteRenderer>().color.a < 1f);
+                    // The pupil knows the text: the slot's sign, hidden until it is found.
+                    GameObject sign = slot.GetComponent<ObjectSequence>().CurrentChild;
+                    Assert.Equal(0f, sign.GetComponent<SpriteRenderer>().color.a);
+                    ObjectSequence wrong = game.markButtons.First(b => b.CurrentChild.name != sign.name);
+                    for (int click = 0; click < 2 && text + slot.GetSiblingIndex() == 0; click++)
+                        Player.Click(wrong.gameObject);
+                    Player.Click(game.markButtons.First(b => b.CurrentChild.name == sign.name).gameObject);
+                    Assert.Equal(Color.white, sign.GetComponent<SpriteRenderer>().color);
+                    Assert.Equal(1, Played("bad"));
+                }
+                Player.Run(0.7f);
+            }
+
+            EndsWith(50);
         }
 
-        static int Sum(ObjectSequenceNumberDisplay first, ObjectSequenceNumberDisplay second) =>
-            int.Parse(Scenes.ShownNumber(first)) + int.Parse(Scenes.ShownNumber(second));
-
-        static int Shown(GameObject toy) => int.Parse(Scenes.ShownNumber(toy.GetComponentInChildren<ObjectSequenceNumberDisplay>()));
+        static ObjectSequence Signs(string name, Transform parent, int shown)
+        {
+            ObjectSequence signs = Scenes.Sequence(name, parent, ".", "?", "!");
+            signs.setCurrentChildIndex(shown);
+            return signs;
+        }
 
         static void Sounds(out AudioClip good, out AudioClip bad)
         {
