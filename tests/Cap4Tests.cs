@@ -157,7 +157,8 @@ namespace Clasa2.Tests
                 g.X_MIN = -5;
                 g.X_MAX = 5;
                 g.toAsk_level1 = 1;
-                g.toAsk_level2 = 1;
+                // The word that ends level 1 counts for level 2 too, so this is one word a level.
+                g.toAsk_level2 = 2;
             });
 
             Player.Run(1.5f);

@@ -242,7 +242,7 @@ namespace Games.Cap4.Game3
             if (matchDone)
             {
                 // Level 1 words are counted until toAsk_level1 is reached; after that, every
-                // finished level 2 word adds to the level 2 count.
+                // finished word adds to the level 2 count.
                 if (asked_level1 < toAsk_level1)
                 {
                     asked_level1++;
@@ -252,7 +252,7 @@ namespace Games.Cap4.Game3
                 {
                     level1Done = true;
 
-                    if (leveIndex > 0 && asked_leve2 < toAsk_level2)
+                    if (asked_leve2 < toAsk_level2)
                     {
                         asked_leve2++;
                     }
