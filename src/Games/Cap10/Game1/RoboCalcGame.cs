@@ -414,8 +414,8 @@ namespace Games.Cap10.Game1
 
 			canType = true;
 			
-			// Single-digit results shift only the result display left.
-			if (currentWay.Result < 10)
+			// Single-digit results shift only the result display left; the result typed is the running sum.
+			if (firstTermNumber + currentWay.SecondTerm < 10)
 			{
 				SetCalcOffset();
 			}

@@ -1,0 +1,112 @@
+using System.Linq;
+using Clasa2.Example;
+using EduUtils.Events;
+using EduUtils.GameUtil;
+using EduUtils.Sound;
+using EduUtils.Visual;
+using MathUtil;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Clasa2.Tests
+{
+    public class Cap10Tests
+    {
+        public Cap10Tests()
+        {
+            Player.Reset();
+        }
+
+        static int Played(string clip) => SoundManager.getInstance().GetComponents<AudioSource>().Count(s => s.clip.name == clip);
+
+        static void AssertEnded(int score)
+        {
+            Assert.Equal("Outro", SceneManager.GetActiveScene().name);
+            Assert.Equal(score, Clasa2ScoreHolder.LastScore);
+        }
+
+        static int Number(ObjectSequenceNumberDisplay display) => int.Parse(Scenes.ShownNumber(display));
+
+        [Fact]
+        public void RoboCalcTakesRunningSumsUnitsFirstAndWalksTheRobotWithTheSmallerTotal()
+        {
+            Games.Cap10.Game1.RoboCalcGame game = SceneHelpers.Build<Games.Cap10.Game1.RoboCalcGame>("game", g =>
+            {
+                g.goodFXClip = SceneHelpers.Clip("good");
+                g.badFXClip = SceneHelpers.Clip("bad");
+                g.starsFX = Scenes.Effect<ParticleSystemEvent>("stars");
+                g.robotNumbers = new[] { Scenes.NumberDisplay("red", 2, g.transform), Scenes.NumberDisplay("blue", 2, g.transform) };
+                g.robots = new[] { Scenes.Sprite("robot0", g.transform), Scenes.Sprite("robot1", g.transform) };
+                g.calc = Scenes.Make("calc", g.transform);
+                g.firstTerm = Scenes.NumberDisplay("first", 2, g.calc.transform);
+                g.secondTerm = At(Scenes.NumberDisplay("second", 2, g.calc.transform), 2f);
+                g.equal = Scenes.Sprite("equal", g.calc.transform, 3f);
+                g.resultTerm = At(Scenes.NumberDisplay("result", 2, g.calc.transform), 4f);
+                g.outline = Scenes.Sprite("outline", g.calc.transform, 4f);
+                g.blinkers = new[] { 4f, 5f }.Select(x => Scenes.Sprite("blinker", g.calc.transform, x).AddComponent<Blinker>()).ToArray();
+                g.checkButton = Scenes.Sprite("check", g.transform);
+                g.kBoard = SceneHelpers.Keyboard(g.transform, "CLEAR");
+                g.redWayCalcPrefabs = new[] { Way("redWay", 5, 3, 4) };
+                g.blueWayCalcPrefabs = new[] { Way("blueWay", 2, 6, 9) };
+                g.calcOffsetX = 0.5f;
+                g.toAsk = 2;
+                foreach (Transform moved in new[] { g.secondTerm.transform, g.equal.transform, g.resultTerm.transform, g.outline.transform }
+                    .Concat(g.blinkers.Select(b => b.transform)).Concat(g.robots.Select(r => r.transform)))
+                    moved.gameObject.AddComponent<ObjectResetter>();
+            });
+            Player.Frame();
+
+            // A wrong sum, then the same one again: the second check is ignored and leaves it shown.
+            int wrong = Number(game.firstTerm) + Number(game.secondTerm) + 1;
+            for (int i = 0; i < 2; i++)
+            {
+                SceneHelpers.Type(game.kBoard, Reverse(wrong));
+                Player.Click(game.checkButton);
+            }
+            Assert.Equal(wrong.ToString(), Scenes.ShownNumber(game.resultTerm));
+            Player.Click(game.robots[1]);
+            Assert.Equal(1, Played("bad"));
+            SceneHelpers.Type(game.kBoard, "CLEAR");
+            SceneHelpers.Type(game.kBoard, "CLEAR");
+
+            for (int step = 0; step < 4; step++)
+            {
+                int sum = Number(game.firstTerm) + Number(game.secondTerm);
+                SceneHelpers.Type(game.kBoard, Reverse(sum));
+                Assert.Equal(sum.ToString(), Scenes.ShownNumber(game.resultTerm));
+                // Two digits stay in place, whatever the path's own pair of numbers adds up to.
+                Assert.Equal(sum < 10 ? 3f : 3.5f, game.resultTerm.transform.position.x);
+                Player.Click(game.checkButton);
+                Player.Run(0.6f);
+            }
+            Assert.False(game.calc.activeSelf);
+            Assert.Equal((12, 17), (Number(game.robotNumbers[0]), Number(game.robotNumbers[1])));
+
+            Player.Click(game.robots[0]);
+            Player.Run(2.5f);
+            Assert.NotEqual(Vector3.zero, game.robots[0].transform.position);
+            Player.Run(3.2f);
+            AssertEnded(75);
+        }
+
+        static ObjectSequenceNumberDisplay At(ObjectSequenceNumberDisplay display, float x)
+        {
+            display.transform.position = new Vector3(x, 0f);
+            return display;
+        }
+
+        static string Reverse(int number) => new string(number.ToString().Reverse().ToArray());
+
+        /// <summary>A robot's path prefab: its numbers in order, and two waypoints.</summary>
+        static Games.Cap10.Game1.RoboWayCalc Way(string name, params int[] numbers)
+        {
+            GameObject prefab = Player.Prefab(name);
+            Games.Cap10.Game1.RoboWayCalc way = prefab.AddComponent<Games.Cap10.Game1.RoboWayCalc>();
+            way.waypoints = new[] { Scenes.Make("start", prefab.transform).transform, Scenes.Make("end", prefab.transform, 5f, 2f).transform };
+            foreach (int n in numbers)
+                Scenes.NumberDisplay("n" + n, 2, prefab.transform).setNumber(n);
+            return way;
+        }
+    }
+}
