@@ -90,6 +90,61 @@ namespace Clasa2.Tests
             AssertEnded(75);
         }
 
+        [Fact]
+        public void LabDivisionKeepsARepeatedWrongQuotientTypedAndFillsTheShownTubesByTheRightOne()
+        {
+            string[] frames = Enumerable.Range(0, 22).Select(i => i.ToString()).ToArray();
+            Games.Cap10.Game2.LabDivisionGame game = SceneHelpers.Build<Games.Cap10.Game2.LabDivisionGame>("game", g =>
+            {
+                g.goodFXClip = SceneHelpers.Clip("good");
+                g.badFXClip = SceneHelpers.Clip("bad");
+                g.calcGen = new SimpleCalcGenerator
+                {
+                    useAddition = false,
+                    useDivision = true,
+                    firstTermRange = new NumberRange(2, 15),
+                    secondTermRange = new NumberRange(2, 3),
+                    resultRange = new NumberRange(1, 5)
+                };
+                g.eprobete = Enumerable.Range(0, 3).Select(i => Scenes.Sequence("tube" + i, g.transform, frames)).ToArray();
+                g.bigGlass = Scenes.Sequence("glass", g.transform, "a", "b");
+                g.bigEmptyGlass = Scenes.Sequence("emptyGlass", g.transform, "a", "b");
+                g.firstTerm = Scenes.NumberDisplay("first", 2, g.transform);
+                g.firstTermOnGlass = Scenes.NumberDisplay("onGlass", 2, g.transform);
+                g.secondTerm = Scenes.NumberDisplay("second", 1, g.transform);
+                g.typer = Scenes.Make("typer", g.transform).AddComponent<MathNumberTyper>();
+                g.typer.keyboard = g.keyboard = SceneHelpers.Keyboard(g.transform, "CLEAR");
+                g.typer.display = Scenes.NumberDisplay("typed", 2, g.transform);
+                g.checkBtn = Scenes.Sprite("check", g.transform);
+                g.goodEffectPrefab = Scenes.Effect<ParticleSystemCleaner>("bubbles");
+                g.toAsk = 2;
+            });
+            Player.Frame();
+
+            int quotient = Number(game.firstTerm) / Number(game.secondTerm);
+            for (int i = 0; i < 2; i++)
+            {
+                SceneHelpers.Type(game.keyboard, (quotient + 1).ToString());
+                Player.Click(game.checkBtn);
+            }
+            Assert.Equal(1, Played("bad"));
+            Assert.Equal((quotient + 1).ToString(), Scenes.ShownNumber(game.typer.display));
+
+            SceneHelpers.Type(game.keyboard, "CLEAR");
+            SceneHelpers.Type(game.keyboard, quotient.ToString());
+            Player.Click(game.checkBtn);
+            Assert.False(game.bigGlass.gameObject.activeSelf);
+            int empty = game.bigEmptyGlass.CurrentChildIndex == 0 ? 0 : 11;
+            Assert.Equal(Enumerable.Repeat((empty + quotient).ToString(), Number(game.secondTerm)),
+                game.eprobete.Where(t => t.gameObject.activeSelf).Select(t => t.CurrentChild.name));
+
+            Player.Run(2.8f);
+            SceneHelpers.Type(game.keyboard, (Number(game.firstTerm) / Number(game.secondTerm)).ToString());
+            Player.Click(game.checkBtn);
+            Player.Run(2.1f);
+            AssertEnded(50);
+        }
+
         static ObjectSequenceNumberDisplay At(ObjectSequenceNumberDisplay display, float x)
         {
             display.transform.position = new Vector3(x, 0f);
