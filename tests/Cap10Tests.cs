@@ -145,6 +145,60 @@ namespace Clasa2.Tests
             AssertEnded(50);
         }
 
+        [Fact]
+        public void CantarIgnoresARepeatedWrongKidAndMarksTheKidHoldingWeightTimesCount()
+        {
+            string[] items = { "apple", "pear", "melon" };
+            Games.Cap10.Game3.CantarGame game = SceneHelpers.Build<Games.Cap10.Game3.CantarGame>("game", g =>
+            {
+                g.goodFXClip = SceneHelpers.Clip("good");
+                g.badFXClip = SceneHelpers.Clip("bad");
+                g.objectsOnCantar = Scenes.Make("cantar", g.transform).AddComponent<ObjectSequence>();
+                foreach (string item in items)
+                    Scenes.Sequence(item, g.objectsOnCantar.transform, "1", "2", "3", "4", "5");
+                g.referenceObject = Scenes.Sequence("reference", g.transform, items);
+                g.kids = items.Select(i => Scenes.Sequence("kid", g.transform, "normal", "marked")).ToArray();
+                g.kidNumbers = items.Select(i => Scenes.NumberDisplay("number", 2, g.transform)).ToArray();
+                g.cantarDisplay = Scenes.NumberDisplay("total", 2, g.transform);
+                g.referenceDisplay = Scenes.NumberDisplay("weight", 1, g.transform);
+                g.calcGen = new SimpleCalcGenerator
+                {
+                    useAddition = false,
+                    useMultiplication = true,
+                    firstTermRange = new NumberRange(2, 9),
+                    secondTermRange = new NumberRange(2, 5),
+                    resultRange = new NumberRange(1, 45)
+                };
+                g.goodEffectPrefab = Scenes.Effect<ParticleSystemCleaner>("stars");
+                g.toAsk = 2;
+            });
+            Player.Frame();
+
+            ObjectSequence wrong = game.kids.First(k => k != Kid(game));
+            Player.Click(wrong.gameObject);
+            Player.Click(wrong.gameObject);
+            Assert.Equal(1, Played("bad"));
+            Assert.False(game.cantarDisplay.gameObject.activeSelf);
+
+            ObjectSequence right = Kid(game);
+            Player.Click(right.gameObject);
+            Assert.Equal("marked", right.CurrentChild.name);
+            Assert.Equal(Scenes.ShownNumber(game.kidNumbers[System.Array.IndexOf(game.kids, right)]), Scenes.ShownNumber(game.cantarDisplay));
+
+            Player.Run(2.3f);
+            Assert.Equal("normal", right.CurrentChild.name);
+            Player.Click(Kid(game).gameObject);
+            Player.Run(1.6f);
+            AssertEnded(50);
+        }
+
+        /// <summary>The kid holding the weight of one object times the count on the scale.</summary>
+        static ObjectSequence Kid(Games.Cap10.Game3.CantarGame game)
+        {
+            int count = int.Parse(game.objectsOnCantar.GetCurrentSavedComponent<ObjectSequence>().CurrentChild.name);
+            return game.kids.Where((k, i) => Number(game.kidNumbers[i]) == Number(game.referenceDisplay) * count).Single();
+        }
+
         static ObjectSequenceNumberDisplay At(ObjectSequenceNumberDisplay display, float x)
         {
             display.transform.position = new Vector3(x, 0f);
