@@ -199,6 +199,59 @@ namespace Clasa2.Tests
             return game.kids.Where((k, i) => Number(game.kidNumbers[i]) == Number(game.referenceDisplay) * count).Single();
         }
 
+        [Fact]
+        public void PluralBalloonClearsARepeatedWrongWordAndRisesOnTheShownPlural()
+        {
+            string[] alphabet = "aăâbcdefghiîjklmnopqrsștțuvwxyz".Select(c => c.ToString()).ToArray();
+            Games.Cap10.Game4.PluralBaloonGame game = SceneHelpers.Build<Games.Cap10.Game4.PluralBaloonGame>("game", g =>
+            {
+                g.goodFXClip = SceneHelpers.Clip("good");
+                g.badFXClip = SceneHelpers.Clip("bad");
+                g.clickFXClip = SceneHelpers.Clip("click");
+                g.keys = Enumerable.Range(0, 15).Select(i => Scenes.Sequence("key", g.transform, alphabet)).ToArray();
+                g.question = Scenes.Sequence("question", g.transform, "flori", "cărți");
+                g.ereaser = Scenes.Sprite("eraser", g.transform);
+                g.checkButton = Scenes.Sprite("check", g.transform);
+                g.bigBaloon = Scenes.Sprite("balloon", g.transform).AddComponent<ObjectResetter>();
+                g.wordRenderer = Scenes.Make("word", g.transform).AddComponent<Games.Cap2.Game4.WordRenderer>();
+                g.wordRenderer.letters = Enumerable.Range(0, 6).Select(i => Scenes.Sequence("slot", g.wordRenderer.transform, alphabet.Append("caret").ToArray())).ToArray();
+                g.toAsk = 2;
+            });
+            Player.Frame();
+
+            string wrong = game.question.CurrentChild.name + "e";
+            for (int i = 0; i < 2; i++)
+            {
+                Spell(game, wrong);
+                Assert.Equal(wrong, string.Concat(game.wordRenderer.letters.Where(l => l.gameObject.activeSelf).Select(l => l.CurrentChild.name)).Replace("caret", ""));
+                Player.Click(game.checkButton);
+            }
+            Assert.Equal(1, Played("bad"));
+            Assert.Equal("", game.wordRenderer.Word);
+
+            string first = game.question.CurrentChild.name;
+            Spell(game, first);
+            Player.Click(game.checkButton);
+            Player.Run(2f);
+            Assert.True(game.bigBaloon.transform.position.y > 0f);
+            Assert.DoesNotContain(game.wordRenderer.letters, l => l.gameObject.activeSelf && l.CurrentChild.name == "caret");
+
+            Player.Run(2.8f);
+            Assert.Equal(0f, game.bigBaloon.transform.position.y);
+            Assert.NotEqual(first, game.question.CurrentChild.name);
+            Spell(game, game.question.CurrentChild.name);
+            Player.Click(game.checkButton);
+            Player.Run(4.1f);
+            AssertEnded(50);
+        }
+
+        /// <summary>Clicks, for each letter of the word, a key that shows it.</summary>
+        static void Spell(Games.Cap10.Game4.PluralBaloonGame game, string word)
+        {
+            foreach (char letter in word)
+                Player.Click(game.keys.First(k => k.CurrentChild.name == letter.ToString()).gameObject);
+        }
+
         static ObjectSequenceNumberDisplay At(ObjectSequenceNumberDisplay display, float x)
         {
             display.transform.position = new Vector3(x, 0f);
