@@ -252,6 +252,89 @@ namespace Clasa2.Tests
                 Player.Click(game.keys.First(k => k.CurrentChild.name == letter.ToString()).gameObject);
         }
 
+        [Fact]
+        public void ClockIgnoresARepeatedWrongTimeAndTakesTheNeedlesSetWithTheMouse()
+        {
+            Scenes.Make("camera").AddComponent<Camera>();
+            Games.Cap10.Game5.ClockLearnGame game = SceneHelpers.Build<Games.Cap10.Game5.ClockLearnGame>("game", g =>
+            {
+                g.goodFXClip = SceneHelpers.Clip("good");
+                g.badFXClip = SceneHelpers.Clip("bad");
+                g.starsFX = Scenes.Effect<ParticleSystemEvent>("stars");
+                g.clock = Scenes.Make("clock", g.transform).AddComponent<Games.Cap10.Game5.Clock>();
+                g.clock.hours = Enumerable.Range(1, 12).Select(h =>
+                {
+                    double angle = h * System.Math.PI / 6;
+                    var mark = Scenes.Make(h.ToString(), g.clock.transform, 2f * (float)System.Math.Sin(angle), 2f * (float)System.Math.Cos(angle))
+                        .AddComponent<Games.Cap10.Game5.Hour>();
+                    mark.hours = new[] { h + 12, h };
+                    mark.minutes = h * 5 % 60;
+                    return mark;
+                }).ToArray();
+                g.clock.hourNeedle = Needle<Games.Cap10.Game5.HourNeedle>(g.clock, 1f);
+                g.clock.hourNeedle.transform.eulerAngles = new Vector3(0f, 0f, 270f);
+                g.clock.minutesNeedle = Needle<Games.Cap10.Game5.MinutesNeedle>(g.clock, 1.6f);
+                g.checkButton = Scenes.Sprite("check", g.transform);
+                g.bubbleQuestions = Scenes.Make("bubbles", g.transform).AddComponent<ObjectSequence>();
+                foreach (string type in new[] { "fixed", "minutes", "any", "half", "quarter" })
+                {
+                    var bubble = Scenes.Make(type, g.bubbleQuestions.transform).AddComponent<Games.Cap10.Game5.Question>();
+                    bool minutes = type == "minutes" || type == "any";
+                    bubble.numbers = new[] { Scenes.NumberDisplay("hour", 2, bubble.transform), minutes ? Scenes.NumberDisplay("minutes", 2, bubble.transform) : null };
+                }
+                g.toAsk = 2;
+            });
+            Player.Frame();
+
+            Player.Click(game.checkButton);
+            Player.Click(game.checkButton);
+            Assert.Equal(1, Played("bad"));
+
+            float turned = SetAskedTime(game);
+            Player.Click(game.checkButton);
+            Assert.Equal(1, Played("good"));
+            Assert.Equal(turned, game.clock.hourNeedle.transform.eulerAngles.z, 3);
+
+            Player.Run(2.3f);
+            Assert.Equal(270f, game.clock.hourNeedle.transform.eulerAngles.z, 3);
+            SetAskedTime(game);
+            Player.Click(game.checkButton);
+            Player.Run(0.6f);
+            AssertEnded(50);
+        }
+
+        /// <summary>
+        /// Reads the shown bubble, then sets each needle: a click picks it up, the mouse turns it to
+        /// its mark, and a click beside the needles drops it there. Gives the hour needle's turn once
+        /// the time is accepted: past its mark by half a degree a minute.
+        /// </summary>
+        static float SetAskedTime(Games.Cap10.Game5.ClockLearnGame game)
+        {
+            GameObject bubble = game.bubbleQuestions.CurrentChild;
+            ObjectSequenceNumberDisplay[] numbers = bubble.GetComponent<Games.Cap10.Game5.Question>().numbers;
+            int hour = Number(numbers[0]);
+            int minutes = numbers[1] != null ? Number(numbers[1]) : bubble.name == "half" ? 30 : bubble.name == "quarter" ? 15 : 0;
+            foreach ((LookAtMouse needle, int mark) in new[] { ((LookAtMouse)game.clock.hourNeedle, hour + 11), (game.clock.minutesNeedle, minutes / 5 + 11) })
+            {
+                Player.MouseTo(needle.transform.GetChild(0).position);
+                Player.Click(needle.gameObject);
+                Player.MouseTo(game.clock.hours[mark % 12].transform.position);
+                Player.Frame();
+                Player.Click(null);
+            }
+            return (720f - 30 * hour - minutes / 2f) % 360f;
+        }
+
+        static T Needle<T>(Games.Cap10.Game5.Clock clock, float length) where T : LookAtMouse
+        {
+            GameObject needle = Scenes.Sprite(typeof(T).Name, clock.transform);
+            Scenes.Make("head", needle.transform, 0f, length);
+            BoxCollider2D box = needle.AddComponent<BoxCollider2D>();
+            box.size = new Vector2(0.2f, length);
+            box.offset = new Vector2(0f, length / 2);
+            return needle.AddComponent<T>();
+        }
+
         static ObjectSequenceNumberDisplay At(ObjectSequenceNumberDisplay display, float x)
         {
             display.transform.position = new Vector3(x, 0f);
