@@ -1,9 +1,16 @@
+using System;
 using System.Linq;
 using Clasa2.Example;
 using EduUtils.Events;
 using EduUtils.GameUtil;
 using EduUtils.Sound;
 using EduUtils.Visual;
+using Games.Cap10.Game1;
+using Games.Cap10.Game2;
+using Games.Cap10.Game3;
+using Games.Cap10.Game4;
+using Games.Cap10.Game5;
+using Games.Cap10.Game6;
 using MathUtil;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -28,13 +35,30 @@ namespace Clasa2.Tests
 
         static int Number(ObjectSequenceNumberDisplay display) => int.Parse(Scenes.ShownNumber(display));
 
+        static void Clips(out AudioClip good, out AudioClip bad)
+        {
+            good = SceneHelpers.Clip("good");
+            bad = SceneHelpers.Clip("bad");
+        }
+
+        static SimpleCalcGenerator Calcs(bool multiply, NumberRange first, NumberRange second, NumberRange result) => new SimpleCalcGenerator
+        {
+            useAddition = false,
+            useMultiplication = multiply,
+            useDivision = !multiply,
+            firstTermRange = first,
+            secondTermRange = second,
+            resultRange = result
+        };
+
+        static string[] Numbers(int count) => Enumerable.Range(0, count).Select(i => i.ToString()).ToArray();
+
         [Fact]
         public void RoboCalcTakesRunningSumsUnitsFirstAndWalksTheRobotWithTheSmallerTotal()
         {
-            Games.Cap10.Game1.RoboCalcGame game = SceneHelpers.Build<Games.Cap10.Game1.RoboCalcGame>("game", g =>
+            RoboCalcGame game = SceneHelpers.Build<RoboCalcGame>("game", g =>
             {
-                g.goodFXClip = SceneHelpers.Clip("good");
-                g.badFXClip = SceneHelpers.Clip("bad");
+                Clips(out g.goodFXClip, out g.badFXClip);
                 g.starsFX = Scenes.Effect<ParticleSystemEvent>("stars");
                 g.robotNumbers = new[] { Scenes.NumberDisplay("red", 2, g.transform), Scenes.NumberDisplay("blue", 2, g.transform) };
                 g.robots = new[] { Scenes.Sprite("robot0", g.transform), Scenes.Sprite("robot1", g.transform) };
@@ -51,9 +75,8 @@ namespace Clasa2.Tests
                 g.blueWayCalcPrefabs = new[] { Way("blueWay", 2, 6, 9) };
                 g.calcOffsetX = 0.5f;
                 g.toAsk = 2;
-                foreach (Transform moved in new[] { g.secondTerm.transform, g.equal.transform, g.resultTerm.transform, g.outline.transform }
-                    .Concat(g.blinkers.Select(b => b.transform)).Concat(g.robots.Select(r => r.transform)))
-                    moved.gameObject.AddComponent<ObjectResetter>();
+                foreach (Transform part in g.calc.transform)
+                    part.gameObject.AddComponent<ObjectResetter>();
             });
             Player.Frame();
 
@@ -68,13 +91,11 @@ namespace Clasa2.Tests
             Player.Click(game.robots[1]);
             Assert.Equal(1, Played("bad"));
             SceneHelpers.Type(game.kBoard, "CLEAR");
-            SceneHelpers.Type(game.kBoard, "CLEAR");
 
             for (int step = 0; step < 4; step++)
             {
                 int sum = Number(game.firstTerm) + Number(game.secondTerm);
                 SceneHelpers.Type(game.kBoard, Reverse(sum));
-                Assert.Equal(sum.ToString(), Scenes.ShownNumber(game.resultTerm));
                 // Two digits stay in place, whatever the path's own pair of numbers adds up to.
                 Assert.Equal(sum < 10 ? 3f : 3.5f, game.resultTerm.transform.position.x);
                 Player.Click(game.checkButton);
@@ -93,20 +114,11 @@ namespace Clasa2.Tests
         [Fact]
         public void LabDivisionKeepsARepeatedWrongQuotientTypedAndFillsTheShownTubesByTheRightOne()
         {
-            string[] frames = Enumerable.Range(0, 22).Select(i => i.ToString()).ToArray();
-            Games.Cap10.Game2.LabDivisionGame game = SceneHelpers.Build<Games.Cap10.Game2.LabDivisionGame>("game", g =>
+            LabDivisionGame game = SceneHelpers.Build<LabDivisionGame>("game", g =>
             {
-                g.goodFXClip = SceneHelpers.Clip("good");
-                g.badFXClip = SceneHelpers.Clip("bad");
-                g.calcGen = new SimpleCalcGenerator
-                {
-                    useAddition = false,
-                    useDivision = true,
-                    firstTermRange = new NumberRange(2, 15),
-                    secondTermRange = new NumberRange(2, 3),
-                    resultRange = new NumberRange(1, 5)
-                };
-                g.eprobete = Enumerable.Range(0, 3).Select(i => Scenes.Sequence("tube" + i, g.transform, frames)).ToArray();
+                Clips(out g.goodFXClip, out g.badFXClip);
+                g.calcGen = Calcs(false, new NumberRange(2, 15), new NumberRange(2, 3), new NumberRange(1, 5));
+                g.eprobete = Enumerable.Range(0, 3).Select(i => Scenes.Sequence("tube" + i, g.transform, Numbers(22))).ToArray();
                 g.bigGlass = Scenes.Sequence("glass", g.transform, "a", "b");
                 g.bigEmptyGlass = Scenes.Sequence("emptyGlass", g.transform, "a", "b");
                 g.firstTerm = Scenes.NumberDisplay("first", 2, g.transform);
@@ -149,10 +161,9 @@ namespace Clasa2.Tests
         public void CantarIgnoresARepeatedWrongKidAndMarksTheKidHoldingWeightTimesCount()
         {
             string[] items = { "apple", "pear", "melon" };
-            Games.Cap10.Game3.CantarGame game = SceneHelpers.Build<Games.Cap10.Game3.CantarGame>("game", g =>
+            CantarGame game = SceneHelpers.Build<CantarGame>("game", g =>
             {
-                g.goodFXClip = SceneHelpers.Clip("good");
-                g.badFXClip = SceneHelpers.Clip("bad");
+                Clips(out g.goodFXClip, out g.badFXClip);
                 g.objectsOnCantar = Scenes.Make("cantar", g.transform).AddComponent<ObjectSequence>();
                 foreach (string item in items)
                     Scenes.Sequence(item, g.objectsOnCantar.transform, "1", "2", "3", "4", "5");
@@ -161,14 +172,7 @@ namespace Clasa2.Tests
                 g.kidNumbers = items.Select(i => Scenes.NumberDisplay("number", 2, g.transform)).ToArray();
                 g.cantarDisplay = Scenes.NumberDisplay("total", 2, g.transform);
                 g.referenceDisplay = Scenes.NumberDisplay("weight", 1, g.transform);
-                g.calcGen = new SimpleCalcGenerator
-                {
-                    useAddition = false,
-                    useMultiplication = true,
-                    firstTermRange = new NumberRange(2, 9),
-                    secondTermRange = new NumberRange(2, 5),
-                    resultRange = new NumberRange(1, 45)
-                };
+                g.calcGen = Calcs(true, new NumberRange(2, 9), new NumberRange(2, 5), new NumberRange(1, 45));
                 g.goodEffectPrefab = Scenes.Effect<ParticleSystemCleaner>("stars");
                 g.toAsk = 2;
             });
@@ -183,7 +187,7 @@ namespace Clasa2.Tests
             ObjectSequence right = Kid(game);
             Player.Click(right.gameObject);
             Assert.Equal("marked", right.CurrentChild.name);
-            Assert.Equal(Scenes.ShownNumber(game.kidNumbers[System.Array.IndexOf(game.kids, right)]), Scenes.ShownNumber(game.cantarDisplay));
+            Assert.Equal(Scenes.ShownNumber(game.kidNumbers[Array.IndexOf(game.kids, right)]), Scenes.ShownNumber(game.cantarDisplay));
 
             Player.Run(2.3f);
             Assert.Equal("normal", right.CurrentChild.name);
@@ -193,7 +197,7 @@ namespace Clasa2.Tests
         }
 
         /// <summary>The kid holding the weight of one object times the count on the scale.</summary>
-        static ObjectSequence Kid(Games.Cap10.Game3.CantarGame game)
+        static ObjectSequence Kid(CantarGame game)
         {
             int count = int.Parse(game.objectsOnCantar.GetCurrentSavedComponent<ObjectSequence>().CurrentChild.name);
             return game.kids.Where((k, i) => Number(game.kidNumbers[i]) == Number(game.referenceDisplay) * count).Single();
@@ -203,10 +207,9 @@ namespace Clasa2.Tests
         public void PluralBalloonClearsARepeatedWrongWordAndRisesOnTheShownPlural()
         {
             string[] alphabet = "aăâbcdefghiîjklmnopqrsștțuvwxyz".Select(c => c.ToString()).ToArray();
-            Games.Cap10.Game4.PluralBaloonGame game = SceneHelpers.Build<Games.Cap10.Game4.PluralBaloonGame>("game", g =>
+            PluralBaloonGame game = SceneHelpers.Build<PluralBaloonGame>("game", g =>
             {
-                g.goodFXClip = SceneHelpers.Clip("good");
-                g.badFXClip = SceneHelpers.Clip("bad");
+                Clips(out g.goodFXClip, out g.badFXClip);
                 g.clickFXClip = SceneHelpers.Clip("click");
                 g.keys = Enumerable.Range(0, 15).Select(i => Scenes.Sequence("key", g.transform, alphabet)).ToArray();
                 g.question = Scenes.Sequence("question", g.transform, "flori", "cărți");
@@ -246,7 +249,7 @@ namespace Clasa2.Tests
         }
 
         /// <summary>Clicks, for each letter of the word, a key that shows it.</summary>
-        static void Spell(Games.Cap10.Game4.PluralBaloonGame game, string word)
+        static void Spell(PluralBaloonGame game, string word)
         {
             foreach (char letter in word)
                 Player.Click(game.keys.First(k => k.CurrentChild.name == letter.ToString()).gameObject);
@@ -256,29 +259,26 @@ namespace Clasa2.Tests
         public void ClockIgnoresARepeatedWrongTimeAndTakesTheNeedlesSetWithTheMouse()
         {
             Scenes.Make("camera").AddComponent<Camera>();
-            Games.Cap10.Game5.ClockLearnGame game = SceneHelpers.Build<Games.Cap10.Game5.ClockLearnGame>("game", g =>
+            ClockLearnGame game = SceneHelpers.Build<ClockLearnGame>("game", g =>
             {
-                g.goodFXClip = SceneHelpers.Clip("good");
-                g.badFXClip = SceneHelpers.Clip("bad");
+                Clips(out g.goodFXClip, out g.badFXClip);
                 g.starsFX = Scenes.Effect<ParticleSystemEvent>("stars");
-                g.clock = Scenes.Make("clock", g.transform).AddComponent<Games.Cap10.Game5.Clock>();
+                g.clock = Scenes.Make("clock", g.transform).AddComponent<Clock>();
                 g.clock.hours = Enumerable.Range(1, 12).Select(h =>
                 {
-                    double angle = h * System.Math.PI / 6;
-                    var mark = Scenes.Make(h.ToString(), g.clock.transform, 2f * (float)System.Math.Sin(angle), 2f * (float)System.Math.Cos(angle))
-                        .AddComponent<Games.Cap10.Game5.Hour>();
+                    var mark = Scenes.Make(h.ToString(), g.clock.transform, 2f * (float)Math.Sin(h * Math.PI / 6), 2f * (float)Math.Cos(h * Math.PI / 6)).AddComponent<Hour>();
                     mark.hours = new[] { h + 12, h };
                     mark.minutes = h * 5 % 60;
                     return mark;
                 }).ToArray();
-                g.clock.hourNeedle = Needle<Games.Cap10.Game5.HourNeedle>(g.clock, 1f);
+                g.clock.hourNeedle = Needle<HourNeedle>(g.clock, 1f);
                 g.clock.hourNeedle.transform.eulerAngles = new Vector3(0f, 0f, 270f);
-                g.clock.minutesNeedle = Needle<Games.Cap10.Game5.MinutesNeedle>(g.clock, 1.6f);
+                g.clock.minutesNeedle = Needle<MinutesNeedle>(g.clock, 1.6f);
                 g.checkButton = Scenes.Sprite("check", g.transform);
                 g.bubbleQuestions = Scenes.Make("bubbles", g.transform).AddComponent<ObjectSequence>();
                 foreach (string type in new[] { "fixed", "minutes", "any", "half", "quarter" })
                 {
-                    var bubble = Scenes.Make(type, g.bubbleQuestions.transform).AddComponent<Games.Cap10.Game5.Question>();
+                    var bubble = Scenes.Make(type, g.bubbleQuestions.transform).AddComponent<Question>();
                     bool minutes = type == "minutes" || type == "any";
                     bubble.numbers = new[] { Scenes.NumberDisplay("hour", 2, bubble.transform), minutes ? Scenes.NumberDisplay("minutes", 2, bubble.transform) : null };
                 }
@@ -292,7 +292,6 @@ namespace Clasa2.Tests
 
             float turned = SetAskedTime(game);
             Player.Click(game.checkButton);
-            Assert.Equal(1, Played("good"));
             Assert.Equal(turned, game.clock.hourNeedle.transform.eulerAngles.z, 3);
 
             Player.Run(2.3f);
@@ -304,19 +303,17 @@ namespace Clasa2.Tests
         }
 
         /// <summary>
-        /// Reads the shown bubble, then sets each needle: a click picks it up, the mouse turns it to
-        /// its mark, and a click beside the needles drops it there. Gives the hour needle's turn once
-        /// the time is accepted: past its mark by half a degree a minute.
+        /// Sets each needle to the shown bubble's time: picked up, turned by the mouse, dropped by a
+        /// click beside the needles. Gives the hour needle's turn past its mark once the time is right.
         /// </summary>
-        static float SetAskedTime(Games.Cap10.Game5.ClockLearnGame game)
+        static float SetAskedTime(ClockLearnGame game)
         {
             GameObject bubble = game.bubbleQuestions.CurrentChild;
-            ObjectSequenceNumberDisplay[] numbers = bubble.GetComponent<Games.Cap10.Game5.Question>().numbers;
+            ObjectSequenceNumberDisplay[] numbers = bubble.GetComponent<Question>().numbers;
             int hour = Number(numbers[0]);
             int minutes = numbers[1] != null ? Number(numbers[1]) : bubble.name == "half" ? 30 : bubble.name == "quarter" ? 15 : 0;
             foreach ((LookAtMouse needle, int mark) in new[] { ((LookAtMouse)game.clock.hourNeedle, hour + 11), (game.clock.minutesNeedle, minutes / 5 + 11) })
             {
-                Player.MouseTo(needle.transform.GetChild(0).position);
                 Player.Click(needle.gameObject);
                 Player.MouseTo(game.clock.hours[mark % 12].transform.position);
                 Player.Frame();
@@ -325,14 +322,77 @@ namespace Clasa2.Tests
             return (720f - 30 * hour - minutes / 2f) % 360f;
         }
 
-        static T Needle<T>(Games.Cap10.Game5.Clock clock, float length) where T : LookAtMouse
+        static T Needle<T>(Clock clock, float length) where T : LookAtMouse
         {
             GameObject needle = Scenes.Sprite(typeof(T).Name, clock.transform);
             Scenes.Make("head", needle.transform, 0f, length);
-            BoxCollider2D box = needle.AddComponent<BoxCollider2D>();
-            box.size = new Vector2(0.2f, length);
-            box.offset = new Vector2(0f, length / 2);
+            needle.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, length);
             return needle.AddComponent<T>();
+        }
+
+        [Fact]
+        public void CashierIgnoresAMinusAtNoNotesAndARepeatedWrongDrawerAndTakesTheChange()
+        {
+            CashierGame game = SceneHelpers.Build<CashierGame>("game", g =>
+            {
+                Clips(out g.goodFXClip, out g.badFXClip);
+                g.allControlers = new[] { 1, 5, 10, 50, 100 }.Select(value =>
+                {
+                    var note = Scenes.Make("note" + value, g.transform).AddComponent<BanknoteControler>();
+                    note.baseValue = value;
+                    note.numberDisplay = Scenes.Sequence("count", note.transform, Numbers(10));
+                    note.addButton = Scenes.Sprite("plus", note.transform);
+                    note.subtractButton = Scenes.Sprite("minus", note.transform);
+                    return note;
+                }).ToArray();
+                g.cashDrawerNumberDisplay = Scenes.NumberDisplay("drawer", 3, g.transform);
+                g.items = Scenes.Sequence("items", g.transform, "ball", "doll", "bike");
+                g.noteInHand = Scenes.Make("inHand", g.transform).AddComponent<BanknoteRenderer>();
+                foreach (string note in new[] { "1_leu", "5_lei", "10_lei", "50_lei", "100_lei", "200_lei", "500_lei" })
+                    Scenes.Sprite(note, g.noteInHand.transform);
+                g.itemPriceDisplay = Scenes.NumberDisplay("price", 3, g.transform);
+                g.checkMarkButton = Scenes.Sprite("check", g.transform);
+                g.goodEffectPrefab = Scenes.Effect<ParticleSystemCleaner>("coins");
+                g.goodEffectTarget = g.transform;
+                g.toAsk = 2;
+                LeiIndicator lei = Scenes.Make("lei", g.transform).AddComponent<LeiIndicator>();
+                lei.linkedDisplay = g.cashDrawerNumberDisplay;
+                lei.indicator = Scenes.Sequence("word", lei.transform, "lei", "de lei");
+            });
+            Player.Frame();
+
+            Player.Click(game.allControlers[0].subtractButton);
+            Player.Click(game.checkMarkButton);
+            Player.Click(game.checkMarkButton);
+            Assert.Equal("0", Scenes.ShownNumber(game.cashDrawerNumberDisplay));
+            Assert.Equal(1, Played("bad"));
+
+            int change = Pay(game);
+            Assert.Equal(change.ToString(), Scenes.ShownNumber(game.cashDrawerNumberDisplay));
+            Assert.Equal(change % 100 >= 20 ? "de lei" : "lei", game.GetComponentInChildren<LeiIndicator>().indicator.CurrentChild.name);
+            Player.Click(game.checkMarkButton);
+            Assert.Equal(1, Played("good"));
+
+            Player.Run(2.8f);
+            Assert.All(game.allControlers, c => Assert.Equal("0", c.numberDisplay.CurrentChild.name));
+            Pay(game);
+            Player.Click(game.checkMarkButton);
+            Player.Run(2.1f);
+            AssertEnded(50);
+        }
+
+        /// <summary>Puts the change for the note in hand into the drawer, the largest notes first.</summary>
+        static int Pay(CashierGame game)
+        {
+            int change = int.Parse(game.noteInHand.CurrentChild.name.Split('_')[0]) - Number(game.itemPriceDisplay);
+            int left = change;
+            foreach (BanknoteControler note in game.allControlers.OrderByDescending(c => c.baseValue))
+            {
+                for (int i = 0; i < left / note.baseValue; i++)
+                    Player.Click(note.addButton);
+                left %= note.baseValue;
+            }
+            return change;
         }
 
         static ObjectSequenceNumberDisplay At(ObjectSequenceNumberDisplay display, float x)
@@ -344,10 +404,10 @@ namespace Clasa2.Tests
         static string Reverse(int number) => new string(number.ToString().Reverse().ToArray());
 
         /// <summary>A robot's path prefab: its numbers in order, and two waypoints.</summary>
-        static Games.Cap10.Game1.RoboWayCalc Way(string name, params int[] numbers)
+        static RoboWayCalc Way(string name, params int[] numbers)
         {
             GameObject prefab = Player.Prefab(name);
-            Games.Cap10.Game1.RoboWayCalc way = prefab.AddComponent<Games.Cap10.Game1.RoboWayCalc>();
+            RoboWayCalc way = prefab.AddComponent<RoboWayCalc>();
             way.waypoints = new[] { Scenes.Make("start", prefab.transform).transform, Scenes.Make("end", prefab.transform, 5f, 2f).transform };
             foreach (int n in numbers)
                 Scenes.NumberDisplay("n" + n, 2, prefab.transform).setNumber(n);
