@@ -16,6 +16,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
+using static Clasa2.Tests.SceneHelpers;
+
 namespace Clasa2.Tests
 {
     public class Cap10Tests
@@ -24,16 +26,6 @@ namespace Clasa2.Tests
         {
             Player.Reset();
         }
-
-        static int Played(string clip) => SoundManager.getInstance().GetComponents<AudioSource>().Count(s => s.clip.name == clip);
-
-        static void AssertEnded(int score)
-        {
-            Assert.Equal("Outro", SceneManager.GetActiveScene().name);
-            Assert.Equal(score, Clasa2ScoreHolder.LastScore);
-        }
-
-        static int Number(ObjectSequenceNumberDisplay display) => int.Parse(Scenes.ShownNumber(display));
 
         static void Clips(out AudioClip good, out AudioClip bad)
         {
@@ -108,7 +100,7 @@ namespace Clasa2.Tests
             Player.Run(2.5f);
             Assert.NotEqual(Vector3.zero, game.robots[0].transform.position);
             Player.Run(3.2f);
-            AssertEnded(75);
+            AssertOutro(75);
         }
 
         [Fact]
@@ -154,7 +146,7 @@ namespace Clasa2.Tests
             SceneHelpers.Type(game.keyboard, (Number(game.firstTerm) / Number(game.secondTerm)).ToString());
             Player.Click(game.checkBtn);
             Player.Run(2.1f);
-            AssertEnded(50);
+            AssertOutro(50);
         }
 
         [Fact]
@@ -193,7 +185,7 @@ namespace Clasa2.Tests
             Assert.Equal("normal", right.CurrentChild.name);
             Player.Click(Kid(game).gameObject);
             Player.Run(1.6f);
-            AssertEnded(50);
+            AssertOutro(50);
         }
 
         /// <summary>The kid holding the weight of one object times the count on the scale.</summary>
@@ -245,7 +237,7 @@ namespace Clasa2.Tests
             Spell(game, game.question.CurrentChild.name);
             Player.Click(game.checkButton);
             Player.Run(4.1f);
-            AssertEnded(50);
+            AssertOutro(50);
         }
 
         /// <summary>Clicks, for each letter of the word, a key that shows it.</summary>
@@ -299,7 +291,7 @@ namespace Clasa2.Tests
             SetAskedTime(game);
             Player.Click(game.checkButton);
             Player.Run(0.6f);
-            AssertEnded(50);
+            AssertOutro(50);
         }
 
         /// <summary>
@@ -378,7 +370,7 @@ namespace Clasa2.Tests
             Pay(game);
             Player.Click(game.checkMarkButton);
             Player.Run(2.1f);
-            AssertEnded(50);
+            AssertOutro(50);
         }
 
         /// <summary>Puts the change for the note in hand into the drawer, the largest notes first.</summary>

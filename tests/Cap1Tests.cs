@@ -11,6 +11,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
+using static Clasa2.Tests.SceneHelpers;
+
 namespace Clasa2.Tests
 {
     public class Cap1Tests
@@ -47,7 +49,7 @@ namespace Clasa2.Tests
             Player.Run(4.1f);
             Player.Click(wrong);
             Player.Click(wrong);
-            Assert.Equal(1, Sounds("bad"));
+            Assert.Equal(1, Played("bad"));
             Player.Click(right);
             Assert.True(right.activeSelf);
             Assert.False(wrong.activeSelf);
@@ -94,13 +96,13 @@ namespace Clasa2.Tests
             Assert.False(game.resultTerm.gameObject.activeSelf);
             TypeUnitsFirst(game, (result + 2) % 100);
             Player.Click(game.checkButton);
-            Assert.Equal(2, Sounds("bad"));
+            Assert.Equal(2, Played("bad"));
 
             TypeUnitsFirst(game, result);
             Player.Click(game.checkButton);
             Player.Click(game.checkButton);
             Player.Run(1.1f);
-            Assert.Equal(1, Sounds("good"));
+            Assert.Equal(1, Played("good"));
             Assert.Equal(-8f + 5.52f, game.snail.transform.position.x, 3);
 
             TypeUnitsFirst(game, Result(game));
@@ -138,7 +140,7 @@ namespace Clasa2.Tests
             SceneHelpers.Type(game.keyboard, wrong);
             Player.Click(game.checkButtons[0]);
             Player.Run(0.6f);
-            Assert.Equal(1, Sounds("bad"));
+            Assert.Equal(1, Played("bad"));
             Assert.Equal(wrong, Scenes.ShownNumber(game.shapeDisplays[0]));
             Assert.Equal("neutral", game.highlight.CurrentChild.name);
 
@@ -157,8 +159,6 @@ namespace Clasa2.Tests
             Assert.Equal(50, Clasa2ScoreHolder.LastScore);
             Assert.Equal("Outro", SceneManager.GetActiveScene().name);
         }
-
-        static int Sounds(string clip) => SoundManager.getInstance().GetComponents<AudioSource>().Count(s => s.clip.name == clip);
 
         static ObjectSequence PrefabSequence(string name, params string[] children)
         {

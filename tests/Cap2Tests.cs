@@ -301,15 +301,5 @@ namespace Clasa2.Tests
         }
 
         static ObjectSequence Inner(ObjectSequence outer) => outer.GetCurrentSavedComponent<ObjectSequence>();
-
-        static int Number(ObjectSequenceNumberDisplay display) => int.Parse(Scenes.ShownNumber(display));
-
-        static int Played(string clip) => SoundManager.getInstance().GetComponents<AudioSource>().Count(s => s.clip.name == clip);
-
-        static void AssertOutro(int score)
-        {
-            Assert.Equal("Outro", SceneManager.GetActiveScene().name);
-            Assert.Equal(score, Clasa2ScoreHolder.LastScore);
-        }
     }
 }

@@ -319,14 +319,5 @@ namespace Clasa2.Tests
         /// <summary>A perched bird whose word is a target word, or not.</summary>
         static FlyingBird Bird(FlyingBirdGame game, bool target) =>
             game.birds.First(b => b.gameObject.activeSelf && b.BirdHolder.activeSelf && b.Word.CurrentChild.name.EndsWith("bad") == target);
-
-        static int Played(string clip) =>
-            SoundManager.getInstance().GetComponents<AudioSource>().Count(s => s.clip.name == clip);
-
-        static void AssertOutro(int score)
-        {
-            Assert.Equal("Outro", SceneManager.GetActiveScene().name);
-            Assert.Equal(score, Clasa2ScoreHolder.LastScore);
-        }
     }
 }

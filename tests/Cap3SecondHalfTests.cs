@@ -14,6 +14,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
+using static Clasa2.Tests.SceneHelpers;
+
 namespace Clasa2.Tests
 {
     public class Cap3SecondHalfTests
@@ -42,8 +44,8 @@ namespace Clasa2.Tests
                 NutProblema problem = game.probleme[q];
                 Assert.False(game.probleme[1 - q].gameObject.activeSelf);
                 bool firstHidden = problem.questionMarks[0].activeSelf;
-                int missing = Shown(problem.resultTerm) - Shown(firstHidden ? problem.secondTerm : problem.firstTerm);
-                ObjectSequenceNumberDisplay right = game.numberButtons.Single(b => Shown(b) == missing);
+                int missing = Number(problem.resultTerm) - Number(firstHidden ? problem.secondTerm : problem.firstTerm);
+                ObjectSequenceNumberDisplay right = game.numberButtons.Single(b => Number(b) == missing);
                 if (q == 0)
                 {
                     GameObject wrong = game.numberButtons.First(b => b != right).gameObject;
@@ -181,7 +183,7 @@ namespace Clasa2.Tests
             TypeSum(game, 0);
             Player.Click(game.checkButton);
             Player.Run(2.2f);
-            Assert.True(Shown(game.firstTerm) % 10 + Shown(game.secondTerm) % 10 >= 10);
+            Assert.True(Number(game.firstTerm) % 10 + Number(game.secondTerm) % 10 >= 10);
             Player.Run(1f);
             Assert.Equal(-5f, TruckX(), 0);
             TypeSum(game, 0);
@@ -207,11 +209,11 @@ namespace Clasa2.Tests
 
             int sum = TypeSum(game, 0);
             SceneHelpers.Type(game.keyboard, "5");
-            Assert.Equal(sum, Shown(game.resultTerm));
+            Assert.Equal(sum, Number(game.resultTerm));
             Player.Click(game.checkButton);
             Player.Run(1.8f);
             Assert.False(game.resultTerm.gameObject.activeSelf);
-            Assert.True(Shown(game.firstTerm) % 10 + Shown(game.secondTerm) % 10 >= 10);
+            Assert.True(Number(game.firstTerm) % 10 + Number(game.secondTerm) % 10 >= 10);
 
             TypeSum(game, 0);
             Player.Click(game.checkButton);
@@ -237,11 +239,11 @@ namespace Clasa2.Tests
             Assert.Equal(1, Played("bad"));
 
             int sum = TypeSum(game, 0);
-            Assert.Equal(sum, Shown(game.resultTerm));
+            Assert.Equal(sum, Number(game.resultTerm));
             Assert.All(game.resultTerm.numbers, n => Assert.Equal(n.gameObject.activeSelf ? 1f : 0f, n.CurrentChild.GetComponent<SpriteRenderer>().color.a));
             Player.Click(game.checkButton);
             Player.Run(1.8f);
-            Assert.True(Shown(game.firstTerm) % 10 + Shown(game.secondTerm) % 10 >= 10);
+            Assert.True(Number(game.firstTerm) % 10 + Number(game.secondTerm) % 10 >= 10);
 
             TypeSum(game, 0);
             Player.Click(game.checkButton);
@@ -268,7 +270,7 @@ namespace Clasa2.Tests
         // Reads the sum off the screen and types it, plus extra, units first.
         static int TypeSum(dynamic game, int extra)
         {
-            int sum = Shown(game.firstTerm) + Shown(game.secondTerm) + extra;
+            int sum = Number(game.firstTerm) + Number(game.secondTerm) + extra;
             SceneHelpers.Type(game.keyboard, new string(sum.ToString().Reverse().ToArray()));
             return sum;
         }
@@ -338,20 +340,10 @@ namespace Clasa2.Tests
             return display;
         }
 
-        static int Shown(ObjectSequenceNumberDisplay display) => int.Parse(Scenes.ShownNumber(display));
-
         static void Clips(out AudioClip good, out AudioClip bad)
         {
             good = SceneHelpers.Clip("good");
             bad = SceneHelpers.Clip("bad");
-        }
-
-        static int Played(string clip) => SoundManager.getInstance().GetComponents<AudioSource>().Count(s => s.clip.name == clip);
-
-        static void AssertOutro(int score)
-        {
-            Assert.Equal(score, Clasa2ScoreHolder.LastScore);
-            Assert.Equal("Outro", SceneManager.GetActiveScene().name);
         }
     }
 }

@@ -77,7 +77,7 @@ namespace Clasa2.Tests
                 Player.Run(2.7f);
             }
 
-            EndsWith(50);
+            AssertOutro(50);
         }
 
         static GameObject Frame(string question) =>
@@ -122,7 +122,7 @@ namespace Clasa2.Tests
                 Player.Run(3.5f);
             }
 
-            EndsWith(50);
+            AssertOutro(50);
         }
 
         static DOTweenAnimation Slide(GameObject go)
@@ -184,7 +184,7 @@ namespace Clasa2.Tests
                 Player.Run(2.5f);
             }
 
-            EndsWith(50);
+            AssertOutro(50);
         }
 
         const string Letters = "aăâbcdefghiîjklmnopqrsștțuvwxyz";
@@ -240,7 +240,7 @@ namespace Clasa2.Tests
             Assert.True(game.numberBlinker[0].blink);
             Answer(game.keyboard, game.checkButton, Sum(game.firstTerm, game.secondTerm));
             Player.Run(0.7f);
-            EndsWith(50);
+            AssertOutro(50);
         }
 
         [Fact]
@@ -289,7 +289,7 @@ namespace Clasa2.Tests
                 Player.Run(2.5f);
             }
 
-            EndsWith(50);
+            AssertOutro(50);
         }
 
         [Fact]
@@ -331,7 +331,7 @@ namespace Clasa2.Tests
             Assert.Equal(0f, game.bell.eulerAngles.z, 2);
             Answer(game.keyboard, game.checkButton, Sum(game.firstTerm, game.secondTerm));
             Player.Run(3.1f);
-            EndsWith(50);
+            AssertOutro(50);
         }
 
         static SimpleCalcGenerator Carrying() => new SimpleCalcGenerator
@@ -410,7 +410,7 @@ namespace Clasa2.Tests
                 Player.Run(0.4f);
             }
 
-            EndsWith(75);
+            AssertOutro(75);
         }
 
         static ObjectSequence Words(Transform parent) => Scenes.Sequence("words", parent, "dintr-o", "dintr-un", "într-o", "într-un");
@@ -452,7 +452,7 @@ namespace Clasa2.Tests
                 Player.Run(0.7f);
             }
 
-            EndsWith(50);
+            AssertOutro(50);
         }
 
         static ObjectSequence Signs(string name, Transform parent, int shown)
@@ -466,15 +466,6 @@ namespace Clasa2.Tests
         {
             good = Clip("good");
             bad = Clip("bad");
-        }
-
-        static int Played(string clip) =>
-            SoundManager.getInstance().GetComponents<AudioSource>().Count(s => s.clip.name == clip);
-
-        static void EndsWith(int score)
-        {
-            Assert.Equal(score, Clasa2ScoreHolder.LastScore);
-            Assert.Equal("Outro", SceneManager.GetActiveScene().name);
         }
     }
 }

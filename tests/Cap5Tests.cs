@@ -15,6 +15,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
+using static Clasa2.Tests.SceneHelpers;
+
 namespace Clasa2.Tests
 {
     public class Cap5Tests
@@ -55,7 +57,7 @@ namespace Clasa2.Tests
             ObjectSequence wrong = game.snowballs.First(b => b != right);
             Player.Click(wrong.gameObject);
             Player.Click(right.gameObject);
-            Assert.Equal((1, 0), (Sounds("bad"), Sounds("good")));
+            Assert.Equal((1, 0), (Played("bad"), Played("good")));
             Assert.Equal("sad", game.zapaFace.CurrentChild.name);
             Player.Run(1f);
             Assert.False(wrong.gameObject.activeSelf);
@@ -70,7 +72,7 @@ namespace Clasa2.Tests
             Assert.NotEqual(word, game.words.CurrentChild);
             Player.Click(Snowball(game).gameObject);
             Player.Run(2f);
-            AssertEnd(50);
+            AssertOutro(50);
         }
 
         // The ball that carries the piece hidden from the shown word.
@@ -112,7 +114,7 @@ namespace Clasa2.Tests
             Player.Click(wrong[0].gameObject);
             Player.Click(wrong[0].gameObject);
             Player.Click(wrong[1].gameObject);
-            Assert.Equal((2, 0), (Sounds("bad"), Sounds("good")));
+            Assert.Equal((2, 0), (Played("bad"), Played("good")));
 
             Torch right = Torch(game, true);
             Player.Enter(right.gameObject);
@@ -125,7 +127,7 @@ namespace Clasa2.Tests
             Player.Run(3f);
             Player.Click(Torch(game, true).gameObject);
             Player.Run(2f);
-            AssertEnd(50);
+            AssertOutro(50);
         }
 
         // The torch whose shown letter starts the shown word.
@@ -159,10 +161,10 @@ namespace Clasa2.Tests
             });
             Player.Frame();
 
-            int result = Shown(game.firstTerm) * Shown(game.secondTerm);
+            int result = Number(game.firstTerm) * Number(game.secondTerm);
             Check(game, result - 1);
             Check(game, result - 1);
-            Assert.Equal(1, Sounds("bad"));
+            Assert.Equal(1, Played("bad"));
             Assert.Equal("sad", game.snowmanFace.CurrentChild.name);
             Assert.Equal("0", Scenes.ShownNumber(game.typer.display));
 
@@ -174,9 +176,9 @@ namespace Clasa2.Tests
             Player.Run(2.2f);
             Assert.All(game.buttonSequences, b => Assert.Equal(-5f, b.transform.position.y));
 
-            Check(game, Shown(game.firstTerm) * Shown(game.secondTerm));
+            Check(game, Number(game.firstTerm) * Number(game.secondTerm));
             Player.Run(4f);
-            AssertEnd(50);
+            AssertOutro(50);
         }
 
         static ObjectSequence[] Slots(Transform root, float x) =>
@@ -218,10 +220,10 @@ namespace Clasa2.Tests
             Player.Run(1.5f);
             Player.Click(wrong.gameObject);
             Player.Click(wrong.gameObject);
-            Assert.Equal((1, 0), (Sounds("bad"), Sounds("good")));
+            Assert.Equal((1, 0), (Played("bad"), Played("good")));
             Assert.False(asking.resultTerm.gameObject.activeSelf);
             Player.Click(right.gameObject);
-            Assert.Equal(Shown(asking.firstTerm) * Shown(asking.secondTerm), Shown(asking.resultTerm));
+            Assert.Equal(Number(asking.firstTerm) * Number(asking.secondTerm), Number(asking.resultTerm));
 
             Player.Run(1f);
             Assert.Equal(new[] { false, true }, game.pinguins.Select(p => p.bubble.activeSelf));
@@ -231,7 +233,7 @@ namespace Clasa2.Tests
             Assert.DoesNotContain(Object.FindObjectsOfType<Fish>(), f => !f.NumberDisplay.gameObject.activeSelf);
             Catch(game);
             Player.Run(1f);
-            AssertEnd(50);
+            AssertOutro(50);
         }
 
         // The fish that shows the asking penguin's result, and one that does not.
@@ -239,8 +241,8 @@ namespace Clasa2.Tests
         {
             Pinguin p = asking = game.pinguins.First(x => x.bubble.activeSelf);
             Fish[] fish = Object.FindObjectsOfType<Fish>().Where(f => f.NumberDisplay.gameObject.activeSelf).ToArray();
-            wrong = fish.First(f => Shown(f.NumberDisplay) != Shown(p.firstTerm) * Shown(p.secondTerm));
-            return fish.Single(f => Shown(f.NumberDisplay) == Shown(p.firstTerm) * Shown(p.secondTerm));
+            wrong = fish.First(f => Number(f.NumberDisplay) != Number(p.firstTerm) * Number(p.secondTerm));
+            return fish.Single(f => Number(f.NumberDisplay) == Number(p.firstTerm) * Number(p.secondTerm));
         }
 
         static void Catch(PinguinGame game)
@@ -277,7 +279,7 @@ namespace Clasa2.Tests
             SealBall right = Variant(game, true);
             Player.Click(Variant(game, false).gameObject);
             Player.Click(Variant(game, false).gameObject);
-            Assert.Equal((1, 0), (Sounds("bad"), Sounds("good")));
+            Assert.Equal((1, 0), (Played("bad"), Played("good")));
             Player.Click(right.gameObject);
             Player.Run(1f);
             Assert.True(hidden.transform.position == right.transform.position);
@@ -285,7 +287,7 @@ namespace Clasa2.Tests
             Player.Run(7f);
             Player.Click(Variant(game, true).gameObject);
             Player.Run(8f);
-            AssertEnd(50);
+            AssertOutro(50);
         }
 
         static SealBall Ball(Transform root, float x, float y)
@@ -338,7 +340,7 @@ namespace Clasa2.Tests
             Player.Click(wrong.gameObject);
             Player.Click(right.gameObject);
             Player.Click(right.gameObject);
-            Assert.Equal((1, 1), (Sounds("bad"), Sounds("good")));
+            Assert.Equal((1, 1), (Played("bad"), Played("good")));
             Player.Run(3f);
             Assert.Equal(right.transform, game.bear.transform.parent);
             Assert.All(game.iceberg, i => Assert.False(i.firstTerm.gameObject.activeSelf));
@@ -346,14 +348,14 @@ namespace Clasa2.Tests
             Player.Run(1f);
             Player.Click(Berg(game, true).gameObject);
             Player.Run(4f);
-            AssertEnd(50);
+            AssertOutro(50);
         }
 
         // The first iceberg whose shown product is, or is not, the bear's number.
         static Iceberg Berg(IcebergCalcGame game, bool right)
         {
-            int number = Shown(game.bear.CurrentChild.transform.GetChild(0).GetComponent<ObjectSequenceNumberDisplay>());
-            return game.iceberg.First(i => (Shown(i.firstTerm) * Shown(i.secondTerm) == number) == right);
+            int number = Number(game.bear.CurrentChild.transform.GetChild(0).GetComponent<ObjectSequenceNumberDisplay>());
+            return game.iceberg.First(i => (Number(i.firstTerm) * Number(i.secondTerm) == number) == right);
         }
 
         static void Clips(out AudioClip good, out AudioClip bad)
@@ -369,15 +371,5 @@ namespace Clasa2.Tests
             firstTermRange = new NumberRange(firstMin, firstMax),
             secondTermRange = new NumberRange(secondMin, secondMax)
         };
-
-        static int Shown(ObjectSequenceNumberDisplay display) => int.Parse(Scenes.ShownNumber(display));
-
-        static int Sounds(string clip) => SoundManager.getInstance().GetComponents<AudioSource>().Count(s => s.clip.name == clip);
-
-        static void AssertEnd(int score)
-        {
-            Assert.Equal(score, Clasa2ScoreHolder.LastScore);
-            Assert.Equal("Outro", SceneManager.GetActiveScene().name);
-        }
     }
 }

@@ -18,14 +18,6 @@ namespace Clasa2.Tests
             Player.Reset();
         }
 
-        static int Played(string clip) => SoundManager.getInstance().GetComponents<AudioSource>().Count(s => s.clip.name == clip);
-
-        static void AssertEnd(int score)
-        {
-            Assert.Equal("Outro", SceneManager.GetActiveScene().name);
-            Assert.Equal(score, Clasa2ScoreHolder.LastScore);
-        }
-
         [Fact]
         public void StarWordCompletesEachWordWithTheStarCarryingItsPiece()
         {
@@ -77,7 +69,7 @@ namespace Clasa2.Tests
                 Assert.True(hidden.activeSelf);
                 Player.Run(1f);
             }
-            AssertEnd(50);
+            AssertOutro(50);
         }
 
         [Fact]
@@ -132,7 +124,7 @@ namespace Clasa2.Tests
                     Assert.NotSame(robot, game.robots.CurrentChild);
                 }
             }
-            AssertEnd(75);
+            AssertOutro(75);
         }
 
         [Fact]
@@ -182,7 +174,7 @@ namespace Clasa2.Tests
                 Assert.Equal(right.Runway.position.x, game.rocket.transform.position.x, 3);
                 Player.Run(2f);
             }
-            AssertEnd(50);
+            AssertOutro(50);
         }
 
         [Fact]
@@ -236,7 +228,7 @@ namespace Clasa2.Tests
                 Assert.Equal(q == 4, !boy.activeSelf);
                 Player.Run(3.3f);
             }
-            AssertEnd(75);
+            AssertOutro(75);
         }
 
         [Fact]
@@ -282,7 +274,7 @@ namespace Clasa2.Tests
             Assert.False(game.answerBubbles[0].gameObject.activeSelf);
             Player.Run(2f);
             Assert.Equal(0f, game.children[kid].position.x);
-            AssertEnd(50);
+            AssertOutro(50);
         }
 
         [Fact]
@@ -342,7 +334,7 @@ namespace Clasa2.Tests
                 Assert.Equal(q + 1, Played("good"));
                 Player.Run(2f);
             }
-            AssertEnd(50);
+            AssertOutro(50);
         }
     }
 }

@@ -16,6 +16,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
+using static Clasa2.Tests.SceneHelpers;
+
 namespace Clasa2.Tests
 {
     public class Cap7Tests
@@ -25,17 +27,7 @@ namespace Clasa2.Tests
             Player.Reset();
         }
 
-        static int Played(string clip) => SoundManager.getInstance().GetComponents<AudioSource>().Count(s => s.clip.name == clip);
-
-        static void AssertEnded(int score)
-        {
-            Assert.Equal("Outro", SceneManager.GetActiveScene().name);
-            Assert.Equal(score, Clasa2ScoreHolder.LastScore);
-        }
-
         static string Shown(ObjectSequence sequence) => sequence.CurrentChild.name;
-
-        static int Number(ObjectSequenceNumberDisplay display) => int.Parse(Scenes.ShownNumber(display));
 
         [Fact]
         public void BeetleWordCountsARepeatedWrongLadybirdOnceAndFillsTheWord()
@@ -86,7 +78,7 @@ namespace Clasa2.Tests
             Assert.NotSame(right.transform.parent, Ladybird(game, true).transform.parent);
             Player.Click(Ladybird(game, true));
             Player.Run(1.2f);
-            AssertEnded(50);
+            AssertOutro(50);
         }
 
         /// <summary>The shown look of a ladybird whose group fits the shown word, or of one whose group does not.</summary>
@@ -142,7 +134,7 @@ namespace Clasa2.Tests
             SceneHelpers.Type(game.resultTyper.keyboard, (Number(game.firstTerm) / Number(game.secondTerm)).ToString());
             Player.Click(game.checkButton);
             Player.Run(2.1f);
-            AssertEnded(50);
+            AssertOutro(50);
         }
 
         [Fact]
@@ -187,7 +179,7 @@ namespace Clasa2.Tests
             }
 
             Assert.Equal(10, found.Distinct().Count());
-            AssertEnded(rounds == 3 ? 50 : 75);
+            AssertOutro(rounds == 3 ? 50 : 75);
         }
 
         static int DuckNumber(GameObject head) => Number(head.GetComponentInChildren<ObjectSequenceNumberDisplay>());
@@ -246,7 +238,7 @@ namespace Clasa2.Tests
 
             Player.Click(game.butterflies[Shown(game.sentences).StartsWith("s-au") ? 1 : 0]);
             Player.Run(3.6f);
-            AssertEnded(50);
+            AssertOutro(50);
         }
 
         [Fact]
@@ -295,7 +287,7 @@ namespace Clasa2.Tests
             Assert.Equal(1f, game.BirdOnBranch.CurrentChild.GetComponent<SpriteRenderer>().color.a);
             Player.Click(House(game, true).gameObject);
             Player.Run(2.1f);
-            AssertEnded(50);
+            AssertOutro(50);
         }
 
         /// <summary>Two bird looks, each showing a one-digit number.</summary>
@@ -354,7 +346,7 @@ namespace Clasa2.Tests
             Assert.Null(exercise.Find("result(Clone)"));
             Player.Click(game.keys[OwlAnswer(game)].gameObject);
             Player.Run(1.3f);
-            AssertEnded(50);
+            AssertOutro(50);
         }
 
         /// <summary>The answer to the shown exercise, worked out from its kind and its numbers.</summary>

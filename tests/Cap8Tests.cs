@@ -324,15 +324,5 @@ namespace Clasa2.Tests
             game.GetType().GetField("goodFXClip").SetValue(game, Clip("good"));
             game.GetType().GetField("badFXClip").SetValue(game, Clip("bad"));
         }
-
-        static int Number(ObjectSequenceNumberDisplay display) => int.Parse(Scenes.ShownNumber(display));
-
-        static int Played(string clip) => SoundManager.getInstance().GetComponents<AudioSource>().Count(s => s.clip.name == clip);
-
-        static void AssertOutro(int score)
-        {
-            Assert.Equal("Outro", SceneManager.GetActiveScene().name);
-            Assert.Equal(score, Clasa2ScoreHolder.LastScore);
-        }
     }
 }

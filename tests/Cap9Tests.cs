@@ -16,6 +16,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
+using static Clasa2.Tests.SceneHelpers;
+
 namespace Clasa2.Tests
 {
     public class Cap9Tests
@@ -61,7 +63,7 @@ namespace Clasa2.Tests
             Assert.Equal(result + "+1", Typed(game));
             Player.Click(game.checkButton);
             Player.Click(game.checkButton);
-            Assert.Equal(1, Sounds("bad"));
+            Assert.Equal(1, Played("bad"));
             Keys(game, "DELETE", "DELETE");
             Assert.Equal(result.ToString(), Typed(game));
             Assert.True(game.calcController.blinker.gameObject.activeSelf);
@@ -72,7 +74,7 @@ namespace Clasa2.Tests
             Keys(game, (result + 1).ToString(), "SUBTRACT", "1");
             Assert.False(game.calcController.blinker.gameObject.activeSelf);
             Player.Click(game.checkButton);
-            Assert.Equal(2, Sounds("good"));
+            Assert.Equal(2, Played("good"));
             Player.Run(0.6f);
 
             AssertOutro(50);
@@ -97,7 +99,7 @@ namespace Clasa2.Tests
             int more = Shapes(-4f) - Shapes(4f);
             SceneHelpers.Type(game.keyboard, (more + 1).ToString());
             SceneHelpers.Type(game.keyboard, (more + 1).ToString());
-            Assert.Equal(1, Sounds("bad"));
+            Assert.Equal(1, Played("bad"));
             Assert.Equal("sad", game.character.CurrentChild.name);
             SceneHelpers.Type(game.keyboard, more.ToString());
             Assert.Equal("happy", game.character.CurrentChild.name);
@@ -161,7 +163,7 @@ namespace Clasa2.Tests
             Assert.Equal("calm", game.aladin.CurrentChild.name);
             Player.Click(AskedShape(game));
             Player.Click(cell);
-            Assert.Equal(1, Sounds("bad"));
+            Assert.Equal(1, Played("bad"));
             Player.Run(1.2f);
 
             AssertOutro(50);
@@ -184,7 +186,7 @@ namespace Clasa2.Tests
             string wrong = Signs.First(s => s != Gap(game).sign);
             Answer(game, wrong);
             Answer(game, wrong);
-            Assert.Equal(1, Sounds("bad"));
+            Assert.Equal(1, Played("bad"));
             for (int gap = 0; gap < 4; gap++)
             {
                 PunctuationPlaceHolder asked = Gap(game);
@@ -204,14 +206,6 @@ namespace Clasa2.Tests
             typeof(T).GetField("starsFX")?.SetValue(g, Scenes.Effect<ParticleSystemCleaner>("stars"));
             scene(g);
         });
-
-        static int Sounds(string clip) => SoundManager.getInstance().GetComponents<AudioSource>().Count(s => s.clip.name == clip);
-
-        static void AssertOutro(int score)
-        {
-            Assert.Equal(score, Clasa2ScoreHolder.LastScore);
-            Assert.Equal("Outro", SceneManager.GetActiveScene().name);
-        }
 
         static void Keys(GhostShapeCalcGame game, params string[] keys)
         {

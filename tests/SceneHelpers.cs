@@ -1,7 +1,11 @@
 using System;
+using System.Linq;
 using Clasa2.Example;
+using EduUtils.Sound;
+using EduUtils.Visual;
 using MathUtil;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 // The stand-in engine is static, so tests run one at a time.
@@ -56,6 +60,25 @@ namespace Clasa2.Tests
             }
             foreach (char c in text)
                 Player.Click(keyboard.transform.Find(c.ToString()).gameObject);
+        }
+
+        /// <summary>
+        /// How many times a clip has played since the sound manager last cleaned up.
+        /// </summary>
+        public static int Played(string clip) => SoundManager.getInstance().GetComponents<AudioSource>().Count(s => s.clip.name == clip);
+
+        /// <summary>
+        /// The number as the pupil reads it off a display.
+        /// </summary>
+        public static int Number(ObjectSequenceNumberDisplay display) => int.Parse(Scenes.ShownNumber(display));
+
+        /// <summary>
+        /// The game has ended: Outro is loaded, with the score its mistakes give.
+        /// </summary>
+        public static void AssertOutro(int score)
+        {
+            Assert.Equal("Outro", SceneManager.GetActiveScene().name);
+            Assert.Equal(score, Clasa2ScoreHolder.LastScore);
         }
     }
 }
