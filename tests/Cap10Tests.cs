@@ -27,12 +27,6 @@ namespace Clasa2.Tests
             Player.Reset();
         }
 
-        static void Clips(out AudioClip good, out AudioClip bad)
-        {
-            good = SceneHelpers.Clip("good");
-            bad = SceneHelpers.Clip("bad");
-        }
-
         static SimpleCalcGenerator Calcs(bool multiply, NumberRange first, NumberRange second, NumberRange result) => new SimpleCalcGenerator
         {
             useAddition = false,

@@ -340,10 +340,5 @@ namespace Clasa2.Tests
             return display;
         }
 
-        static void Clips(out AudioClip good, out AudioClip bad)
-        {
-            good = SceneHelpers.Clip("good");
-            bad = SceneHelpers.Clip("bad");
-        }
     }
 }

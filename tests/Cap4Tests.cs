@@ -40,7 +40,7 @@ namespace Clasa2.Tests
                 Scenes.Sprite(q.ToString(), sentence.transform).AddComponent<QuestionFrame>().question = q;
             BrownieQuestions game = Build<BrownieQuestions>("Cap4_Game1", g =>
             {
-                Sounds(out g.goodFXClip, out g.badFXClip);
+                Clips(out g.goodFXClip, out g.badFXClip);
                 g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars");
                 g.sentencePrefab = sentences.AddComponent<ObjectSequence>();
                 g.bubbleQuestions = new ObjectSequence[2];
@@ -88,7 +88,7 @@ namespace Clasa2.Tests
         {
             LoanToTensGame game = Build<LoanToTensGame>("Cap4_Game2", g =>
             {
-                Sounds(out g.goodFXClip, out g.badFXClip);
+                Clips(out g.goodFXClip, out g.badFXClip);
                 g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars");
                 g.calcGenerator = Carrying();
                 g.firstTerm = Scenes.NumberDisplay("first", 2, g.transform);
@@ -145,7 +145,7 @@ namespace Clasa2.Tests
         {
             BulbsWordGame game = Build<BulbsWordGame>("Cap4_Game3", g =>
             {
-                Sounds(out g.goodFXClip, out g.badFXClip);
+                Clips(out g.goodFXClip, out g.badFXClip);
                 g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars");
                 g.bulbPrefab = Bulb(Player.Prefab("bulb"));
                 g.questionBulbs = new[] { Bulb(Scenes.Make("î", g.transform)), Bulb(Scenes.Make("â", g.transform)) };
@@ -217,7 +217,7 @@ namespace Clasa2.Tests
         {
             SantaCalcGame game = Build<SantaCalcGame>("Cap4_Game4", g =>
             {
-                Sounds(out g.goodFXClip, out g.badFXClip);
+                Clips(out g.goodFXClip, out g.badFXClip);
                 g.clickFXClip = Clip("click");
                 g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars");
                 g.calcGenerator = Carrying();
@@ -248,7 +248,7 @@ namespace Clasa2.Tests
         {
             ExclamationSymbolGame game = Build<ExclamationSymbolGame>("Cap4_Game5", g =>
             {
-                Sounds(out g.goodFXClip, out g.badFXClip);
+                Clips(out g.goodFXClip, out g.badFXClip);
                 g.spofFX = Scenes.Effect<ParticleSystemCleaner>("spof");
                 g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars", 1f);
                 g.brownie = Scenes.Sequence("brownie", g.transform, "brownie0", "brownie1");
@@ -297,7 +297,7 @@ namespace Clasa2.Tests
         {
             HandbellCalcGame game = Build<HandbellCalcGame>("Cap4_Game6", g =>
             {
-                Sounds(out g.goodFXClip, out g.badFXClip);
+                Clips(out g.goodFXClip, out g.badFXClip);
                 g.clickFXClip = Clip("click");
                 g.bellFXClip = Clip("bell");
                 g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars");
@@ -371,7 +371,7 @@ namespace Clasa2.Tests
             string[] types = { "DINTR_O", "DINTR_UN", "INTR_O", "INTR_UN" };
             SentenceWordLack game = Build<SentenceWordLack>("Cap4_Game7", g =>
             {
-                Sounds(out g.goodFXClip, out g.badFXClip);
+                Clips(out g.goodFXClip, out g.badFXClip);
                 g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars");
                 g.frames = types.Select((type, i) =>
                 {
@@ -420,7 +420,7 @@ namespace Clasa2.Tests
         {
             TextPunctuationMarks game = Build<TextPunctuationMarks>("Cap4_Game8", g =>
             {
-                Sounds(out g.goodFXClip, out g.badFXClip);
+                Clips(out g.goodFXClip, out g.badFXClip);
                 g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars");
                 g.imageSequence = Scenes.Sequence("pictures", g.transform, "picture0", "picture1");
                 g.txtSequence = Scenes.Sequence("texts", g.transform, "text0", "text1");
@@ -462,10 +462,5 @@ namespace Clasa2.Tests
             return signs;
         }
 
-        static void Sounds(out AudioClip good, out AudioClip bad)
-        {
-            good = Clip("good");
-            bad = Clip("bad");
-        }
     }
 }

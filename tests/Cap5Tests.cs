@@ -358,12 +358,6 @@ namespace Clasa2.Tests
             return game.iceberg.First(i => (Number(i.firstTerm) * Number(i.secondTerm) == number) == right);
         }
 
-        static void Clips(out AudioClip good, out AudioClip bad)
-        {
-            good = SceneHelpers.Clip("good");
-            bad = SceneHelpers.Clip("bad");
-        }
-
         static SimpleCalcGenerator Times(int firstMin, int firstMax, int secondMin, int secondMax) => new SimpleCalcGenerator
         {
             useAddition = false,

@@ -21,6 +21,12 @@ namespace Clasa2.Tests
     {
         public static AudioClip Clip(string name) => new AudioClip { name = name };
 
+        public static void Clips(out AudioClip good, out AudioClip bad)
+        {
+            good = Clip("good");
+            bad = Clip("bad");
+        }
+
         /// <summary>
         /// Builds T on an inactive object, so that its Awake and Start see what configure sets, as
         /// they would see a scene's values.
