@@ -19,7 +19,11 @@ namespace UnityEngine
     {
         public bool isTrigger { get; set; }
 
-        public Bounds bounds => WorldBounds(new Vector3(-0.5f, -0.5f), new Vector3(0.5f, 0.5f));
+        public Bounds bounds => WorldBounds(LocalMin, LocalMax);
+
+        // The collider's rectangle in its own space: a unit square unless a box says otherwise.
+        internal virtual Vector3 LocalMin => new Vector3(-0.5f, -0.5f);
+        internal virtual Vector3 LocalMax => new Vector3(0.5f, 0.5f);
 
         // The box around the local rectangle's corners after the transform's scale, turn and place.
         internal Bounds WorldBounds(Vector3 localMin, Vector3 localMax)
@@ -43,7 +47,8 @@ namespace UnityEngine
         public Vector2 size { get; set; } = new Vector2(1f, 1f);
         public Vector2 offset { get; set; }
 
-        public new Bounds bounds => WorldBounds(new Vector3(offset.x - size.x / 2, offset.y - size.y / 2), new Vector3(offset.x + size.x / 2, offset.y + size.y / 2));
+        internal override Vector3 LocalMin => new Vector3(offset.x - size.x / 2, offset.y - size.y / 2);
+        internal override Vector3 LocalMax => new Vector3(offset.x + size.x / 2, offset.y + size.y / 2);
     }
 
     public sealed class Collision2D
@@ -91,12 +96,10 @@ namespace UnityEngine
 
         // A ray with no direction is a hit test at its origin.
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) =>
-            new RaycastHit2D { collider = Colliders().FirstOrDefault(c => Box(c).Contains(origin)) };
+            new RaycastHit2D { collider = Colliders().FirstOrDefault(c => c.bounds.Contains(origin)) };
 
         static IEnumerable<Collider2D> Colliders() =>
             Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Collider2D>()).Where(c => c.enabled);
-
-        static Bounds Box(Collider2D c) => c is BoxCollider2D box ? box.bounds : c.bounds;
 
         internal static void Reset() => contacts.Clear();
 
@@ -121,7 +124,7 @@ namespace UnityEngine
                     foreach (Collider2D other in colliders)
                         if (BodyOf(other) != body) Touch(body, own, other);
             }
-            contacts.RemoveWhere(pair => pair.Item1 == null || pair.Item2 == null || !Box(pair.Item1).Intersects(Box(pair.Item2)));
+            contacts.RemoveWhere(pair => pair.Item1 == null || pair.Item2 == null || !pair.Item1.bounds.Intersects(pair.Item2.bounds));
         }
 
         static Rigidbody2D BodyOf(Collider2D c)
@@ -137,7 +140,7 @@ namespace UnityEngine
         // A new overlap sends the trigger or collision message to both sides; a collision also stops the body at the other's edge.
         static void Touch(Rigidbody2D body, Collider2D own, Collider2D other)
         {
-            Bounds a = Box(own), b = Box(other);
+            Bounds a = own.bounds, b = other.bounds;
             if (!a.Intersects(b) || !contacts.Add((own, other))) return;
             if (own.isTrigger || other.isTrigger)
             {
