@@ -92,7 +92,7 @@ namespace Clasa2.Example
             VirtualRevista revista = Make("revista", root.transform).AddComponent<VirtualRevista>();
             revista.pageNumberField = Make("page", root.transform).AddComponent<InputField>();
             revista.pageNumberField.text = "0";
-            revista.maxPageToDisplayInDemo = 20;
+            revista.maxPageToDisplayInDemo = 52;
             BuyBox buyBox = Make("buyBox", root.transform).AddComponent<BuyBox>();
             buyBox.codePanel = Make("code", buyBox.transform);
             buyBox.questionPanel = Make("question", buyBox.transform);

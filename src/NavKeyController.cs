@@ -130,8 +130,7 @@ public class NavKeyController : MonoBehaviour
         {
             int curPageNumber = int.Parse(v_Revista.pageNumberField.text);
 
-            // nextChapterIndex is compared with a page limit here, although it is a chapter index.
-            if (curPageNumber >= v_Revista.maxPageToDisplayInDemo || nextChapterIndex >= v_Revista.maxPageToDisplayInDemo)
+            if (curPageNumber >= v_Revista.maxPageToDisplayInDemo || chapterPages[Math.Min(nextChapterIndex, chapterPages.Length - 1)] >= v_Revista.maxPageToDisplayInDemo)
             {
                 v_Revista.BlockPreview = true;
 

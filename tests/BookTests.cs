@@ -81,10 +81,10 @@ namespace Clasa2.Tests
         [Fact]
         public void TheDocumentaryButtonSetsUpTheVideoAndOpensThePlayer()
         {
-            TurnTo(52);
+            TurnTo(36);
             Player.Click(Scenes.Book.documentaryButton);
 
-            Assert.Equal("Documentar_Cap4.mp4", MovieConfig.Current.movieFile);
+            Assert.Equal("Documentar_Cap3.mp4", MovieConfig.Current.movieFile);
             Assert.Equal(Scenes.BookScene, MovieConfig.Current.endScene);
             Assert.Equal("VideoPlayer", SceneManager.GetActiveScene().name);
         }
@@ -92,11 +92,11 @@ namespace Clasa2.Tests
         [Fact]
         public void PastTheDemoLimitTheBuyBoxAsksAndThePreviewIsBlocked()
         {
-            TurnTo(4);
+            TurnTo(44);
             Assert.False(Scenes.Book.buyBox.gameObject.activeSelf);
             Assert.False(Scenes.Book.revista.BlockPreview);
 
-            TurnTo(20);
+            TurnTo(52);
             Assert.True(Scenes.Book.buyBox.gameObject.activeSelf);
             Assert.True(Scenes.Book.buyBox.questionPanel.activeSelf);
             Assert.False(Scenes.Book.buyBox.codePanel.activeSelf);
@@ -107,23 +107,29 @@ namespace Clasa2.Tests
         public void ChapterKeysJumpToChapterStartsAndSwitchOffAtTheEnds()
         {
             NavKeyController keys = Scenes.NavKeys;
-            keys.v_Revista.maxPageToDisplayInDemo = 1000;
             GameObject next = keys.chapterKeyButtons[0].gameObject, back = keys.chapterKeyButtons[1].gameObject;
 
             Player.Click(next);
-            Assert.Equal(4, keys.v_Revista.CurrentPage);
+            Assert.Equal("4", keys.v_Revista.pageNumberField.text);
             Assert.False(keys.chapterKeyButtons[1].interactable);
             Player.Click(next);
-            Assert.Equal(20, keys.v_Revista.CurrentPage);
+            Assert.Equal("20", keys.v_Revista.pageNumberField.text);
             Assert.Equal("Cap2_Game2", Scenes.Book.currentChapterDefinition.games[0]);
 
             // From a page inside a chapter, next opens the following chapter and back its own start.
             keys.v_Revista.pageNumberField.text = "25";
             Player.Click(next);
-            Assert.Equal(36, keys.v_Revista.CurrentPage);
+            Assert.Equal("36", keys.v_Revista.pageNumberField.text);
             keys.v_Revista.pageNumberField.text = "40";
             Player.Click(back);
-            Assert.Equal(36, keys.v_Revista.CurrentPage);
+            Assert.Equal("36", keys.v_Revista.pageNumberField.text);
+            Assert.False(Scenes.Book.buyBox.gameObject.activeSelf);
+
+            // The next chapter starts at the demo limit: the purchase question comes and the page stays.
+            Player.Click(next);
+            Assert.Equal("36", keys.v_Revista.pageNumberField.text);
+            Assert.Equal("Cap3_Game1", Scenes.Book.currentChapterDefinition.games[0]);
+            Assert.True(Scenes.Book.buyBox.questionPanel.activeSelf && Scenes.Book.buyBox.gameObject.activeSelf);
 
             keys.v_Revista.pageNumberField.text = "148";
             Assert.False(keys.chapterKeyButtons[0].interactable);
@@ -131,7 +137,7 @@ namespace Clasa2.Tests
 
             keys.DetailedView.SetActive(true);
             Player.Click(back);
-            Assert.Equal(36, keys.v_Revista.CurrentPage);
+            Assert.Equal("148", keys.v_Revista.pageNumberField.text);
             Assert.False(keys.v_Revista.pageNumberField.interactable);
         }
     }
@@ -171,8 +177,8 @@ namespace Clasa2.Tests
             Assert.All(Scenes.Menu.booksUnits[1].elements, u => Assert.Equal(-3f, u.transform.localPosition.y, 3));
         }
 
-        [Fact]
-        public void TheChapterScreenOpensIntroWithTheChosenGameAndOutroBringsItBack()
+        /// <summary>The chapter screen with two games, and Intro and Outro set for it.</summary>
+        static Clasa2CapitolInterface OpenChapterScreen()
         {
             SceneManager.sceneLoaded += (scene, mode) =>
             {
@@ -189,8 +195,13 @@ namespace Clasa2.Tests
             };
             Navigator.getInstance().LoadLevel("Capitole");
             Player.Run(0.1f);
+            return GameObject.FindObjectsOfType<Clasa2CapitolInterface>()[0];
+        }
 
-            Player.Click(GameObject.FindObjectsOfType<Clasa2CapitolInterface>()[0].gameButtons[1]);
+        [Fact]
+        public void TheChapterScreenOpensIntroWithTheChosenGameAndOutroBringsItBack()
+        {
+            Player.Click(OpenChapterScreen().gameButtons[1]);
             Player.Run(0.1f);
             Assert.Equal(1, CapitolInterface_Data.chapterIndex);
             Assert.Equal(Scenes.AbacusScene, Scenes.Intro.imageSequence.CurrentChild.name);
@@ -200,6 +211,19 @@ namespace Clasa2.Tests
             Navigator.getInstance().LoadLevel("Outro");
             Player.Run(0.1f);
             Player.Click(Scenes.Outro.nextButton);
+            Assert.Equal("Capitole", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void TheCloseButtonTakesAGameOpenedFromTheChapterScreenBackThere()
+        {
+            Player.Click(OpenChapterScreen().gameButtons[0]);
+            Player.Run(0.1f);
+            Player.Click(Scenes.Intro.nextButton);
+            Player.Run(0.1f);
+            Assert.Equal("Cap1_Game3", SceneManager.GetActiveScene().name);
+
+            Player.Click(Scenes.Sprite("close").AddComponent<GameCloseButton>().gameObject);
             Assert.Equal("Capitole", SceneManager.GetActiveScene().name);
         }
 

@@ -36,6 +36,7 @@ namespace EduUtils.Interface.CapitolInterface
             CapitolInterface_Data.imageName = target.name;
             CapitolInterface_Data.fullName = target.name;
             CapitolInterface_Data.chapterIndex = chapterIndex;
+            Clasa2_DataHolder.lastSceneName = capitolScene;
             Navigator.getInstance().LoadLevel("Intro");
         }
 

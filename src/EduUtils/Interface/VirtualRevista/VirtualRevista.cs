@@ -17,11 +17,8 @@ namespace EduUtils.Interface.VirtualRevista
         public event Action<int> PageChanged;
         public event Action<bool> DetailedViewEnabled;
 
-        public int CurrentPage { get; private set; }
-
         public void LoadPage(int page)
         {
-            CurrentPage = page;
             PageChanged?.Invoke(page);
         }
     }
