@@ -251,6 +251,28 @@ namespace Clasa2.Tests
             AssertOutro(50);
         }
 
+        [Fact]
+        public void GrapesShowEveryDigitOfAThreeDigitSumRetypedAfterAWrongOne()
+        {
+            GrapesCalcGame game = SceneHelpers.Build<GrapesCalcGame>("Cap3_Game12", g =>
+            {
+                SumScene(g, "DELETE");
+                g.calcGenerator = new SimpleCalcGenerator { firstTermRange = new NumberRange(50, 59), secondTermRange = new NumberRange(50, 59), resultRange = new NumberRange(100, 109) };
+                g.toAsk = 1;
+            });
+            Player.Frame();
+
+            // The wrong sum leaves a tens digit other than the right sum's 0.
+            TypeSum(game, 10);
+            Player.Click(game.checkButton);
+            int sum = TypeSum(game, 0);
+            Assert.Equal(sum, Number(game.resultTerm));
+            Assert.All(game.resultTerm.numbers, n => Assert.Equal(1f, n.CurrentChild.GetComponent<SpriteRenderer>().color.a));
+            Player.Click(game.checkButton);
+            Player.Run(0.6f);
+            AssertOutro(0);
+        }
+
         // The sum games' shared scene: terms, a three-digit result, keyboard, check button, blinkers.
         static void SumScene(dynamic game, string eraseKey)
         {

@@ -254,24 +254,7 @@ namespace Clasa2.Tests
         [Fact]
         public void UnknownSealTakesTheBallWithTheMissingFactor()
         {
-            UnknownSealGame game = SceneHelpers.Build<UnknownSealGame>("Cap5_Game5", g =>
-            {
-                Transform root = g.transform;
-                Clips(out g.goodFXClip, out g.badFXClip);
-                g.firstTerm = Ball(root, -4f, 2f);
-                g.secondTerm = Ball(root, 0f, 2f);
-                g.resultTerm = Ball(root, 4f, 2f);
-                SealBall times = Ball(root, -2f, 2f);
-                SealBall equal = Ball(root, 2f, 2f);
-                times.isMultiply = equal.isEqual = true;
-                g.calcBalls = new[] { g.firstTerm, times, g.secondTerm, equal, g.resultTerm };
-                g.answerVariants = Enumerable.Range(0, 4).Select(i => Ball(root, i * 2f - 3f, -3f)).ToArray();
-                g.seal = Scenes.Sequence("seal", root, "left", "right");
-                foreach (GameObject s in g.seal.children)
-                    Scenes.Make("nose", s.transform, 0f, 3f);
-                g.calcGen = Times(2, 9, 2, 9);
-                g.toAsk = 2;
-            });
+            UnknownSealGame game = SealScene(Times(2, 9, 2, 9), 2);
             Player.Frame();
 
             SealBall hidden = new[] { game.firstTerm, game.secondTerm }.Single(b => Shown(b) == "");
@@ -288,6 +271,42 @@ namespace Clasa2.Tests
             Player.Click(Variant(game, true).gameObject);
             Player.Run(8f);
             AssertOutro(50);
+        }
+
+        [Fact]
+        public void UnknownSealOffersFourBallsWhenTheHiddenFactorIsPastTheFirstTermsRange()
+        {
+            // At 4 x 9 the 9 is hidden, and the balls' close numbers come from the first term's 2..6.
+            UnknownSealGame game = SealScene(Times(2, 6, 9, 9), 5);
+            Player.Frame();
+            for (int question = 0; question < 5; question++)
+            {
+                Player.Click(Variant(game, true).gameObject);
+                Player.Run(8f);
+            }
+            AssertOutro(100);
+        }
+
+        static UnknownSealGame SealScene(SimpleCalcGenerator calcGen, int toAsk)
+        {
+            return SceneHelpers.Build<UnknownSealGame>("Cap5_Game5", g =>
+            {
+                Transform root = g.transform;
+                Clips(out g.goodFXClip, out g.badFXClip);
+                g.firstTerm = Ball(root, -4f, 2f);
+                g.secondTerm = Ball(root, 0f, 2f);
+                g.resultTerm = Ball(root, 4f, 2f);
+                SealBall times = Ball(root, -2f, 2f);
+                SealBall equal = Ball(root, 2f, 2f);
+                times.isMultiply = equal.isEqual = true;
+                g.calcBalls = new[] { g.firstTerm, times, g.secondTerm, equal, g.resultTerm };
+                g.answerVariants = Enumerable.Range(0, 4).Select(i => Ball(root, i * 2f - 3f, -3f)).ToArray();
+                g.seal = Scenes.Sequence("seal", root, "left", "right");
+                foreach (GameObject s in g.seal.children)
+                    Scenes.Make("nose", s.transform, 0f, 3f);
+                g.calcGen = calcGen;
+                g.toAsk = toAsk;
+            });
         }
 
         static SealBall Ball(Transform root, float x, float y)

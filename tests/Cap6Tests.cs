@@ -191,7 +191,6 @@ namespace Clasa2.Tests
                 g.secondTerm = Scenes.NumberDisplay("second", 2, g.transform);
                 g.resultTerm = Scenes.Make("result", g.transform).AddComponent<MathNumberTyper>();
                 g.resultTerm.keyboard = g.keyboard;
-                g.resultTerm.canType = true;
                 g.cQuestion = Scenes.Sequence("question", g.transform, "casca_q", "costum_q", "cizme_q", "manusi_q");
                 g.clothesOnBoys = Scenes.Make("clothes", g.transform).AddComponent<Games.Cap6.Game4.AstronautClothes>();
                 Transform clothes = g.clothesOnBoys.transform;

@@ -32,32 +32,7 @@ namespace Clasa2.Tests
         [Fact]
         public void BeetleWordCountsARepeatedWrongLadybirdOnceAndFillsTheWord()
         {
-            string[] groups = { "ce", "ci", "ge" };
-            BeetleWordGame game = SceneHelpers.Build<BeetleWordGame>("game", g =>
-            {
-                g.goodFXClip = SceneHelpers.Clip("good");
-                g.badFXClip = SceneHelpers.Clip("bad");
-                g.starsFX = Scenes.Effect<ParticleSystemEvent>("stars");
-                g.toAsk = 2;
-                g.awakenedSprites = new[] { new Sprite(), new Sprite() };
-                // Each word is named after its missing group; its one variant shows the gap, then the
-                // whole word with the found group in its slot.
-                g.words = Scenes.Sequence("words", null, groups);
-                foreach (GameObject word in g.words.children)
-                {
-                    word.AddComponent<ObjectSequence>();
-                    GameObject variant = Scenes.Make("variant", word.transform);
-                    Scenes.Sprite("gap", variant.transform);
-                    Scenes.Sequence("slot", Scenes.Sprite("correct", variant.transform).transform, groups);
-                }
-                g.lady_birds = new ObjectSequence[2];
-                for (int i = 0; i < 2; i++)
-                {
-                    g.lady_birds[i] = Scenes.Sequence("ladybird" + i, null, "look0", "look1");
-                    foreach (GameObject look in g.lady_birds[i].children)
-                        Scenes.Sequence("groups", look.transform, groups);
-                }
-            });
+            BeetleWordGame game = BeetleScene(2);
             Player.Frame();
 
             GameObject wrong = Ladybird(game, false);
@@ -79,6 +54,49 @@ namespace Clasa2.Tests
             Player.Click(Ladybird(game, true));
             Player.Run(1.2f);
             AssertOutro(50);
+        }
+
+        [Fact]
+        public void BeetleWordAskedMoreThanItsWordsStillGivesTheRightGroupToALadybird()
+        {
+            BeetleWordGame game = BeetleScene(6);
+            Player.Frame();
+            for (int question = 0; question < 6; question++)
+            {
+                Player.Click(Ladybird(game, true));
+                Player.Run(3f);
+            }
+            AssertOutro(100);
+        }
+
+        static BeetleWordGame BeetleScene(int toAsk)
+        {
+            string[] groups = { "ce", "ci", "ge", "gi" };
+            return SceneHelpers.Build<BeetleWordGame>("game", g =>
+            {
+                g.goodFXClip = SceneHelpers.Clip("good");
+                g.badFXClip = SceneHelpers.Clip("bad");
+                g.starsFX = Scenes.Effect<ParticleSystemEvent>("stars");
+                g.toAsk = toAsk;
+                g.awakenedSprites = new[] { new Sprite(), new Sprite() };
+                // Each word is named after its missing group; its one variant shows the gap, then the
+                // whole word with the found group in its slot.
+                g.words = Scenes.Sequence("words", null, groups);
+                foreach (GameObject word in g.words.children)
+                {
+                    word.AddComponent<ObjectSequence>();
+                    GameObject variant = Scenes.Make("variant", word.transform);
+                    Scenes.Sprite("gap", variant.transform);
+                    Scenes.Sequence("slot", Scenes.Sprite("correct", variant.transform).transform, groups);
+                }
+                g.lady_birds = new ObjectSequence[2];
+                for (int i = 0; i < 2; i++)
+                {
+                    g.lady_birds[i] = Scenes.Sequence("ladybird" + i, null, "look0", "look1");
+                    foreach (GameObject look in g.lady_birds[i].children)
+                        Scenes.Sequence("groups", look.transform, groups);
+                }
+            });
         }
 
         /// <summary>The shown look of a ladybird whose group fits the shown word, or of one whose group does not.</summary>

@@ -12,7 +12,7 @@ namespace MathUtil
         public MathKeyboard keyboard;
         public ObjectSequenceNumberDisplay display;
         public int maxDigits = 2;
-        public bool canType = false;
+        public bool canType = true;
 
         private string typed = "";
 

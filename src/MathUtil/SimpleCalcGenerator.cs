@@ -76,7 +76,7 @@ namespace MathUtil
         public static List<int> GenerateCloseNumbers(int value, NumberRange range, int count)
         {
             List<int> close = new List<int>();
-            for (int distance = 1; close.Count < count && distance <= range.max - range.min; distance++)
+            for (int distance = 1; close.Count < count && distance <= System.Math.Max(value - range.min, range.max - value); distance++)
             {
                 List<int> ring = new List<int>();
                 if (range.Contains(value - distance))

@@ -65,23 +65,21 @@ namespace EduUtils.GameUtil
 
         public int getRandom(bool resetWhenEmpty)
         {
-            if (!randomRule.hasNumbersLeft())
-            {
-                if (!resetWhenEmpty)
-                    return UnityEngine.Random.Range(min, max + 1);
-                randomRule.Reset();
-            }
-
             List<int> free = new List<int>();
-            for (int value = min; value <= max; value++)
+            if (randomRule.hasNumbersLeft() || resetWhenEmpty)
             {
-                if (!randomRule.IsBlocked(value))
-                    free.Add(value);
+                if (!randomRule.hasNumbersLeft())
+                    randomRule.Reset();
+                for (int value = min; value <= max; value++)
+                {
+                    if (!randomRule.IsBlocked(value))
+                        free.Add(value);
+                }
             }
-            if (free.Count == 0)
-                return UnityEngine.Random.Range(min, max + 1);
 
-            int drawn = free[UnityEngine.Random.Range(0, free.Count)];
+            // An empty pool with no reset, or a rule that blocks every value, draws from the whole
+            // range; every value handed out is recorded as the rule's last block.
+            int drawn = free.Count == 0 ? UnityEngine.Random.Range(min, max + 1) : free[UnityEngine.Random.Range(0, free.Count)];
             randomRule.addBlock(drawn);
             return drawn;
         }

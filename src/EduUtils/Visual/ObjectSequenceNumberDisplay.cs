@@ -42,6 +42,7 @@ namespace EduUtils.Visual
                 }
                 else
                 {
+                    seq.setCurrentChildIndex(0);
                     seq.gameObject.SetActive(false);
                 }
             }
