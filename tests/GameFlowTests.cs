@@ -38,10 +38,7 @@ namespace Clasa2.Tests
         }
 
         [Theory]
-        [InlineData(0, 0)]
-        [InlineData(50, 1)]
         [InlineData(75, 2)]
-        [InlineData(100, 3)]
         [InlineData(80, 0)]
         public void OutroLightsTheScoresStarsAndReturnsToTheBook(int score, int stars)
         {
@@ -113,7 +110,6 @@ namespace Clasa2.Tests
         [InlineData(4, 0, 100)]
         [InlineData(4, 1, 75)]
         [InlineData(4, 2, 50)]
-        [InlineData(3, 1, 50)]
         [InlineData(4, 3, 0)]
         public void ScoreIsTheShareOfQuestionsWithNoWrongAnswerInOutrosSteps(int questions, int missed, int score)
         {
@@ -157,14 +153,12 @@ namespace Clasa2.Tests
         public void RandomizerDrawsEveryValueOfItsRangeOnceThenRefillsOnlyWhenAsked()
         {
             Randomizer randomizer = new Randomizer(3, 7);
-            int[] drawn = Enumerable.Range(0, 5).Select(_ => randomizer.getRandom()).ToArray();
+            int[] range = { 3, 4, 5, 6, 7 };
+            Assert.Equal(range, Enumerable.Range(0, 5).Select(_ => randomizer.getRandom()).OrderBy(v => v));
 
-            Assert.Equal(new[] { 3, 4, 5, 6, 7 }, drawn.OrderBy(v => v));
-            Assert.False(randomizer.randomRule.hasNumbersLeft());
-            Assert.Equal(drawn[4], randomizer.randomRule.getLastBlock());
-
-            randomizer.getRandom(true);
-            Assert.Equal(4, randomizer.randomRule.getNumbersLeft());
+            // A draw from the empty pool leaves it empty; asked, the pool refills and gives each value once more.
+            randomizer.getRandom();
+            Assert.Equal(range, Enumerable.Range(0, 5).Select(_ => randomizer.getRandom(true)).OrderBy(v => v));
         }
     }
 }

@@ -23,17 +23,12 @@ namespace DG.Tweening
         {
             None,
             Move,
-            LocalMove,
-            Scale,
-            Fade
+            Scale
         }
 
         public AnimationType animationType;
         public Vector3 endValueV3;
-        public float endValueFloat;
         public float duration = 1f;
-        public float delay;
-        public Ease easeType = Ease.OutQuad;
         public int loops = 1;
         public LoopType loopType;
         public bool autoPlay = true;
@@ -44,12 +39,10 @@ namespace DG.Tweening
             switch (animationType)
             {
                 case AnimationType.Move: tween = transform.DOMove(endValueV3, duration); break;
-                case AnimationType.LocalMove: tween = transform.DOLocalMove(endValueV3, duration); break;
                 case AnimationType.Scale: tween = transform.DOScale(endValueV3, duration); break;
-                case AnimationType.Fade: tween = GetComponent<SpriteRenderer>().DOFade(endValueFloat, duration); break;
                 default: return;
             }
-            tween.SetEase(easeType).SetLoops(loops, loopType).SetDelay(delay);
+            tween.SetLoops(loops, loopType);
             tween.autoKill = autoKill;
             tween.playing = autoPlay;
         }

@@ -13,35 +13,30 @@ namespace DG.Tweening
 
     public enum PathMode
     {
-        Ignore,
         Full3D,
-        TopDown2D,
-        Sidescroller2D
+        TopDown2D
     }
 
     public enum RotateMode
     {
-        Fast,
-        FastBeyond360,
-        WorldAxisAdd,
         LocalAxisAdd
     }
 
     public static class ShortcutExtensions
     {
-        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) =>
+        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration) =>
             Tweener.Make(target, () => target.position, v => target.position = v, endValue, duration, Vector3.LerpUnclamped);
 
-        public static Tweener DOMoveX(this Transform target, float endValue, float duration, bool snapping = false) =>
+        public static Tweener DOMoveX(this Transform target, float endValue, float duration) =>
             Tweener.Make(target, () => target.position.x, v => target.position = new Vector3(v, target.position.y, target.position.z), endValue, duration, Tweener.Lerp);
 
         public static Tweener DOMoveY(this Transform target, float endValue, float duration, bool snapping = false) =>
             Tweener.Make(target, () => target.position.y, v => target.position = new Vector3(target.position.x, v, target.position.z), endValue, duration, Tweener.Lerp);
 
-        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) =>
+        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration) =>
             Tweener.Make(target, () => target.localPosition, v => target.localPosition = v, endValue, duration, Vector3.LerpUnclamped);
 
-        public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false) =>
+        public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration) =>
             Tweener.Make(target, () => target.localPosition.y, v => target.localPosition = new Vector3(target.localPosition.x, v, target.localPosition.z), endValue, duration, Tweener.Lerp);
 
         public static Tweener DOScale(this Transform target, float endValue, float duration) =>
@@ -51,14 +46,14 @@ namespace DG.Tweening
             Tweener.Make(target, () => target.localScale, v => target.localScale = v, endValue, duration, Vector3.LerpUnclamped);
 
         // Each axis turns the short way: from 0 to -5 is 5 degrees, not 355.
-        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) =>
+        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration) =>
             Tweener.Make(target, () => target.eulerAngles, v => target.eulerAngles = v, endValue, duration,
                 (a, b, t) => new Vector3(a.x + DeltaAngle(a.x, b.x) * t, a.y + DeltaAngle(a.y, b.y) * t, a.z + DeltaAngle(a.z, b.z) * t));
 
-        public static Tweener DOBlendableRotateBy(this Transform target, Vector3 byValue, float duration, RotateMode mode = RotateMode.Fast) =>
+        public static Tweener DOBlendableRotateBy(this Transform target, Vector3 byValue, float duration, RotateMode mode) =>
             Blendable(target, byValue, duration, turn => target.rotation = Quaternion.Mul(target.rotation, turn));
 
-        public static Tweener DOBlendableLocalRotateBy(this Transform target, Vector3 byValue, float duration, RotateMode mode = RotateMode.Fast) =>
+        public static Tweener DOBlendableLocalRotateBy(this Transform target, Vector3 byValue, float duration, RotateMode mode) =>
             Blendable(target, byValue, duration, turn => target.localRot = Quaternion.Mul(target.localRot, turn));
 
         public static Tweener DOShakePosition(this Transform target, float duration, float strength = 1f, int vibrato = 10, float randomness = 90f) =>
@@ -72,12 +67,12 @@ namespace DG.Tweening
             Around(target, duration, () => target.position, v => target.position = v,
                 (start, t) => Vector3.Add(start, Vector3.Mul(punch, Punch(t, vibrato))));
 
-        public static Tweener DOPunchRotation(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f) =>
+        public static Tweener DOPunchRotation(this Transform target, Vector3 punch, float duration, int vibrato = 10) =>
             Around(target, duration, () => target.eulerAngles, v => target.eulerAngles = v,
                 (start, t) => Vector3.Add(start, Vector3.Mul(punch, Punch(t, vibrato))));
 
         // Moves in a line to the end while hopping numJumps arcs of height jumpPower.
-        public static Tween DOJump(this Transform target, Vector3 endValue, float jumpPower, int numJumps, float duration, bool snapping = false) =>
+        public static Tween DOJump(this Transform target, Vector3 endValue, float jumpPower, int numJumps, float duration) =>
             Tweener.Make(target, () => target.position, v => target.position = v, endValue, duration, (a, b, t) =>
                 Vector3.Add(Vector3.LerpUnclamped(a, b, t), new Vector3(0f, jumpPower * Math.Abs((float)Math.Sin(Math.PI * t * Math.Max(numJumps, 1))), 0f)));
 
@@ -97,7 +92,7 @@ namespace DG.Tweening
             return tweener;
         }
 
-        public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(t => ReferenceEquals(t.target, target));
+        public static int DOKill(this Component target) => DOTween.Kill(t => ReferenceEquals(t.target, target));
 
         internal static float DeltaAngle(float from, float to)
         {
@@ -169,7 +164,7 @@ namespace DG.Tweening
 
     public static class DOTweenModuleUI
     {
-        public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration, bool snapping = false) =>
+        public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration) =>
             Tweener.Make(target, () => target.anchoredPosition.y, v => target.anchoredPosition = new Vector2(target.anchoredPosition.x, v), endValue, duration, Tweener.Lerp);
     }
 }

@@ -15,7 +15,6 @@ namespace DG.Tweening
         Linear,
         InCubic,
         OutQuad,
-        OutCubic,
         InOutCubic,
         OutSine,
         InOutSine,
@@ -243,7 +242,7 @@ namespace DG.Tweening
         public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration) =>
             Tweener.Make(null, () => getter(), v => setter(v), endValue, duration, Color.LerpUnclamped);
 
-        public static int KillAll(bool complete = false) => Kill(t => true);
+        public static int KillAll() => Kill(t => true);
 
         internal static int Kill(Func<Tween, bool> match)
         {
@@ -269,7 +268,6 @@ namespace DG.Tweening
             {
                 case Ease.Linear: return t;
                 case Ease.InCubic: return t * t * t;
-                case Ease.OutCubic: return 1f + (t - 1f) * (t - 1f) * (t - 1f);
                 case Ease.InOutCubic: return t < 0.5f ? 4f * t * t * t : 1f - (float)Math.Pow(-2f * t + 2f, 3) / 2f;
                 case Ease.OutSine: return (float)Math.Sin(t * Math.PI / 2);
                 case Ease.InOutSine: return -((float)Math.Cos(Math.PI * t) - 1f) / 2f;
@@ -299,5 +297,5 @@ namespace DG.Tweening
 namespace DG.Tweening.Core
 {
     public delegate T DOGetter<out T>();
-    public delegate void DOSetter<in T>(T pNewValue);
+    public delegate void DOSetter<in T>(T value);
 }

@@ -14,7 +14,7 @@ namespace UnityEngine
 
         internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
         {
-            if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (original == null) throw new ArgumentException("Instantiate was given no object to copy.");
             GameObject source = original is Component c ? c.gameObject : (GameObject)original;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             GameObject copy = CloneTree(source, map);

@@ -168,7 +168,7 @@ namespace UnityEngine
                 MethodInfo m = FindMethod(call.owner.GetType(), call.method);
                 if (m == null)
                 {
-                    Debug.LogError("Trying to Invoke method: " + call.owner.GetType().Name + "." + call.method + " couldn't be called.");
+                    Debug.LogError("Invoke: " + call.owner.GetType().Name + " has no method named " + call.method + ".");
                     continue;
                 }
                 try

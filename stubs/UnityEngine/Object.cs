@@ -109,7 +109,7 @@ namespace UnityEngine
         {
             if (type == typeof(RectTransform) && !(transform is RectTransform)) return BecomeRect();
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                if (components.All(c => !req.m_Type0.IsInstanceOfType(c))) AddComponent(req.m_Type0);
+                if (components.All(c => !req.requiredType.IsInstanceOfType(c))) AddComponent(req.requiredType);
 
             Component component = (Component)Activator.CreateInstance(type, true);
             Attach(component);
@@ -199,7 +199,7 @@ namespace UnityEngine
         {
             if (!gameObject.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                Debug.LogError("StartCoroutine on " + name + ": the object is inactive, so the coroutine does not run.");
                 return null;
             }
             return Engine.StartCoroutine(this, routine);

@@ -45,10 +45,9 @@ namespace UnityEngine
     public sealed class BoxCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = new Vector2(1f, 1f);
-        public Vector2 offset { get; set; }
 
-        internal override Vector3 LocalMin => new Vector3(offset.x - size.x / 2, offset.y - size.y / 2);
-        internal override Vector3 LocalMax => new Vector3(offset.x + size.x / 2, offset.y + size.y / 2);
+        internal override Vector3 LocalMin => new Vector3(-size.x / 2, -size.y / 2);
+        internal override Vector3 LocalMax => new Vector3(size.x / 2, size.y / 2);
     }
 
     public sealed class Collision2D

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's 2D rendering and asset types (Renderer, SpriteRenderer, Material, Sprite, AudioClip): they hold state, nothing is drawn or played.
+// Stand-in for the Unity engine's 2D rendering and asset types (Renderer, SpriteRenderer, Material, Sprite, AudioClip, AudioSource): they hold state, nothing is drawn or played.
 namespace UnityEngine
 {
     public class Material : Object
@@ -31,27 +31,23 @@ namespace UnityEngine
     {
     }
 
-    // A placeholder clip holds no samples, so its length is 0.
     public sealed class AudioClip : Object
     {
-        public float length { get; }
     }
 
+    // A placeholder clip holds no samples, so a source that plays it has finished at once.
     public sealed class AudioSource : Behaviour
     {
-        bool playing;
-        float startTime;
-
         public AudioClip clip { get; set; }
-        public bool isPlaying => playing && clip != null && Time.time < startTime + clip.length;
+        public bool isPlaying => false;
 
         public void Play()
         {
-            playing = true;
-            startTime = Time.time;
         }
 
-        public void Stop() => playing = false;
+        public void Stop()
+        {
+        }
     }
 
     // A particle effect plays from the moment its object is enabled until its duration and the particles' lifetime have passed.
