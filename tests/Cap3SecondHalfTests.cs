@@ -228,12 +228,15 @@ namespace Clasa2.Tests
             {
                 SumScene(g, "DELETE");
                 g.clickFXClip = SceneHelpers.Clip("click");
+                // Three-digit sums: the first, with no carrying, has a tens digit of 0.
+                g.calcGenerator = new SimpleCalcGenerator { firstTermRange = new NumberRange(50, 59), secondTermRange = new NumberRange(50, 59), resultRange = new NumberRange(100, 119) };
             });
             Player.Frame();
 
             SceneHelpers.Type(game.keyboard, "DELETE");
             Assert.False(game.resultTerm.gameObject.activeSelf);
-            TypeSum(game, 1);
+            // The wrong sum leaves a tens digit other than the right sum's 0.
+            TypeSum(game, 10);
             Player.Click(game.checkButton);
             Assert.Equal(0, Played("click"));
             Assert.Equal(1, Played("bad"));
@@ -249,28 +252,6 @@ namespace Clasa2.Tests
             Player.Click(game.checkButton);
             Player.Run(0.6f);
             AssertOutro(50);
-        }
-
-        [Fact]
-        public void GrapesShowEveryDigitOfAThreeDigitSumRetypedAfterAWrongOne()
-        {
-            GrapesCalcGame game = SceneHelpers.Build<GrapesCalcGame>("Cap3_Game12", g =>
-            {
-                SumScene(g, "DELETE");
-                g.calcGenerator = new SimpleCalcGenerator { firstTermRange = new NumberRange(50, 59), secondTermRange = new NumberRange(50, 59), resultRange = new NumberRange(100, 109) };
-                g.toAsk = 1;
-            });
-            Player.Frame();
-
-            // The wrong sum leaves a tens digit other than the right sum's 0.
-            TypeSum(game, 10);
-            Player.Click(game.checkButton);
-            int sum = TypeSum(game, 0);
-            Assert.Equal(sum, Number(game.resultTerm));
-            Assert.All(game.resultTerm.numbers, n => Assert.Equal(1f, n.CurrentChild.GetComponent<SpriteRenderer>().color.a));
-            Player.Click(game.checkButton);
-            Player.Run(0.6f);
-            AssertOutro(0);
         }
 
         // The sum games' shared scene: terms, a three-digit result, keyboard, check button, blinkers.
