@@ -126,11 +126,15 @@ public class NavKeyController : MonoBehaviour
         // Index 0 in chapterKeyButtons is the forward button.
         bool canGoNext = Array.IndexOf(chapterKeyButtons, ch_button) == 0 ? true : false;
 
+        // Clamp so the last chapter start is reused instead of indexing past chapterPages.
+        if (nextChapterIndex > chapterPages.Length - 1)
+            nextChapterIndex = chapterPages.Length - 1;
+
         if (canGoNext && !EduUtils.Interface.MainInterface.ownsGame)
         {
             int curPageNumber = int.Parse(v_Revista.pageNumberField.text);
 
-            if (curPageNumber >= v_Revista.maxPageToDisplayInDemo || chapterPages[Math.Min(nextChapterIndex, chapterPages.Length - 1)] >= v_Revista.maxPageToDisplayInDemo)
+            if (curPageNumber >= v_Revista.maxPageToDisplayInDemo || chapterPages[nextChapterIndex] >= v_Revista.maxPageToDisplayInDemo)
             {
                 v_Revista.BlockPreview = true;
 
@@ -147,10 +151,6 @@ public class NavKeyController : MonoBehaviour
 
         if (prevChapterIndex < 0)
             prevChapterIndex = 0;
-
-        // Clamp so the last chapter start is reused instead of indexing past chapterPages.
-        if (nextChapterIndex > chapterPages.Length - 1)
-            nextChapterIndex = chapterPages.Length - 1;
 
         // The page field is set before LoadPage, so PageChanged listeners read the new page; the
         // target is taken first, since setting the field recomputes the chapter indexes.
