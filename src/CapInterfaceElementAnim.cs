@@ -18,8 +18,7 @@ public class CapInterfaceElementAnim : InterfaceUnit
         if (elementTransform == null)
             elementTransform = transform;
 
-        // Reads this object's y even when another elementTransform is animated.
-        y = transform.position.y;
+        y = elementTransform.position.y;
         elementTransform.DOMoveY(y, animDuration)
             .SetEase(animEase)
             .From(-9f, true, false)

@@ -183,17 +183,23 @@ public class Cl2_BookManager : MonoBehaviour
         }
         else // clasa3
         {
-            // On pages 58 and 72 only two special buttons are turned on; the other two and the
-            // regular documentary button keep their previous state.
+            // On pages 58 and 72 only that page's two special buttons are shown; the other two and
+            // the regular documentary button are hidden.
             if (currentChapterDefinition.pageIndex == 58)
             {
                 specialCaseDocumentaryButtons[0].SetActive(true);
                 specialCaseDocumentaryButtons[1].SetActive(true);
+                specialCaseDocumentaryButtons[2].SetActive(false);
+                specialCaseDocumentaryButtons[3].SetActive(false);
+                documentaryButton.SetActive(false);
             }
             else if (currentChapterDefinition.pageIndex == 72)
             {
+                specialCaseDocumentaryButtons[0].SetActive(false);
+                specialCaseDocumentaryButtons[1].SetActive(false);
                 specialCaseDocumentaryButtons[2].SetActive(true);
                 specialCaseDocumentaryButtons[3].SetActive(true);
+                documentaryButton.SetActive(false);
             }
             else
             {

@@ -92,6 +92,8 @@ public class InterfaceBookController : MonoBehaviour
 
     private IEnumerator ShowBookUnits(int bookIndex)
     {
+        // Clicks wait until the books have moved.
+        canClick = false;
         // Assumes exactly two books; the first one not selected is moved aside.
         GameObject otherSelectedBook = books.Where(e => e != selectedBook).FirstOrDefault();
         selectedBook.transform.DOScale(new Vector3(1, 1, 1), 0.5f);
@@ -111,5 +113,6 @@ public class InterfaceBookController : MonoBehaviour
         {
             element.Show();
         }
+        canClick = true;
     }
 }

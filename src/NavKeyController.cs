@@ -59,9 +59,8 @@ public class NavKeyController : MonoBehaviour
 
     private void pageGanged(string pageNr)
     {
-        // Empty or negative page input is treated as page 0; int.Parse still throws on text that
-        // is not a number.
-        if (string.IsNullOrEmpty(pageNr) || int.Parse(pageNr) < 0)
+        // Empty, negative or non-numeric page input is treated as page 0.
+        if (!int.TryParse(pageNr, out int typedPage) || typedPage < 0)
             pageNr = "0";
 
         if (!hasChapters) return;

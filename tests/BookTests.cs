@@ -45,6 +45,26 @@ namespace Clasa2.Tests
         }
 
         [Fact]
+        public void AClass3SpecialPageShowsOnlyItsOwnDocumentaryButtons()
+        {
+            // The book scene stands as the class-3 book, whose pages 58 and 72 hold two special
+            // documentaries each; past the demo limit the purchase question still comes.
+            Cl2_BookManager book = Scenes.Book;
+            book.bookIndex = 1;
+            book.specialCaseDocumentaryButtons = Enumerable.Range(0, 4).Select(i => new GameObject("Documentar_" + i)).ToArray();
+            book.chapterDefinitions[5].pageIndex = 58;
+            book.chapterDefinitions[6].pageIndex = 72;
+
+            TurnTo(36);
+            TurnTo(72);
+            Assert.False(book.documentaryButton.activeSelf);
+            Assert.Equal(new[] { false, false, true, true }, book.specialCaseDocumentaryButtons.Select(b => b.activeSelf));
+            TurnTo(58);
+            Assert.Equal(new[] { true, true, false, false }, book.specialCaseDocumentaryButtons.Select(b => b.activeSelf));
+            Assert.True(book.buyBox.questionPanel.activeSelf && book.buyBox.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void AGameButtonKeepsTheBooksPlaceAndOpensIntro()
         {
             Clasa2_DataHolder.lastSavedPage = 0;
@@ -164,6 +184,9 @@ namespace Clasa2.Tests
             Assert.False(overlay.activeSelf);
 
             Player.Click(menu.books[1]);
+            // A click on the other book while the books move is not taken.
+            Player.Run(0.2f);
+            Player.Click(menu.books[0]);
             Player.Run(1.1f);
             Assert.Equal(Vector3.zero, menu.books[1].transform.position);
             Assert.Equal(menu.switchPositions[1].position, menu.books[0].transform.position);
