@@ -104,11 +104,11 @@ namespace Clasa2.Tests
                     torch.triggerSize = 2f;
                     return torch;
                 }).ToArray();
-                g.toAsk = 1;
+                g.toAsk = 2;
             });
             Player.Frame();
             Player.Click(Torch(game, true).gameObject);
-            Player.Run(2.3f);
+            Player.Run(3.6f);
 
             Torch[] wrong = game.torch.Where(t => t != Torch(game, true)).ToArray();
             Player.Click(wrong[0].gameObject);
@@ -124,7 +124,7 @@ namespace Clasa2.Tests
             Player.Run(1.1f);
             Assert.Equal(0f, boot.GetComponent<SpriteRenderer>().color.a);
 
-            Player.Run(3f);
+            Player.Run(4.2f);
             Player.Click(Torch(game, true).gameObject);
             Player.Run(2f);
             AssertOutro(50);
@@ -227,6 +227,10 @@ namespace Clasa2.Tests
 
             Player.Run(1f);
             Assert.Equal(new[] { false, true }, game.pinguins.Select(p => p.bubble.activeSelf));
+            // The fish held by the first penguin answers no later question.
+            Player.Run(1.6f);
+            Player.Click(right.gameObject);
+            Assert.Equal((1, 1), (Played("bad"), Played("good")));
             Catch(game);
             Player.Run(1.5f);
             Assert.True(game.pinguins[0].bubble.activeSelf);

@@ -123,6 +123,7 @@ namespace Clasa2.Tests
             Assert.Equal(0f, Gap().CurrentChild.GetComponent<SpriteRenderer>().color.a);
             Assert.All(game.answerBox, b => Assert.True(b.transform.position.y == -3f && b.CurrentChild.GetComponent<SpriteRenderer>().color.a == 1f));
 
+            Player.Run(0.4f);
             Player.Click(Box(true).gameObject);
             Player.Run(2f);
             AssertOutro(50);
@@ -214,8 +215,7 @@ namespace Clasa2.Tests
             SoseticaShapes game = Build<SoseticaShapes>("game", g =>
             {
                 Sounds(g);
-                // asked counts a shape only when the next one loads, so toAsk 1 asks two shapes.
-                g.toAsk = 1;
+                g.toAsk = 2;
                 g.starsFX = Scenes.Effect<ParticleSystemCleaner>("stars");
                 g.bubble = Scenes.Sequence("bubble", g.transform, keys);
                 g.soseticaFace = Scenes.Sequence("face", g.transform, "calm", "happy", "sad");

@@ -64,6 +64,8 @@ namespace Games.Cap5.Game2
                 color.a = 0f;
                 current.color = color;
             }
+            // asked counts the word being shown, so the game plays toAsk words in total.
+            asked++;
             RegisterQuestion();
             // Answers are locked until the coroutine sets canCheck, so clicks made during the hand
             // animation are ignored.
@@ -74,14 +76,14 @@ namespace Games.Cap5.Game2
         {
             queenHand.DORotate(new Vector3(0, 0, 50), 0.5f);
             yield return new WaitForSeconds(0.5f);
-            // Five swings of 0.25 s each, after the 0.5 s raise, give 1.75 s of waving before the
-            // 0.5 s lower and word fade-in.
+            // Five swings of 0.5 s each (0.25 s up, 0.25 s back), after the 0.5 s raise, give 3 s
+            // of waving before the 0.5 s lower and word fade-in.
             int count = 5;
             for (int i = 0; i < count; i++)
             {
                 queenHand.DORotate(new Vector3(0, 0, 50), 0.25f);
                 queenHand.DORotate(new Vector3(0, 0, 30), 0.25f).SetDelay(0.25f);
-                yield return new WaitForSeconds(0.25f);
+                yield return new WaitForSeconds(0.5f);
             }
             queenHand.DORotate(Vector3.zero, 0.5f);
             foreach (SpriteRenderer current in words.CurrentChild.GetComponentsInChildren<SpriteRenderer>())
@@ -141,8 +143,6 @@ namespace Games.Cap5.Game2
 
         void SnowQueenGame_ParticleSystemDone(ParticleSystemEvent target)
         {
-            // asked is incremented only here, before the next Ask, and the check comes first, so
-            // the game plays toAsk + 1 words in total (toAsk = 3 gives 4).
             if (asked >= toAsk)
             {
                 Debug.Log("END GAME!");
@@ -150,7 +150,6 @@ namespace Games.Cap5.Game2
             }
             else
             {
-                asked++;
                 Ask(); 
             }
         }

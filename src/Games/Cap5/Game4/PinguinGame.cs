@@ -126,9 +126,10 @@ namespace Games.Cap5.Game4
                     pinguins[currentPinguin].resultTerm.gameObject.SetActive(true);
                 
                     // Moved from the answer list so the next AskQuestion does not destroy the fish
-                    // held by the penguin.
+                    // held by the penguin, and unhooked so that it answers no later question.
                     fishesInHand.Add(target);
                     fishAnswers.Remove(target);
+                    target.GetComponent<FishMouseEvent>().MouseEvent -= doFishClick;
                     target.transform.DOMove(pinguins[currentPinguin].fishTarget.position, .5f).SetEase(Ease.OutBounce).OnComplete( () => { StartCoroutine(FishAnimDone()); });
                 
                     foreach (var fish in fishAnswers)

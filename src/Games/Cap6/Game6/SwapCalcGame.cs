@@ -347,6 +347,7 @@ namespace Games.Cap6.Game6
                 }
 
                 UsedCalcs.Add(calcString);
+                iteration = 0;
 
                 calcResult = result;
 
@@ -359,8 +360,8 @@ namespace Games.Cap6.Game6
             else
             {
                 iteration++;
-                // Once the count reaches MAX_GEN_ITERATIONS the used list is cleared on every
-                // later failed attempt, since iteration is never reset.
+                // Once one calculation's failed attempts reach MAX_GEN_ITERATIONS the used list is
+                // cleared; iteration starts over when a calculation is accepted.
                 if(iteration >= MAX_GEN_ITERATIONS)
                 {
                     Debug.LogError("MAX_GEN_ITTERATIONS reached! Clear buffer!");

@@ -106,8 +106,9 @@ namespace Games.Cap7.Game1
             for (int i = 0; i < lady_birds.Length; i++)
             {
                 lady_birds[i].setCurrentChildIndex(ladyBirdRandom.getRandom(true));
-                // The handler is added again every time a ladybird child is shown, so a child
-                // reused across questions can carry more than one subscription.
+                // The handler is taken off before it is added, so a ladybird child reused across
+                // questions carries one subscription.
+                lady_birds[i].CurrentChild.GetOrAddComponent<MouseEventSystem>().MouseEvent -= OnLadyBirdClick;
                 lady_birds[i].CurrentChild.GetOrAddComponent<MouseEventSystem>().MouseEvent += OnLadyBirdClick;
 
                 // Groups 4 and 5 block each other as decoys, so when either is correct the other
@@ -177,7 +178,7 @@ namespace Games.Cap7.Game1
                     {
                         StartCoroutine(resetLadyBird(defaultSprite, target));
 
-                        Destroy(copy, 0.1f);
+                        Destroy(copy.gameObject, 0.1f);
                
                         // The answer slot takes the clicked group's index, which equals the word
                         // index here.

@@ -147,7 +147,9 @@ namespace Games.Cap8.Game2
                 // correct entry.
                 answerBox[i].setCurrentChildIndex(goodIndex + i);
             }
-            canClick = true;
+            // Only the first question, asked from Start with no fade, opens clicks here; later
+            // ones open when the fade clears.
+            canClick = asked == 0;
             RegisterQuestion(false);
         }
     }

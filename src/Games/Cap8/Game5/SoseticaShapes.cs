@@ -76,9 +76,6 @@ namespace Games.Cap8.Game5
         {
             if (state == FadeState.VISIBLE)
             {
-                // asked is increased when the next question is loaded, so the first question is
-                // not counted until it is answered.
-                asked++;
                 Ask();
             }
 
@@ -165,6 +162,8 @@ namespace Games.Cap8.Game5
             UsedQuestions.Add(questionName);
             currentShape.selectedQuestion = index;
 
+            // asked counts the question being loaded, so the game ends after toAsk answers.
+            asked++;
             RegisterQuestion(false);
         }
 	}
