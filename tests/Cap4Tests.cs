@@ -53,7 +53,7 @@ namespace Clasa2.Tests
                         word.AddComponent<BrownieQuestion>().question = System.Enum.Parse<BrownieQuestion.Question>(word.name);
                     g.mouthSequences[b] = Scenes.Sequence("mouth" + b, g.transform, "still", "glad", "sad");
                 }
-                g.toAsk = 1;
+                g.toAsk = 2;
             });
 
             Player.Run(0.2f);
@@ -72,6 +72,8 @@ namespace Clasa2.Tests
                 Assert.Equal(0f, Object.FindObjectsOfType<_2dxFX_NewTeleportation>().Single()._Fade);
                 foreach (ObjectSequence bubble in game.bubbleQuestions)
                     Player.Click(Frame(bubble.CurrentChild.name));
+                // The last bubble is answered: the frame left over takes no clicks.
+                Player.Click(Object.FindObjectsOfType<QuestionFrame>().First(f => game.bubbleQuestions.All(b => b.CurrentChild.name != f.name)).gameObject);
                 Assert.All(game.mouthSequences, m => Assert.Equal("glad", m.CurrentChild.name));
                 Assert.Equal(Color.white, game.bubbleQuestions[1].GetComponent<SpriteRenderer>().color);
                 Player.Run(2.7f);
@@ -157,8 +159,7 @@ namespace Clasa2.Tests
                 g.X_MIN = -5;
                 g.X_MAX = 5;
                 g.toAsk_level1 = 1;
-                // The word that ends level 1 counts for level 2 too, so this is one word a level.
-                g.toAsk_level2 = 2;
+                g.toAsk_level2 = 1;
             });
 
             Player.Run(1.5f);
@@ -267,7 +268,7 @@ namespace Clasa2.Tests
                     Scenes.Sprite("symbol", frame.transform);
                     return frame;
                 }).ToArray();
-                g.toAsk = 1;
+                g.toAsk = 2;
             });
 
             // The frames take no clicks while they slide in.
@@ -321,7 +322,9 @@ namespace Clasa2.Tests
             Answer(game.keyboard, game.checkButton, sum + 1);
             Answer(game.keyboard, game.checkButton, sum + 1);
             Assert.Equal(1, Played("bad"));
-            Answer(game.keyboard, game.checkButton, sum);
+            // A digit past the result's three slots adds nothing.
+            Type(game.keyboard, Units(sum) + "05");
+            Player.Click(game.checkButton);
             Player.Run(1.5f);
             Assert.Equal(1, Played("bell"));
             Assert.NotEqual(-2.27f, game.ball.position.x);

@@ -168,10 +168,11 @@ namespace Games.Cap1.Game2
                 Destroy(currentSnail.gameObject);
             }
 
-            // With alwaysRecreateCategories off, mushroom word groups are set only once;
-            // createdCategories is never set true here, so they are reassigned every round anyway.
+            // With alwaysRecreateCategories off, mushroom word groups are set only once, in the
+            // first round.
             if (alwaysRecreateCategories || !createdCategories)
             {
+                createdCategories = true;
                 Randomizer wordRandom = new Randomizer(shroomWordPrefab.children);
 
                 foreach (ObjectSequence shroomWord in shroomWords)

@@ -30,8 +30,8 @@ namespace Games.Cap4.Game1
         public ObjectSequence[] mouthSequences;
 
         /// <summary>
-        /// Rounds are counted after a round is finished, so toAsk + 1 sentences are played before
-        /// die.
+        /// Rounds are counted after a round is finished, and the game ends after the toAsk-th
+        /// sentence.
         /// </summary>
         public int toAsk;
         [ReadOnly]
@@ -141,6 +141,12 @@ namespace Games.Cap4.Game1
                 {
                     Debug.Log("Match done!");
 
+                    // The sentence's other frames take no clicks until the next sentence fades in.
+                    foreach (QuestionFrame questionFrame in currentSequence.GetComponentsInChildren<QuestionFrame>())
+                    {
+                        questionFrame.interactable = false;
+                    }
+
                     ParticleSystemCleaner tmp = Instantiate(starsFX, Vector3.zero, this.transform.rotation);
                     tmp.ParticleSystemDone += BrownieQuestions_ParticleSystemDone;
                 }
@@ -172,7 +178,7 @@ namespace Games.Cap4.Game1
         /// </summary>
         private void BrownieQuestions_ParticleSystemDone(ParticleSystemEvent target)
         {
-            if (asked >= toAsk)
+            if (asked + 1 >= toAsk)
             {
                 Debug.Log("Game done!");
                 die();

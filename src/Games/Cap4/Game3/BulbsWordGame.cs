@@ -51,7 +51,7 @@ namespace Games.Cap4.Game3
         public int toAsk_level1;
         /// <summary>
         /// The game ends once asked_leve2 reaches this count, so a value of 0 ends it after the
-        /// first level 2 word.
+        /// first word.
         /// </summary>
         public int toAsk_level2;
         [ReadOnly]
@@ -242,7 +242,7 @@ namespace Games.Cap4.Game3
             if (matchDone)
             {
                 // Level 1 words are counted until toAsk_level1 is reached; after that, every
-                // finished word adds to the level 2 count.
+                // finished level 2 word adds to the level 2 count.
                 if (asked_level1 < toAsk_level1)
                 {
                     asked_level1++;
@@ -252,14 +252,14 @@ namespace Games.Cap4.Game3
                 {
                     level1Done = true;
 
-                    if (asked_leve2 < toAsk_level2)
+                    if (leveIndex > 0 && asked_leve2 < toAsk_level2)
                     {
                         asked_leve2++;
                     }
                 }
 
-                // Random.value is never below 0, so the row always leaves towards x = -20.
-                parent.transform.DOMoveX(UnityEngine.Random.value >= 0 ? -20 : 20, 1f).SetEase(Ease.InOutExpo).OnComplete(() =>
+                // Leaves towards x = -20 or x = +20 with equal chance.
+                parent.transform.DOMoveX(UnityEngine.Random.value >= 0.5f ? -20 : 20, 1f).SetEase(Ease.InOutExpo).OnComplete(() =>
                 {
                     // The row is destroyed with a small delay, and the next word's row is created
                     // right after in the same callback.
@@ -326,8 +326,7 @@ namespace Games.Cap4.Game3
         }
 
         /// <summary>
-        /// Builds a new word pool for the current level; it is rebuilt for every word once level 1
-        /// is done.
+        /// Builds a new word pool for the current level; it is rebuilt once, when level 1 is done.
         /// </summary>
         public void CreateRandomizer()
         {
@@ -336,7 +335,7 @@ namespace Games.Cap4.Game3
 
         public void CreateBulbSequence()
         {
-            if (level1Done == true)
+            if (level1Done == true && leveIndex == 0)
             {
                 leveIndex = 1;
                 CreateRandomizer();

@@ -90,6 +90,8 @@ namespace Games.Cap4.Game4
 		{
 			if (state == FadeState.VISIBLE) {
 				CreateCalc();
+				// CreateCalc allows typing; it stays locked until the screen clears.
+				canType = false;
 			}
 			if (state == FadeState.INVISIBLE) {
 				canType = true;

@@ -79,7 +79,8 @@ namespace Games.Cap4.Game5
 		private void ParticleSystemDone(ParticleSystemEvent target) {
 			// The next question starts only after the stars effect ends and the sentence has faded
 			// out.
-			if (asked >= toAsk) {
+			// asked counts the questions before the one just answered.
+			if (asked + 1 >= toAsk) {
 				Debug.Log ("GAME DONE!");
 				die ();
 			} else {

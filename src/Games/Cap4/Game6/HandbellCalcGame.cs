@@ -141,6 +141,8 @@ namespace Games.Cap4.Game6
                 rg2d.angularVelocity = 0;
                 ball.transform.position = new Vector3(-2.27f, -2.16f, 0f);
                 CreateCalc();
+                // CreateCalc allows typing; it stays locked until the screen clears.
+                canType = false;
 			}
 			if (state == FadeState.INVISIBLE) {
 				// Typing is allowed again only when the fade has fully cleared.
@@ -152,7 +154,8 @@ namespace Games.Cap4.Game6
 		{
 			if (canType) {
 				clickFXSoundClip.Play ();
-				if (keyType == MathKeyType.NUMBER) {
+				// A digit adds nothing once every result slot is filled.
+				if (keyType == MathKeyType.NUMBER && currentTypingPosition < resultTerm.numbers.Length) {
 					resultTerm.gameObject.SetActive (true);
 					// Digits fill from the ones place upward. Typing 3 then 4 gives 3 + 4*10 = 43.
 					int n = keyValue * (int)Mathf.Pow (10, currentTypingPosition);

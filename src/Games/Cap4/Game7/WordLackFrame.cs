@@ -26,7 +26,8 @@ namespace Games.Cap4.Game7
 		}
 
 		public void AddGray() {
-			// Clears any hover tilt so a greyed frame sits straight.
+			// Stops any hover rotation and clears its tilt so a greyed frame sits straight.
+			transform.DOKill ();
 			transform.eulerAngles = Vector3.zero;
 			_edgrayscale.Intensity = 1;
 		}
