@@ -156,6 +156,8 @@ namespace Clasa2.Tests
             Player.Click(game.ereaser);
             Assert.Equal(first, Typed());
             Player.Click(game.checkButton);
+            Player.Click(game.checkButton);
+            Assert.Equal(1, Played("good"));
             Player.Run(1.3f);
             string second = game.question.CurrentChild.name;
             Assert.NotEqual(first, second);
@@ -198,6 +200,8 @@ namespace Clasa2.Tests
                 shown[i] = game.colors.CurrentChild.name;
                 GameObject shape = Shape(true);
                 Player.Click(shape);
+                Player.Click(shape);
+                Assert.Equal(i + 1, Played("good"));
                 Assert.Equal(game.actualColors[Array.IndexOf(colours, shown[i])], shape.GetComponent<SpriteRenderer>().color);
             }
             Assert.Equal(colours.OrderBy(c => c), shown.Distinct().OrderBy(c => c));
@@ -247,6 +251,7 @@ namespace Clasa2.Tests
 
             Player.Run(10f);
             Assert.Equal(new Vector3(down ? -5f : 5f, game.cartYTarget), apple.transform.position);
+            Assert.True(apple == null);
             Player.Click(Cart(true));
             Player.Run(10f);
             AssertOutro(50);

@@ -170,7 +170,7 @@ namespace Games.Cap2.Game3
 
 		private void FScreen_FadeEvent(FadeScreen target, FadeState state)
 		{
-			if (state == FadeState.INVISIBLE)
+			if (state == FadeState.VISIBLE)
 			{
 				// Runs while the screen is fully covered, so the reset of both shelves is not
 				// seen.

@@ -65,6 +65,8 @@ namespace Games.Cap2.Game4
                 {
                     goodFXSoundClip.Play();
                     RegisterAnswer(true, wordRenderer.Word);
+                    // Input stays locked until the fade has brought the next word.
+                    canType = false;
                     fScreen.FadeInOut(0.7F, 0.5F);
 
                 }
@@ -103,6 +105,7 @@ namespace Games.Cap2.Game4
                 return;
             }
             wordRenderer.Word = "";
+            canType = true;
             question.setCurrentChildIndex(wordRandom.getRandom());
             CreateKeyboard(question.CurrentChild.name);
             Debug.Log(question.CurrentChild.name);

@@ -76,6 +76,8 @@ namespace Games.Cap2.Game5
                     // A correct shape is coloured at once; the remaining shapes of the group are
                     // coloured when the level ends.
                     target.GetComponent<SpriteRenderer>().color = actualColors[(int)colors.CurrentChildIndex];
+                    // A shape already found takes no more clicks.
+                    target.GetComponent<MouseEventSystem>().MouseEvent -= doShapeClick;
                     RegisterAnswer(true, nr.currentNumber);
                     AskQuestion();
                 }

@@ -154,8 +154,7 @@ namespace Games.Cap2.Game6
             yield return new WaitForSeconds(cartDuration+0.5F);
             smallApple.transform.DOMoveY(cartYTarget, 0.3F).SetEase(Ease.InOutCubic);
             yield return new WaitForSeconds(0.6F);
-            // This destroys the display component; its game object stays in the scene.
-            Destroy(smallApple);
+            Destroy(smallApple.gameObject);
             this.fScreen.FadeInOut(1.0F, 0.5F);
             yield return new WaitForSeconds(1.0F);
             AskQuestion();
