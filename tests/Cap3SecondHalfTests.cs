@@ -147,6 +147,7 @@ namespace Clasa2.Tests
             TruckCalcGame game = SceneHelpers.Build<TruckCalcGame>("Cap3_Game10", g =>
             {
                 SumScene(g, "BACKSPACE");
+                g.calcGenerator = new SimpleCalcGenerator { firstTermRange = new NumberRange(50, 59), secondTermRange = new NumberRange(50, 59), resultRange = new NumberRange(100, 119) };
                 g.bornaRenderer = Scenes.Make("road").AddComponent<BornaRenderer>();
                 g.bornaRenderer.middleBorna = Scenes.Make("middle").transform;
                 g.bornaRenderer.lastBorna = Scenes.Make("last", null, 10f).transform;
@@ -186,7 +187,9 @@ namespace Clasa2.Tests
             Assert.True(Number(game.firstTerm) % 10 + Number(game.secondTerm) % 10 >= 10);
             Player.Run(1f);
             Assert.Equal(-5f, TruckX(), 0);
+            // A digit typed once the three slots are full adds nothing.
             TypeSum(game, 0);
+            SceneHelpers.Type(game.keyboard, "1");
             Player.Click(game.checkButton);
             Player.Run(1.5f);
             AssertOutro(50);
@@ -248,7 +251,9 @@ namespace Clasa2.Tests
             Player.Run(1.8f);
             Assert.True(Number(game.firstTerm) % 10 + Number(game.secondTerm) % 10 >= 10);
 
+            // A digit typed once the three slots are full adds nothing.
             TypeSum(game, 0);
+            SceneHelpers.Type(game.keyboard, "1");
             Player.Click(game.checkButton);
             Player.Run(0.6f);
             AssertOutro(50);

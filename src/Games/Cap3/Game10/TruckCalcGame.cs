@@ -158,7 +158,8 @@ namespace Games.Cap3.Game10
         {
             if (!canType)
                 return;
-            if (keyType == MathKeyType.NUMBER)
+            // A digit key adds nothing once every slot is filled.
+            if (keyType == MathKeyType.NUMBER && currentTypingPosition < resultTerm.numbers.Length)
             {
                 resultTerm.gameObject.SetActive(true);
                 // Each key adds a higher power of ten: keys 3 then 5 give 3, then 3 + 50 = 53.
@@ -195,10 +196,11 @@ namespace Games.Cap3.Game10
                 // 100 = 53.
                 var divisor = (int)Mathf.Pow(10f, currentTypingPosition - 1);
                 resultTerm.setNumber(resultTerm.currentNumber % divisor);
+                // The erased digit was typed at the position before this one.
                 int array_index;
-                if (currentTypingPosition == 0)
+                if (currentTypingPosition == 1)
                     array_index = 2;
-                else if (currentTypingPosition == 1)
+                else if (currentTypingPosition == 2)
                     array_index = 1;
                 else
                     array_index = 0;

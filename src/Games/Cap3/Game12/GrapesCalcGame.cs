@@ -140,7 +140,8 @@ namespace Games.Cap3.Game12
             if (canType)
             {
                 clickFXSoundClip.Play();
-                if (keyType == MathKeyType.NUMBER)
+                // A digit key adds nothing once every slot is filled.
+                if (keyType == MathKeyType.NUMBER && currentTypingPosition < resultTerm.numbers.Length)
                 {
                     resultTerm.gameObject.SetActive(true);
                     // Digits are entered right to left. Each key adds value × 10^position. For
@@ -168,8 +169,7 @@ namespace Games.Cap3.Game12
                     // DOFade with duration 0 makes the new digit visible immediately.
                     resultTerm.numbers[numberObject].GetComponent<ObjectSequence>().CurrentChild.GetComponent<SpriteRenderer>().DOFade(1, 0f);
 
-                    // The position stops advancing at numbers.Length. A further key press then
-                    // adds again at the top power.
+                    // The position stops advancing at numbers.Length.
                     if (currentTypingPosition < resultTerm.numbers.Length)
                     {
                         numberBlinker[currentTypingPosition].blink = false;
