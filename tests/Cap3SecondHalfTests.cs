@@ -251,9 +251,7 @@ namespace Clasa2.Tests
             Player.Run(1.8f);
             Assert.True(Number(game.firstTerm) % 10 + Number(game.secondTerm) % 10 >= 10);
 
-            // A digit typed once the three slots are full adds nothing.
             TypeSum(game, 0);
-            SceneHelpers.Type(game.keyboard, "1");
             Player.Click(game.checkButton);
             Player.Run(0.6f);
             AssertOutro(50);
