@@ -30,7 +30,7 @@ namespace Games.Cap4.Game1
         public ObjectSequence[] mouthSequences;
 
         /// <summary>
-        /// Rounds are counted after a round is finished, and the game ends after the toAsk-th
+        /// Rounds are counted when a sentence is asked, so the game ends after the toAsk-th
         /// sentence.
         /// </summary>
         public int toAsk;
@@ -114,6 +114,7 @@ namespace Games.Cap4.Game1
             currentQuestion = bubbleQuestions[step].CurrentChild.GetComponent<BrownieQuestion>();
             DoBlink(bubbleQuestions[step]);
 
+            asked++;
             RegisterQuestion();
         }
 
@@ -178,14 +179,13 @@ namespace Games.Cap4.Game1
         /// </summary>
         private void BrownieQuestions_ParticleSystemDone(ParticleSystemEvent target)
         {
-            if (asked + 1 >= toAsk)
+            if (asked >= toAsk)
             {
                 Debug.Log("Game done!");
                 die();
                 return;
             }
 
-            asked++;
             // Fade out
             DOTween.To(
                 () => sentence2dx_FX._Fade,

@@ -79,12 +79,10 @@ namespace Games.Cap4.Game5
 		private void ParticleSystemDone(ParticleSystemEvent target) {
 			// The next question starts only after the stars effect ends and the sentence has faded
 			// out.
-			// asked counts the questions before the one just answered.
-			if (asked + 1 >= toAsk) {
+			if (asked >= toAsk) {
 				Debug.Log ("GAME DONE!");
 				die ();
 			} else {
-				asked++;
                 DOTween.To(() => teleportation_2dxFX._Fade, x => teleportation_2dxFX._Fade = x, 1,1).OnComplete(new TweenCallback(DoAsk));
 			}
 		}
@@ -111,6 +109,8 @@ namespace Games.Cap4.Game5
 				symbolFrames[i].transform.GetChild(1).gameObject.SetActive(true);
 				symbolFrames [i].EnableFrame ();
 			}
+			// asked counts the question being shown, so the game ends after toAsk answers.
+			asked++;
 			RegisterQuestion (false);
 		}
 	}
