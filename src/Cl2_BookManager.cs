@@ -25,7 +25,7 @@ public class Cl2_BookManager : MonoBehaviour
     public ChapterDefinition[] chapterDefinitions;
     public BuyBox buyBox;
 
-    [HeaderAttribute("Book references")]
+    [Header("Book references")]
     public VirtualRevista revista;
     public GameObject documentaryButton;
     public GameObject[] gameButtons;
@@ -50,21 +50,21 @@ public class Cl2_BookManager : MonoBehaviour
 
         foreach (var gameButton in gameButtons)
         {
-            gameButton.GetOrAddComponent<MouseEventSystem>().MouseEvent += new GenericMouseEvent<GameObject>.MouseDelegate(openGame);
+            gameButton.GetOrAddComponent<MouseEventSystem>().MouseEvent += openGame;
         }
 
         foreach (var workSheetButton in workSheetsButtons)
         {
-            workSheetButton.GetOrAddComponent<MouseEventSystem>().MouseEvent += new GenericMouseEvent<GameObject>.MouseDelegate(OpenWorkSheets);
+            workSheetButton.GetOrAddComponent<MouseEventSystem>().MouseEvent += OpenWorkSheets;
         }
 
         foreach (var documentaryButton in specialCaseDocumentaryButtons)
         {
-            documentaryButton.GetOrAddComponent<MouseEventSystem>().MouseEvent += new GenericMouseEvent<GameObject>.MouseDelegate(openDocumentary);
+            documentaryButton.GetOrAddComponent<MouseEventSystem>().MouseEvent += openDocumentary;
         }
 
         if (documentaryButton != null)
-            documentaryButton.GetOrAddComponent<MouseEventSystem>().MouseEvent += new GenericMouseEvent<GameObject>.MouseDelegate(openDocumentary);
+            documentaryButton.GetOrAddComponent<MouseEventSystem>().MouseEvent += openDocumentary;
 
         revista.PageChanged += pageChanged;
         // Read before the saved page loads, so this uses whatever number the page field shows at
@@ -95,8 +95,7 @@ public class Cl2_BookManager : MonoBehaviour
                     // The button's GameObject name doubles as the video file name on special-case
                     // pages.
                     int buttonIndex = Array.IndexOf(specialCaseDocumentaryButtons, target);
-                    var documentario = specialCaseDocumentaryButtons[buttonIndex];
-                    documentaryName = documentario.name;
+                    documentaryName = specialCaseDocumentaryButtons[buttonIndex].name;
                 }
                 else
                 {
@@ -109,8 +108,7 @@ public class Cl2_BookManager : MonoBehaviour
                 if (currentChapterDefinition.pageIndex == 58 || currentChapterDefinition.pageIndex == 72)
                 {
                     int buttonIndex = Array.IndexOf(specialCaseDocumentaryButtons, target);
-                    var documentario = specialCaseDocumentaryButtons[buttonIndex];
-                    documentaryName = documentario.name;
+                    documentaryName = specialCaseDocumentaryButtons[buttonIndex].name;
                 }
                 else
                 {
@@ -121,7 +119,7 @@ public class Cl2_BookManager : MonoBehaviour
             // The active scene is passed in twice, presumably so the player returns to this book
             // when the video ends.
             EduUtils.Interface.MovieConfig.Create(documentaryName + ".mp4", SceneManager.GetActiveScene().name, SceneManager.GetActiveScene().name, false, true, true, false, false, EduUtils.Interface.MovieConfig.MovieType.NORMAL, false);
-            EduUtils.Interface.Navigation.Navigator.getInstance().LoadLevel("VideoPlayer");
+            Navigator.getInstance().LoadLevel("VideoPlayer");
         }
     }
 
