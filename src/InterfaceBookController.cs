@@ -95,10 +95,10 @@ public class InterfaceBookController : MonoBehaviour
         // Clicks wait until the books have moved.
         canClick = false;
         // Assumes exactly two books; the first one not selected is moved aside.
-        GameObject otherSelectedBook = books.Where(e => e != selectedBook).FirstOrDefault();
+        GameObject otherBook = books.Where(e => e != selectedBook).FirstOrDefault();
         selectedBook.transform.DOScale(new Vector3(1, 1, 1), 0.5f);
         selectedBook.transform.DOMove(Vector3.zero, 0.5f).SetEase(Ease.OutExpo);
-        otherSelectedBook.transform.DOScale(new Vector3(0.5f, 0.5f, 0.5f), 0.5f);
+        otherBook.transform.DOScale(new Vector3(0.5f, 0.5f, 0.5f), 0.5f);
 
 
         // With two books, index 0 hides set 1 and anything else hides set 0.
@@ -108,7 +108,7 @@ public class InterfaceBookController : MonoBehaviour
         }
 
         // Units of the new book appear only after the other book has finished moving.
-        yield return otherSelectedBook.transform.DOMove(switchPositions[bookIndex].position, 0.5f).SetEase(Ease.OutExpo).WaitForCompletion();
+        yield return otherBook.transform.DOMove(switchPositions[bookIndex].position, 0.5f).SetEase(Ease.OutExpo).WaitForCompletion();
         foreach (var element in booksUnits[bookIndex].elements)
         {
             element.Show();

@@ -38,7 +38,7 @@ public class NavKeyController : MonoBehaviour
             // Back starts disabled because the book opens at the beginning.
             chapterKeyButtons[1].interactable = false;
 
-            v_Revista.pageNumberField.onValueChanged.AddListener(pageGanged);
+            v_Revista.pageNumberField.onValueChanged.AddListener(pageChanged);
 
             nextChapterIndex = 0;
             prevChapterIndex = 0;
@@ -57,7 +57,7 @@ public class NavKeyController : MonoBehaviour
         }
     }
 
-    private void pageGanged(string pageNr)
+    private void pageChanged(string pageNr)
     {
         // Empty, negative or non-numeric page input is treated as page 0.
         if (!int.TryParse(pageNr, out int typedPage) || typedPage < 0)

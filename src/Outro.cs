@@ -52,7 +52,7 @@ public class Outro : MonoBehaviour
         }
 
         // Any other score gives -1 from IndexOf, so no stars light up.
-        int score = System.Array.IndexOf(scores, SCORE);
+        int stars = System.Array.IndexOf(scores, SCORE);
 
         for (int i = 0; i < starSequence.Length; ++i)
         {
@@ -61,7 +61,7 @@ public class Outro : MonoBehaviour
             // The middle star ends slightly larger at 1.10.
             starSequence[i].transform.DOScale((i == MIDDLE_INDEX ? MIDDLE_SCALE_END_VALUE : SCALE_END_VALUE), SCALE_DURATION).SetEase(EASY_TYPE).SetDelay(starDelay);
 
-            if (i < score)
+            if (i < stars)
             {
                 starSequence[i].setCurrentChildIndex(STAR_INDEX);
                 StartCoroutine(SoundManager.getInstance().PlayWithDelay(starFXSoundClip, starDelay));
