@@ -172,7 +172,7 @@ namespace Games.Cap4.Game4
 				calcGenerator.Configure ();
 
 				// CreateCalc runs while the screen is covered, and typing returns once it clears.
-				FScreen.FadeInOut (0.7f, 0.5f);
+				FScreen.FadeInOut (FADE_IN_OUT_DURATION, FADE_TARGET);
 			}
 		}
 

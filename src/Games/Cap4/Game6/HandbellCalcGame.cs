@@ -126,7 +126,7 @@ namespace Games.Cap4.Game6
                 calcGenerator.mustHaveTrecere = true;
                 calcGenerator.Configure();
 
-                FScreen.FadeInOut(0.7f, 0.5f);
+                FScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
             }
         }
 

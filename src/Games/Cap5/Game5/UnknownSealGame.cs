@@ -117,8 +117,8 @@ namespace Games.Cap5.Game5
             // right answer.
             if (asked < toAsk)
             {
-                fScreen.FadeInOut(0.7f);
-                yield return new WaitForSeconds(0.7f);
+                fScreen.FadeInOut(FADE_IN_OUT_DURATION);
+                yield return new WaitForSeconds(FADE_IN_OUT_DURATION);
                 AskQuestion();
             }
             else

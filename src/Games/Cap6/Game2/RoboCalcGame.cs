@@ -131,11 +131,11 @@ namespace Games.Cap6.Game2
         private IEnumerator DoChangeLevelAnim()
         {
             yield return new WaitForSeconds(1);
-            fScreen.FadeInOut(0.7f, 0.5f);
+            fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
             // The index is zeroed before the fade finishes, while AskQuestion runs only after the
             // wait.
             currentAnswerIndex = 0;
-            yield return new WaitForSeconds(0.7f);
+            yield return new WaitForSeconds(FADE_IN_OUT_DURATION);
 
             // Stored results are hidden under the faded screen so the new robot starts empty.
             foreach (ObjectSequenceNumberDisplay s in storedResults)

@@ -119,9 +119,9 @@ namespace Games.Cap6.Game4
             // correct answer.
             if (asked < toAsk)
             {
-                fScreen.FadeInOut(0.7f, 0.5f);
+                fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
                 // Waiting the fade-in time swaps the boy and question while the screen is covered.
-                yield return new WaitForSeconds(0.7f);
+                yield return new WaitForSeconds(FADE_IN_OUT_DURATION);
 
                 // Indices 0 to 3 are four clothing questions per boy; after the fourth a new boy
                 // is shown and his clothes hidden.

@@ -278,7 +278,7 @@ namespace Games.Cap6.Game6
                 die();
             }
             else
-                FSCreen.FadeInOut(0.7f, 0.5f);
+                FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
         }
 
         void CreateCalc()
