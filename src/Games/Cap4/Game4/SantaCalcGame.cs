@@ -67,7 +67,7 @@ namespace Games.Cap4.Game4
                     canType = false;
 
 					// The next step waits for the stars effect to end.
-					Instantiate (starsFX, Vector3.zero, transform.rotation).ParticleSystemDone+=new EduUtils.Events.ParticleSystemEvent.ParticlySystemDoneDelegate(GrapesCalcGame_ParticleSystemDone);
+					Instantiate (starsFX, Vector3.zero, transform.rotation).ParticleSystemDone+=new EduUtils.Events.ParticleSystemEvent.ParticlySystemDoneDelegate(SantaCalcGame_ParticleSystemDone);
 				} else {
 					ResetResult ();
 					// A repeated wrong number is not recorded or sounded again.
@@ -158,7 +158,7 @@ namespace Games.Cap4.Game4
 			}
 		}
 
-		private void GrapesCalcGame_ParticleSystemDone(ParticleSystemEvent target)
+		private void SantaCalcGame_ParticleSystemDone(ParticleSystemEvent target)
 		{
 			// asked is raised in CreateCalc, so it counts the question just solved.
 			if (asked >= toAsk) {
