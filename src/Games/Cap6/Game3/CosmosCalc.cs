@@ -54,13 +54,13 @@ namespace Games.Cap6.Game3
 
             // Landing spawns the star effect, and only when that effect ends does the next round
             // start.
-            rocket.OnLandingDone += Rochet_OnLandingDone;
+            rocket.OnLandingDone += Rocket_OnLandingDone;
 
             calcGenerator.Configure();
             CreateCalc();
         }
 
-        private void Rochet_OnLandingDone(Planet planet)
+        private void Rocket_OnLandingDone(Planet planet)
         {
             ParticleSystemEvent cParticle = Instantiate(starsFX, planet.Runway.position, transform.rotation);
             cParticle.ParticleSystemDone += CosmosCalc_ParticleSystemDone;
