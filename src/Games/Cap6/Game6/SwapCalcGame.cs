@@ -103,7 +103,7 @@ namespace Games.Cap6.Game6
 
         List<string> UsedCalcs = new List<string>();
 
-        ClickableStar firsSelectedStar;
+        ClickableStar firstSelectedStar;
 
         int iteration;
         const int MAX_GEN_ITERATIONS = 54;
@@ -166,28 +166,28 @@ namespace Games.Cap6.Game6
             if (type == MouseEventType.MOUSE_DOWN && canClick)
             {
                 clickFXSoundClip.Play();
-                if(firsSelectedStar != null)
+                if(firstSelectedStar != null)
                 {
-                    if(firsSelectedStar == target)
+                    if(firstSelectedStar == target)
                     {
-                        firsSelectedStar.Selected = false;
-                        firsSelectedStar = null;
+                        firstSelectedStar.Selected = false;
+                        firstSelectedStar = null;
                         return;
                     }
 
                     // With swapping across rows off, a click on another row is ignored and the
                     // first star stays selected.
-                    if(!allowSwapBetweenAllElements && firsSelectedStar.row != target.row)
+                    if(!allowSwapBetweenAllElements && firstSelectedStar.row != target.row)
                     {
                         return;
                     }
 
                     // If either star is still moving, the selection is dropped instead of starting
                     // a second swap.
-                    if(firsSelectedStar.starState == ClickableStar.State.SWAPING || target.starState == ClickableStar.State.SWAPING)
+                    if(firstSelectedStar.starState == ClickableStar.State.SWAPING || target.starState == ClickableStar.State.SWAPING)
                     {
-                        firsSelectedStar.Selected = false;
-                        firsSelectedStar = null;
+                        firstSelectedStar.Selected = false;
+                        firstSelectedStar = null;
                         return;
                     }
 
@@ -196,27 +196,27 @@ namespace Games.Cap6.Game6
                     canClick = false;
                     // Clicking is re-enabled only from the first star's swap-done event, so the
                     // first star's own event ends the turn.
-                    firsSelectedStar.OnSwapDone += FirsSelectedStar_OnSwapDone;
+                    firstSelectedStar.OnSwapDone += FirstSelectedStar_OnSwapDone;
 
-                    StartCoroutine(DoSwap(firsSelectedStar, target));
+                    StartCoroutine(DoSwap(firstSelectedStar, target));
 
                 }
                 else
                 {
-                    firsSelectedStar = target;
-                    firsSelectedStar.Selected = true;
+                    firstSelectedStar = target;
+                    firstSelectedStar.Selected = true;
                     
                 }
             }
         }
 
-        private void FirsSelectedStar_OnSwapDone()
+        private void FirstSelectedStar_OnSwapDone()
         {
             canClick = true;
 
-            firsSelectedStar.OnSwapDone -= FirsSelectedStar_OnSwapDone;
+            firstSelectedStar.OnSwapDone -= FirstSelectedStar_OnSwapDone;
 
-            firsSelectedStar = null;
+            firstSelectedStar = null;
         }
 
         IEnumerator DoSwap(ClickableStar firstStar, ClickableStar secondStar)
