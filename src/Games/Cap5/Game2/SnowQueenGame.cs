@@ -44,7 +44,7 @@ namespace Games.Cap5.Game2
             MouseEventProccessor.Instance.captureMouseMouveEvents = true;
             foreach (Torch t in torch)
             {
-                t.TorchTriggered += T_TorchTriggered;
+                t.TorchTriggered += Torch_TorchTriggered;
             }
             // Words are drawn through a Randomizer over the word children, so picks follow its
             // rule, not plain random indexes.
@@ -94,7 +94,7 @@ namespace Games.Cap5.Game2
             canCheck = true;
         }
 
-        void T_TorchTriggered(string letter, Torch torch)
+        void Torch_TorchTriggered(string letter, Torch torch)
         {
             if (!canCheck) return;
             string name = words.CurrentChild.name;
