@@ -78,10 +78,10 @@ namespace Games.Cap4.Game7
                 WordLackType[] tobeFiltered = getSentencesWithType(frame);
                 // Shuffled first, so the two kept per type differ between runs.
                 ArrayUtils.randomize<WordLackType>(ref tobeFiltered);
-                int linesCountInSentence = 2;
+                int sentencesPerType = 2;
                 for (int j = 0; j < tobeFiltered.Length; j++)
                 {
-                    if (j < linesCountInSentence)
+                    if (j < sentencesPerType)
                     {
                         // Stores the sibling index inside the sentence sequence; this assumes each
                         // WordLackType sits on a direct child of it.
