@@ -136,11 +136,11 @@ namespace Games.Cap5.Game6
             // within the delta, this never ends.
             while (calcs.Count < iceberg.Length)
             {
-                var soloCalc = calcGenerator.GenerateCalc(false);
-                var soloResult = Mathf.Abs(soloCalc.getResult() - result);
-                if (soloResult != 0 && soloResult <= delta && !calcs.Contains(soloCalc))
+                var otherCalc = calcGenerator.GenerateCalc(false);
+                var resultDistance = Mathf.Abs(otherCalc.getResult() - result);
+                if (resultDistance != 0 && resultDistance <= delta && !calcs.Contains(otherCalc))
                 {
-                    calcs.Add(soloCalc);
+                    calcs.Add(otherCalc);
                 }
             }
             ArrayUtils.randomizeList(ref calcs);
