@@ -148,8 +148,8 @@ namespace Games.Cap4.Game1
                         questionFrame.interactable = false;
                     }
 
-                    ParticleSystemCleaner tmp = Instantiate(starsFX, Vector3.zero, this.transform.rotation);
-                    tmp.ParticleSystemDone += BrownieQuestions_ParticleSystemDone;
+                    ParticleSystemCleaner stars = Instantiate(starsFX, Vector3.zero, this.transform.rotation);
+                    stars.ParticleSystemDone += BrownieQuestions_ParticleSystemDone;
                 }
                 else
                 {

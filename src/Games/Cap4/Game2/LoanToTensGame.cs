@@ -85,8 +85,8 @@ namespace Games.Cap4.Game2
                     resultTerm.gameObject.SetActive(true);
 
                     // Display particles
-                    ParticleSystemCleaner tmp = Instantiate(starsFX, resultTerm.transform.position, this.transform.rotation);
-                    tmp.ParticleSystemDone += LoanToTensGame_ParticleSystemDone;
+                    ParticleSystemCleaner stars = Instantiate(starsFX, resultTerm.transform.position, this.transform.rotation);
+                    stars.ParticleSystemDone += LoanToTensGame_ParticleSystemDone;
 
                     // Register answer
                     RegisterAnswer(true, currentQuestion.getResult());

@@ -321,8 +321,8 @@ namespace Games.Cap4.Game3
             go.GetComponent<SpriteRenderer>().color = Color.white;
 
             // Display particles
-            ParticleSystemCleaner tmp = Instantiate(starsFX, target.transform.position, this.transform.rotation);
-            tmp.ParticleSystemDone += BulbsWordGame_ParticleSystemDone;
+            ParticleSystemCleaner stars = Instantiate(starsFX, target.transform.position, this.transform.rotation);
+            stars.ParticleSystemDone += BulbsWordGame_ParticleSystemDone;
         }
 
         /// <summary>
