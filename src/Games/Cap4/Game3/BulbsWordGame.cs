@@ -171,13 +171,13 @@ namespace Games.Cap4.Game3
                         brokenBulbs[brokenBulbIndex].CurrentChild.GetComponent<DOTweenAnimation>().DOKill();
 
                         // Doing cool bulbs sequence
-                        GameObject[] gObj = GameObject.FindGameObjectsWithTag("bulb");
+                        GameObject[] bulbObjects = GameObject.FindGameObjectsWithTag("bulb");
 
-                        ObjectSequence[] otherSequences = new ObjectSequence[gObj.Length];
+                        ObjectSequence[] otherSequences = new ObjectSequence[bulbObjects.Length];
 
-                        for (int objCount = 0; objCount < gObj.Length; objCount++)
+                        for (int objCount = 0; objCount < bulbObjects.Length; objCount++)
                         {
-                            otherSequences[objCount] = gObj[objCount].GetComponent<ObjectSequence>();
+                            otherSequences[objCount] = bulbObjects[objCount].GetComponent<ObjectSequence>();
                             if (!otherBulbRandom.randomRule.hasNumbersLeft())
                             {
                                 otherBulbRandom.randomRule.Reset();
@@ -309,16 +309,16 @@ namespace Games.Cap4.Game3
         private void DisplayBulbAndLetter(GameObject target)
         {
             // Display letter
-            GameObject go = missingLetters[foundIndex];
-            ObjectSequence goSequence = brokenBulbs[foundIndex];
+            GameObject letter = missingLetters[foundIndex];
+            ObjectSequence bulbSequence = brokenBulbs[foundIndex];
 
             // New correct bulb anims
-            Randomizer randomizer = new Randomizer(goSequence.children);
+            Randomizer randomizer = new Randomizer(bulbSequence.children);
             randomizer.randomRule.addBlock(0);
             randomizer.randomRule.addBlock(1);
-            goSequence.setCurrentChildIndex(randomizer.getRandom());
+            bulbSequence.setCurrentChildIndex(randomizer.getRandom());
 
-            go.GetComponent<SpriteRenderer>().color = Color.white;
+            letter.GetComponent<SpriteRenderer>().color = Color.white;
 
             // Display particles
             ParticleSystemCleaner stars = Instantiate(starsFX, target.transform.position, this.transform.rotation);
