@@ -71,9 +71,9 @@ namespace Games.Cap4.Game8
                     DOTween.KillAll();
                     // The alpha left by the blink is reset to opaque so the solved mark stays
                     // fully shown.
-                    foreach (var k in txtSequence.CurrentChild.transform.GetChild(markIndex).GetComponentsInChildren<SpriteRenderer>())
+                    foreach (var markRenderer in txtSequence.CurrentChild.transform.GetChild(markIndex).GetComponentsInChildren<SpriteRenderer>())
                     {
-                        k.color = Color.white;
+                        markRenderer.color = Color.white;
                     }
 
                     ++markIndex;
@@ -176,10 +176,10 @@ namespace Games.Cap4.Game8
                 // Every direct child of the text is one mark slot, in solving order.
                 marksCount = txtSequence.CurrentChild.transform.childCount;
 
-                foreach (var t in txtSequence.CurrentChild.transform.GetComponentsInChildren<ObjectSequence>())
+                foreach (var markSlot in txtSequence.CurrentChild.transform.GetComponentsInChildren<ObjectSequence>())
                 {
                     // Zero-length fades: each slot's sign is hidden at once until it is answered.
-                    t.CurrentChild.GetComponent<SpriteRenderer>().DOFade(0, 0);
+                    markSlot.CurrentChild.GetComponent<SpriteRenderer>().DOFade(0, 0);
                 }
 
                 DoBlink();
