@@ -66,21 +66,21 @@ namespace Games.Cap6.Game5
             qRandom[0] = new Randomizer(sentences.GetSavedComponentAt<ObjectSequence>(0).children);
             qRandom[1] = new Randomizer(sentences.GetSavedComponentAt<ObjectSequence>(1).children);
 
-            int gChildren = -1;
+            int questionsPerType = -1;
             // For toAsk 10 there are five of each question type; for 7 there are three of each
             // plus one random extra.
             if(toAsk % 2 == 0)
             {
-                gChildren = toAsk / 2;
+                questionsPerType = toAsk / 2;
             }
             else
             {
-                gChildren = ((toAsk - 1) / 2);
+                questionsPerType = ((toAsk - 1) / 2);
                 questionOrder.Add(Random.Range(0f,1f) <= 0.5f ? 0 : 1);
             }
 
 
-            for(int i = 0; i < gChildren; i++)
+            for(int i = 0; i < questionsPerType; i++)
             {
                 questionOrder.Add(0);
                 questionOrder.Add(1);
@@ -89,9 +89,9 @@ namespace Games.Cap6.Game5
             ArrayUtils.randomizeList(ref questionOrder);
 
 
-            // Draws the first child's correct-answer count from gChildren up to toAsk; the other
-            // child gets the rest.
-            Randomizer cRandom = new Randomizer(gChildren, toAsk);
+            // Draws the first child's correct-answer count from questionsPerType up to toAsk; the
+            // other child gets the rest.
+            Randomizer countRandom = new Randomizer(questionsPerType, toAsk);
 
             int firstKidQ = 0;
             int secondKidQ = 0;
@@ -100,27 +100,27 @@ namespace Games.Cap6.Game5
             // the split is 6/4.
             while (firstKidQ - secondKidQ > 3 || firstKidQ - secondKidQ == 0)
             {
-                firstKidQ = cRandom.getRandom();
+                firstKidQ = countRandom.getRandom();
                 secondKidQ = toAsk - firstKidQ;
             }
 
-            int[] c = new int[2]
+            int[] correctCounts = new int[2]
             {
                 firstKidQ,
                 secondKidQ
             };
 
             // Shuffled so either child can get the larger share.
-            ArrayUtils.randomize(ref c);
+            ArrayUtils.randomize(ref correctCounts);
 
-            Debug.Log(ArrayUtils.ArrayToString(c));
+            Debug.Log(ArrayUtils.ArrayToString(correctCounts));
 
-            for (int i = 0; i < c[0]; i++)
+            for (int i = 0; i < correctCounts[0]; i++)
             {
                 correctKidOrder.Add(0);
             }
 
-            for (int i = 0; i < c[1]; i++)
+            for (int i = 0; i < correctCounts[1]; i++)
             {
                 correctKidOrder.Add(1);
             }
@@ -240,14 +240,14 @@ namespace Games.Cap6.Game5
 
             // The next inactive star is shown by index, which assumes stars are activated in array
             // order and the array holds enough of them.
-            Transform t = starsArray[starCount];
+            Transform star = starsArray[starCount];
 
-            t.localScale = Vector3.zero;
+            star.localScale = Vector3.zero;
 
-            t.gameObject.SetActive(true);
+            star.gameObject.SetActive(true);
 
-            t.DOScale(Vector3.one, 0.4f).SetEase(Ease.Linear);
-            t.DOPunchRotation(new Vector3(0, 0, 180), 0.4f, 10).SetEase(Ease.Linear);
+            star.DOScale(Vector3.one, 0.4f).SetEase(Ease.Linear);
+            star.DOPunchRotation(new Vector3(0, 0, 180), 0.4f, 10).SetEase(Ease.Linear);
 
             // After 2.2 s the next question is asked, or the end animation runs once asked reaches
             // toAsk.
@@ -258,12 +258,12 @@ namespace Games.Cap6.Game5
 
         int getStarCount(Transform[] starsArray)
         {
-            int c = 0;
+            int count = 0;
             foreach (var star in starsArray)
                 if (star.gameObject.activeSelf)
-                    c++;
+                    count++;
 
-            return c;
+            return count;
 
 
         }
