@@ -237,17 +237,17 @@ namespace Games.Cap6.Game6
 
         void VerifyMiddleEquation()
         {
-            List<int> l = new List<int>();
+            List<int> factors = new List<int>();
 
             // The stars on line 1 form the equation being checked.
             for(int i = 0; i < stars.Length; i++)
             {
                 if (stars[i].line == 1)
-                    l.Add(stars[i].currentNumber);
+                    factors.Add(stars[i].currentNumber);
             }
 
             // Aggregate throws on an empty list, so at least one star has to be on line 1.
-            var res = l.Aggregate((x, y) => x * y);
+            var res = factors.Aggregate((x, y) => x * y);
 
             if (res == calcResult)
             {
@@ -291,11 +291,11 @@ namespace Games.Cap6.Game6
 
             // Used with getRandom(true), a, b and c are drawn without repeats, so all three
             // factors differ.
-            Randomizer r = new Randomizer(down_limit, up_limit);
+            Randomizer factorRandom = new Randomizer(down_limit, up_limit);
 
-            a = r.getRandom(true);
-            b = r.getRandom(true);
-            c = r.getRandom(true);
+            a = factorRandom.getRandom(true);
+            b = factorRandom.getRandom(true);
+            c = factorRandom.getRandom(true);
 
             // Key for the used list; 2, 3, 4 and 4, 3, 2 give different keys and both can appear.
             string calcString = a.ToString() + b.ToString() + c.ToString();
@@ -326,11 +326,11 @@ namespace Games.Cap6.Game6
 
                 // Filler stars draw from 1 to 9 with the three factors blocked, so no filler
                 // repeats a factor.
-                Randomizer r1 = new Randomizer(down_limit, up_limit);
+                Randomizer fillerRandom = new Randomizer(down_limit, up_limit);
 
-                r1.randomRule.addBlock(a);
-                r1.randomRule.addBlock(b);
-                r1.randomRule.addBlock(c);
+                fillerRandom.randomRule.addBlock(a);
+                fillerRandom.randomRule.addBlock(b);
+                fillerRandom.randomRule.addBlock(c);
 
                 int[] calcArray = { a, b, c };
 
@@ -343,7 +343,7 @@ namespace Games.Cap6.Game6
                     if (i < calcArray.Length)
                         stars[i].currentNumber = calcArray[i];
                     else
-                        stars[i].currentNumber = r1.getRandom();
+                        stars[i].currentNumber = fillerRandom.getRandom();
                 }
 
                 UsedCalcs.Add(calcString);
