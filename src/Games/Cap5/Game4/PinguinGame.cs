@@ -83,14 +83,14 @@ namespace Games.Cap5.Game4
             Tween lastTween = null;
             for (var i = 0; i < fishIdlePosition.Length; i++)
             {
-                var tran = fishIdlePosition[i];
+                var idlePosition = fishIdlePosition[i];
                 var fish = Instantiate(fishPrefab);
                 fish.NumberDisplay.setNumber(fishValues[i]);
-                fish.transform.position = tran.position;
+                fish.transform.position = idlePosition.position;
                 fish.transform.setY(fishSpawnY);
                 // Fish rise one after another with 0.5 s between starts; clicks open only after
                 // the last one arrives.
-                lastTween = fish.transform.DOMoveY(tran.position.y, .5f).SetEase(Ease.Linear).SetDelay(.5f * i); 
+                lastTween = fish.transform.DOMoveY(idlePosition.position.y, .5f).SetEase(Ease.Linear).SetDelay(.5f * i); 
                 fish.gameObject.GetOrAddComponent<FishMouseEvent>().MouseEvent += doFishClick;
                 fishAnswers.Add(fish);
             }
