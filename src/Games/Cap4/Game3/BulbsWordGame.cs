@@ -157,7 +157,7 @@ namespace Games.Cap4.Game3
             {
                 // The answer is checked by name, so any bulb showing the same letter counts, not
                 // just the one that is hidden.
-                if (target.transform.GetChild(1).GetComponent<ObjectSequence>().CurrentChild.name.ToString() == missingLetters[foundIndex].name.ToString())
+                if (target.transform.GetChild(1).GetComponent<ObjectSequence>().CurrentChild.name == missingLetters[foundIndex].name)
                 {
                     canClick = false;
                     goodFXSoundClip.Play();

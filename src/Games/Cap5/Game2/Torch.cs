@@ -39,7 +39,7 @@ namespace Games.Cap5.Game2
             if (type == MouseEventType.MOUSE_DOWN)
             {
                 // The letter is the name of the current child of the attached ObjectSequence.
-                if (TorchTriggered != null) TorchTriggered(letter.CurrentChild.name.ToString(), this);
+                if (TorchTriggered != null) TorchTriggered(letter.CurrentChild.name, this);
             }
 
             if (type == MouseEventType.ENTER)
