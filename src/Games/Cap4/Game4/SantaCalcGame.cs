@@ -127,7 +127,6 @@ namespace Games.Cap4.Game4
 						numberBlinker [currentTypingPosition].blink = false;
 						numberBlinker [currentTypingPosition].blinkerRenderer.color = numberBlinker [currentTypingPosition].fullColor;
 						currentTypingPosition++;
-						;
 					}
 				} else if (keyType == MathKeyType.DELETE && currentTypingPosition > 0) {
 					// Keeps only the digits below the removed place. From 43 at position 2 this

@@ -176,7 +176,6 @@ namespace Games.Cap4.Game6
 						numberBlinker [currentTypingPosition].blink = false;
 						numberBlinker [currentTypingPosition].blinkerRenderer.color = numberBlinker [currentTypingPosition].fullColor;
 						currentTypingPosition++;
-						;
 					}
 				} else if (keyType == MathKeyType.DELETE && currentTypingPosition > 0) {
 					// Keeps only the digits below the removed place. Deleting from 43 at position
