@@ -117,8 +117,7 @@ namespace Games.Cap1.Game3
             }
             // After the pan the snail takes shorter steps (4.14 instead of 5.52), so the same
             // number of answers fits the second area.
-            float a1 = (snail.transform.position.x + (transitionDone ? 4.14f : 5.52f));
-            snail.transform.DOMoveX(a1, 1.0f)
+            snail.transform.DOMoveX(snail.transform.position.x + (transitionDone ? 4.14f : 5.52f), 1.0f)
                 .SetEase(Ease.Linear);
 
             yield return new WaitForSeconds(1.0f);
