@@ -140,7 +140,7 @@ namespace Games.Cap3.Game11
                     resultTerm.gameObject.SetActive(true);
                     // Digits are added at value × 10^position, units first. For example, 7 then 2
                     // gives 27.
-                    int txt = (int)keyValue * (int)Mathf.Pow(10, currentTypingPosition);
+                    int txt = keyValue * (int)Mathf.Pow(10, currentTypingPosition);
                     // A key that would make the result 100 or more is dropped: no digit is shown
                     // and the position does not move. The click sound still plays.
                     if(resultTerm.currentNumber + txt >= 100)

@@ -146,7 +146,7 @@ namespace Games.Cap3.Game12
                     resultTerm.gameObject.SetActive(true);
                     // Digits are entered right to left. Each key adds value × 10^position. For
                     // example, typing 3 then 4 gives 3 + 40 = 43.
-                    int txt = (int)keyValue * (int)Mathf.Pow(10, currentTypingPosition);
+                    int txt = keyValue * (int)Mathf.Pow(10, currentTypingPosition);
 
                     resultTerm.setNumber(resultTerm.currentNumber + txt);
 
