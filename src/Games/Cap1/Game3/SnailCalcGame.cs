@@ -137,8 +137,8 @@ namespace Games.Cap1.Game3
                     {
                         // Digits are entered lowest place first: typing 3 then 5 gives 3 + 5*10 =
                         // 53, so the blinker at index 0 is the units digit.
-                        int multiplier = keyValue * (int) Mathf.Pow(10, currentTypingPosition);
-                        resultTerm.setNumber(resultTerm.currentNumber + multiplier);
+                        int digitValue = keyValue * (int) Mathf.Pow(10, currentTypingPosition);
+                        resultTerm.setNumber(resultTerm.currentNumber + digitValue);
                         resultTerm.gameObject.SetActive(true);
 
                         numberBlinker[currentTypingPosition].blink = false;

@@ -140,14 +140,14 @@ namespace Games.Cap3.Game11
                     resultTerm.gameObject.SetActive(true);
                     // Digits are added at value × 10^position, units first. For example, 7 then 2
                     // gives 27.
-                    int txt = keyValue * (int)Mathf.Pow(10, currentTypingPosition);
+                    int digitValue = keyValue * (int)Mathf.Pow(10, currentTypingPosition);
                     // A key that would make the result 100 or more is dropped: no digit is shown
                     // and the position does not move. The click sound still plays.
-                    if(resultTerm.currentNumber + txt >= 100)
+                    if(resultTerm.currentNumber + digitValue >= 100)
                     {
                         return;
                     }
-                    resultTerm.setNumber(resultTerm.currentNumber + txt);
+                    resultTerm.setNumber(resultTerm.currentNumber + digitValue);
 
                     int numberObject;
                     // Typing position 0, 1, 2 maps to display slot 2, 1, 0, meaning slot 2 is the

@@ -146,9 +146,9 @@ namespace Games.Cap3.Game12
                     resultTerm.gameObject.SetActive(true);
                     // Digits are entered right to left. Each key adds value × 10^position. For
                     // example, typing 3 then 4 gives 3 + 40 = 43.
-                    int txt = keyValue * (int)Mathf.Pow(10, currentTypingPosition);
+                    int digitValue = keyValue * (int)Mathf.Pow(10, currentTypingPosition);
 
-                    resultTerm.setNumber(resultTerm.currentNumber + txt);
+                    resultTerm.setNumber(resultTerm.currentNumber + digitValue);
 
                     int numberObject = -1;
                     // Typing position 0, 1, 2 maps to display slot 2, 1, 0, meaning slot 2 is the
