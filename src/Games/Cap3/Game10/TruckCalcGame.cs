@@ -167,15 +167,15 @@ namespace Games.Cap3.Game10
                 resultTerm.setNumber(resultTerm.currentNumber + number);
                 // Display slots are ordered from the left, so typing position 0 shows in the
                 // rightmost slot, 2.
-                int array_index;
+                int slotIndex;
                 if (currentTypingPosition == 0)
-                    array_index = 2;
+                    slotIndex = 2;
                 else if (currentTypingPosition == 1)
-                    array_index = 1;
+                    slotIndex = 1;
                 else
-                    array_index = 0;
+                    slotIndex = 0;
                // Zero-length fade makes the newly typed digit visible at once.
-               resultTerm.numbers[array_index].GetComponent<ObjectSequence>().CurrentChild.GetComponent<SpriteRenderer>().DOFade(1f, 0.0f);
+               resultTerm.numbers[slotIndex].GetComponent<ObjectSequence>().CurrentChild.GetComponent<SpriteRenderer>().DOFade(1f, 0.0f);
 
                 // The blinker is stopped and the position advanced only while the position is
                 // below the slot count.
@@ -197,14 +197,14 @@ namespace Games.Cap3.Game10
                 var divisor = (int)Mathf.Pow(10f, currentTypingPosition - 1);
                 resultTerm.setNumber(resultTerm.currentNumber % divisor);
                 // The erased digit was typed at the position before this one.
-                int array_index;
+                int slotIndex;
                 if (currentTypingPosition == 1)
-                    array_index = 2;
+                    slotIndex = 2;
                 else if (currentTypingPosition == 2)
-                    array_index = 1;
+                    slotIndex = 1;
                 else
-                    array_index = 0;
-                resultTerm.numbers[array_index].GetComponent<ObjectSequence>().CurrentChild.GetComponent<SpriteRenderer>().DOFade(0.0f, 0.0f);
+                    slotIndex = 0;
+                resultTerm.numbers[slotIndex].GetComponent<ObjectSequence>().CurrentChild.GetComponent<SpriteRenderer>().DOFade(0.0f, 0.0f);
                 currentTypingPosition--;
                 // With no digits left, the display is reset and hidden.
                 if(currentTypingPosition <= 0)

@@ -149,23 +149,23 @@ namespace Games.Cap3.Game11
                     }
                     resultTerm.setNumber(resultTerm.currentNumber + digitValue);
 
-                    int numberObject;
+                    int slotIndex;
                     // Typing position 0, 1, 2 maps to display slot 2, 1, 0, meaning slot 2 is the
                     // units place.
                     if (currentTypingPosition == 0)
                     {
-                        numberObject = 2;
+                        slotIndex = 2;
                     }
                     else if (currentTypingPosition == 1)
                     {
-                        numberObject = 1;
+                        slotIndex = 1;
                     }
                     else
                     {
-                        numberObject = 0;
+                        slotIndex = 0;
                     }
 
-                    resultTerm.numbers[numberObject].GetComponent<ObjectSequence>().CurrentChild.GetComponent<SpriteRenderer>().DOFade(1, 0f);
+                    resultTerm.numbers[slotIndex].GetComponent<ObjectSequence>().CurrentChild.GetComponent<SpriteRenderer>().DOFade(1, 0f);
                    
 
                     if (currentTypingPosition < resultTerm.numbers.Length)
@@ -188,20 +188,20 @@ namespace Games.Cap3.Game11
                         currentTypingPosition--;
 
 
-                        int numberObject;
+                        int slotIndex;
                         if (currentTypingPosition == 0)
                         {
-                            numberObject = 2;
+                            slotIndex = 2;
                         }
                         else if (currentTypingPosition == 1)
                         {
-                            numberObject = 1;
+                            slotIndex = 1;
                         }
                         else
                         {
-                            numberObject = 0;
+                            slotIndex = 0;
                         }
-                        resultTerm.numbers[numberObject].GetComponent<ObjectSequence>().CurrentChild.GetComponent<SpriteRenderer>().DOFade(0, 0f);
+                        resultTerm.numbers[slotIndex].GetComponent<ObjectSequence>().CurrentChild.GetComponent<SpriteRenderer>().DOFade(0, 0f);
 
                         if (currentTypingPosition <= 0)
                         {

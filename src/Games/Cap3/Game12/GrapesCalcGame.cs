@@ -150,24 +150,24 @@ namespace Games.Cap3.Game12
 
                     resultTerm.setNumber(resultTerm.currentNumber + digitValue);
 
-                    int numberObject = -1;
+                    int slotIndex = -1;
                     // Typing position 0, 1, 2 maps to display slot 2, 1, 0, meaning slot 2 is the
                     // units place.
                     if (currentTypingPosition == 0)
                     {
-                        numberObject = 2;
+                        slotIndex = 2;
                     }
                     else if (currentTypingPosition == 1)
                     {
-                        numberObject = 1;
+                        slotIndex = 1;
                     }
                     else 
                     {
-                        numberObject = 0;
+                        slotIndex = 0;
                     }
 
                     // DOFade with duration 0 makes the new digit visible immediately.
-                    resultTerm.numbers[numberObject].GetComponent<ObjectSequence>().CurrentChild.GetComponent<SpriteRenderer>().DOFade(1, 0f);
+                    resultTerm.numbers[slotIndex].GetComponent<ObjectSequence>().CurrentChild.GetComponent<SpriteRenderer>().DOFade(1, 0f);
 
                     // The position stops advancing at numbers.Length.
                     if (currentTypingPosition < resultTerm.numbers.Length)
@@ -188,21 +188,21 @@ namespace Games.Cap3.Game12
 
                         currentTypingPosition--;
 
-                        int numberObject;
+                        int slotIndex;
                         if (currentTypingPosition == 0)
                         {
-                            numberObject = 2;
+                            slotIndex = 2;
                         }
                         else if (currentTypingPosition == 1)
                         {
-                            numberObject = 1;
+                            slotIndex = 1;
                         }
                         else
                         {
-                            numberObject = 0;
+                            slotIndex = 0;
                         }
 
-                        resultTerm.numbers[numberObject].GetComponent<ObjectSequence>().CurrentChild.GetComponent<SpriteRenderer>().DOFade(0, 0f);
+                        resultTerm.numbers[slotIndex].GetComponent<ObjectSequence>().CurrentChild.GetComponent<SpriteRenderer>().DOFade(0, 0f);
 
                         // When the last digit is removed, the result display is hidden and reset
                         // to 0.
