@@ -77,7 +77,7 @@ namespace Games.Cap3.Game11
                     canType = false;
 
                     ParticleSystemCleaner starSystem = Instantiate(starsFX, Vector3.zero, transform.rotation);
-                    starSystem.ParticleSystemDone += GrapesCalcGame_ParticleSystemDone;
+                    starSystem.ParticleSystemDone += AccountantMouseCalcGame_ParticleSystemDone;
                 }
                 else
                 {
@@ -220,7 +220,7 @@ namespace Games.Cap3.Game11
             }
         }
 
-        private void GrapesCalcGame_ParticleSystemDone(ParticleSystemEvent target)
+        private void AccountantMouseCalcGame_ParticleSystemDone(ParticleSystemEvent target)
         {
             // asked counts created sums, so the game ends after toAsk correct answers.
             if (asked >= toAsk)
