@@ -140,9 +140,9 @@ namespace Games.Cap1.Game4
 				}
 				else
 				{
-					// Removes the leading digit: for 47, c is 10 and 47 % 10 leaves 7.
-					var c = (int) Mathf.Pow(10, shapeDisplays[currentShapeIndex].currentNumber.ToString().Length - 1);
-					shapeDisplays[currentShapeIndex].setNumber(shapeDisplays[currentShapeIndex].currentNumber % c);
+					// Removes the leading digit: for 47, divider is 10 and 47 % 10 leaves 7.
+					var divider = (int) Mathf.Pow(10, shapeDisplays[currentShapeIndex].currentNumber.ToString().Length - 1);
+					shapeDisplays[currentShapeIndex].setNumber(shapeDisplays[currentShapeIndex].currentNumber % divider);
 
 				}
 			}
