@@ -159,10 +159,10 @@ namespace Games.Cap2.Game4
 
             while (added.Count < 15)
             {
-                string temp = consonants[consonantRandom.getRandom()].ToString();
-                if (!added.Contains(temp))
+                string consonant = consonants[consonantRandom.getRandom()].ToString();
+                if (!added.Contains(consonant))
                 {
-                    added.Add(temp);
+                    added.Add(consonant);
                 }
 
             }
