@@ -55,9 +55,9 @@ namespace Games.Cap2.Game5
 
             foreach (var group in allDisplays)
             {
-                foreach (var obj in group)
+                foreach (var display in group)
                 {
-                    obj.transform.parent.gameObject.GetOrAddComponent<MouseEventSystem>().MouseEvent += doShapeClick;
+                    display.transform.parent.gameObject.GetOrAddComponent<MouseEventSystem>().MouseEvent += doShapeClick;
                 }
             }
         }
