@@ -207,27 +207,27 @@ namespace Games.Cap2.Game3
 				// Colours are drawn afresh for each attempt.
 				colorRandom.randomRule.Reset();
 				numbersOnBooks = new List<int>();
-				List<int> sorterNumbers = new List<int>();
+				List<int> sortedNumbers = new List<int>();
 				foreach (ObjectSequence seq in bottomBooks)
 				{
 					seq.setCurrentChildIndex(colorRandom.getRandom());
 					int number = numberRandom.getRandom();
 					seq.GetCurrentSavedComponent<ObjectSequenceNumberDisplay>().setNumber(number);
 					numbersOnBooks.Add(number);
-					sorterNumbers.Add(number);
+					sortedNumbers.Add(number);
 				}
 
-				sorterNumbers.Sort();
+				sortedNumbers.Sort();
 
 				if (!isIncreasing)
 				{
-					sorterNumbers.Reverse();
+					sortedNumbers.Reverse();
 				}
 
 				bool isSame = true;
-				for (int i = 0; i < sorterNumbers.Count; i++)
+				for (int i = 0; i < sortedNumbers.Count; i++)
 				{
-					if (sorterNumbers[i] != numbersOnBooks[i])
+					if (sortedNumbers[i] != numbersOnBooks[i])
 					{
 						isSame = false;
 					}
