@@ -88,15 +88,15 @@ namespace Games.Cap2.Game6
             Debug.Log(positionIndex);
             List<Vector3> numberPath = new List<Vector3>();
             List<Vector3> cartPath = new List<Vector3>();
-            float tNumber = 0F;
-            float tCart = 0F;
+            float numberDistance = 0F;
+            float cartDistance = 0F;
             //calculate the number path
             for (int i = 0; i <= positionIndex; i++)
             {
                 numberPath.Add(path.wps[i]);
                 if (i > 0)
                 {
-                    tNumber += Vector3.Distance(numberPath[i - 1], numberPath[i]);
+                    numberDistance += Vector3.Distance(numberPath[i - 1], numberPath[i]);
                 }
 
             }
@@ -123,15 +123,15 @@ namespace Games.Cap2.Game6
             {
                 if (i > 0)
                 {
-                    tCart += Vector3.Distance(cartPath[i - 1], cartPath[i]);
+                    cartDistance += Vector3.Distance(cartPath[i - 1], cartPath[i]);
                 }
             }
 
 
 
             //rotate the number and the cart
-            float numberDuration = tCalc.calcTime(tNumber);
-            float cartDuration = tCalc.calcTime(tCart);
+            float numberDuration = tCalc.calcTime(numberDistance);
+            float cartDuration = tCalc.calcTime(cartDistance);
             // Whole turns are rounded up so each leg ends on a full turn; each turn is four
             // quarter-turn loops, so the divisor never reaches zero.
             int numberRotations = Mathf.CeilToInt(numberDuration / 0.7f);
