@@ -40,7 +40,7 @@ namespace Games.Cap3.Game2
         /// string changes which letters can appear.
         /// </summary>
         string vocale = "aăâeiîou";
-        string consoeane = "bcdfghjklmnpqrsștțvwxyz";
+        string consoane = "bcdfghjklmnpqrsștțvwxyz";
 
 
         Randomizer vocaleRandom;
@@ -65,7 +65,7 @@ namespace Games.Cap3.Game2
             badFXSoundClip = SoundManager.getInstance().addSound(badFXClip, "SFX");
 
             vocaleRandom = new Randomizer(vocale.ToCharArray(), false);
-            consoaneRandom = new Randomizer(consoeane.ToCharArray(), false);
+            consoaneRandom = new Randomizer(consoane.ToCharArray(), false);
 
 
             foreach (GameObject clickable in buttons)
@@ -157,7 +157,7 @@ namespace Games.Cap3.Game2
             // every round is consonants. For example, with toAsk 5 there are at least 3 consonant
             // rounds.
             bool isVocalAnswer = UnityEngine.Random.Range(0f, 1f) <= 0.5f && vocaleAsked < 2;
-            string currentString = isVocalAnswer ? vocale : consoeane;
+            string currentString = isVocalAnswer ? vocale : consoane;
             Randomizer currentRandom = isVocalAnswer ? vocaleRandom : consoaneRandom;
             if (isVocalAnswer)
                 vocaleAsked += 1;
