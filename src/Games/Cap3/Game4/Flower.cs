@@ -26,9 +26,9 @@ namespace Games.Cap3.Game4
 
             foreach (var word in words)
             {
-                foreach (var _word in word.allWords)
+                foreach (var syllable in word.allWords)
                 {
-                    _word.gameObject.SetActive(false);
+                    syllable.gameObject.SetActive(false);
                 }
             }
         }

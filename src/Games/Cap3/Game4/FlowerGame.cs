@@ -73,11 +73,11 @@ namespace Games.Cap3.Game4
                     GameObject flowerWord = null;
                     // The flower's syllable is whichever word object is active; exactly one should
                     // be active on a shown flower.
-                    foreach (var _word in target.words[currentWordIndex].allWords)
+                    foreach (var syllable in target.words[currentWordIndex].allWords)
                     {
-                        if (_word.activeSelf)
+                        if (syllable.activeSelf)
                         {
-                            flowerWord = _word;
+                            flowerWord = syllable;
                         }
                     }
 
