@@ -184,12 +184,12 @@ namespace Games.Cap3.Game4
             // Each shown syllable goes on a different random flower, so there must be at least cap
             // flowers.
             Randomizer flowerRandom = new Randomizer(flowers);
-            int rand = -1;
+            int flowerIndex = -1;
             for (int i = 0; i < cap; i++)
             {
-                rand = flowerRandom.getRandom();
-                flowers[rand].gameObject.SetActive(true);
-                flowers[rand].words[currentWordIndex].allWords[indexList[i]].SetActive(true);
+                flowerIndex = flowerRandom.getRandom();
+                flowers[flowerIndex].gameObject.SetActive(true);
+                flowers[flowerIndex].words[currentWordIndex].allWords[indexList[i]].SetActive(true);
             }
 
             goodFlowerCount = flowers[0].words[currentWordIndex].goodSyllablesCount;
