@@ -74,7 +74,7 @@ namespace Games.Cap3.Game8
 
 		private int stepIndex;
 
-		private int picSynonymeIndex;
+		private int picSynonymIndex;
 		private int pocSynonymIndex;
 
 		private SoundClip goodFXSoundClip;
@@ -127,21 +127,21 @@ namespace Games.Cap3.Game8
 
 			// Name suffix 1 means the partner is the next child, otherwise the previous one. For
 			// example, child 4 named "x_1" pairs with 5, and child 5 pairs with 4.
-			picSynonymeIndex = int.Parse (pic_ric_bubbleSequence [0].CurrentChild.name.Split ('_') [1]) == 1 ? type1Index + 1 : type1Index - 1;
+			picSynonymIndex = int.Parse (pic_ric_bubbleSequence [0].CurrentChild.name.Split ('_') [1]) == 1 ? type1Index + 1 : type1Index - 1;
 
 
-			pic_ric_bubbleSequence [1].setCurrentChildIndex (picSynonymeIndex);
+			pic_ric_bubbleSequence [1].setCurrentChildIndex (picSynonymIndex);
 			picChildRenderer = pic_ric_bubbleSequence [1].CurrentChild.GetComponent<SpriteRenderer> ();
 			// set alpha to 0 
 			picChildRenderer.DOFade (0f, 0f);
 
 			selectedIndexes.Add (type1Index);
-			selectedIndexes.Add (picSynonymeIndex);
+			selectedIndexes.Add (picSynonymIndex);
 
 
 			// Keeps the second bubble's word from being the synonym already used as the first
 			// answer.
-			wordTypeRandom.randomRule.addBlock (picSynonymeIndex);
+			wordTypeRandom.randomRule.addBlock (picSynonymIndex);
 
 			int type2Index = wordTypeRandom.getRandom (false);
 			poc_roc_bubbleSequence [0].setCurrentChildIndex (type2Index);
@@ -168,7 +168,7 @@ namespace Games.Cap3.Game8
 			selectedIndexes.Add (indexOfResultButton2);
 
 
-			answerButtonsSequences [indexOfResultButton1].setCurrentChildIndex (picSynonymeIndex);
+			answerButtonsSequences [indexOfResultButton1].setCurrentChildIndex (picSynonymIndex);
 			answerButtonsSequences [indexOfResultButton2].setCurrentChildIndex (pocSynonymIndex);
 
 
@@ -257,7 +257,7 @@ namespace Games.Cap3.Game8
 					if (stepIndex == 0)
 					{
 						// daca e pe pic
-						if (target.CurrentChildIndex == picSynonymeIndex)
+						if (target.CurrentChildIndex == picSynonymIndex)
 						{
 							canClick = false;
 							goodFXSoundClip.Play ();
