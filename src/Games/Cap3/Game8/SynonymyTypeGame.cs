@@ -159,10 +159,10 @@ namespace Games.Cap3.Game8
 
 			// Picks two distinct buttons to carry the correct synonyms; the rest get same-type
 			// distractors.
-			Randomizer ans = new Randomizer (answerButtonsSequences, false);
+			Randomizer answerButtonRandom = new Randomizer (answerButtonsSequences, false);
 
-			int indexOfResultButton1 = ans.getRandom (false);
-			int indexOfResultButton2 = ans.getRandom (false);
+			int indexOfResultButton1 = answerButtonRandom.getRandom (false);
+			int indexOfResultButton2 = answerButtonRandom.getRandom (false);
 
 			selectedIndexes.Add (indexOfResultButton1);
 			selectedIndexes.Add (indexOfResultButton2);
