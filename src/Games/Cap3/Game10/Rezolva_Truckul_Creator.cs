@@ -49,20 +49,20 @@ namespace Games.Cap3.Game10
 
 
             
-            Vector3 of = firstTerm.transform.localPosition;
+            Vector3 firstTermPos = firstTerm.transform.localPosition;
             // The first number is centred between 0 and the middle marker. NR_DISPLAY_WIDTH / 2
             // shifts from the display's left edge to its centre.
-            of.x = (middleBorna.localPosition.x / 2) -  NR_DISPLAY_WIDTH/2 + TERM_POS_OFFSET;
-            firstTerm.transform.localPosition = of;
+            firstTermPos.x = (middleBorna.localPosition.x / 2) -  NR_DISPLAY_WIDTH/2 + TERM_POS_OFFSET;
+            firstTerm.transform.localPosition = firstTermPos;
 
 
             secondTerm.currentNumber = second;
 
-            Vector3 ps = secondTerm.transform.localPosition;
+            Vector3 secondTermPos = secondTerm.transform.localPosition;
             // The second number is centred between the two markers, using the same width
             // correction.
-            ps.x = middleBorna.localPosition.x + Vector3.Distance(middleBorna.localPosition, lastBorna.localPosition) / 2 - NR_DISPLAY_WIDTH / 2 + TERM_POS_OFFSET;
-            secondTerm.transform.localPosition = ps;
+            secondTermPos.x = middleBorna.localPosition.x + Vector3.Distance(middleBorna.localPosition, lastBorna.localPosition) / 2 - NR_DISPLAY_WIDTH / 2 + TERM_POS_OFFSET;
+            secondTerm.transform.localPosition = secondTermPos;
 
             return true;
         }
