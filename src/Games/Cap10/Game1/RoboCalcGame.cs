@@ -180,7 +180,7 @@ namespace Games.Cap10.Game1
 				Destroy(waysMaps[i].gameObject);
 			}
 
-			FSCreen.FadeInOut(0.7f, 0.5f);
+			FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
 		}
 
 		/// <summary>

@@ -158,8 +158,8 @@ namespace Games.Cap10.Game6
 			// the end.
 			if (asked < toAsk)
 			{
-				fScreen.FadeInOut(0.7f, .5f);
-				yield return new WaitForSeconds(0.7f);
+				fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
+				yield return new WaitForSeconds(FADE_IN_OUT_DURATION);
 				AskQuestion();
 			}
 			else

@@ -240,7 +240,7 @@ namespace Games.Cap7.Game1
                 die();
             }
             else
-                FSCreen.FadeInOut(0.7f, 0.5f);
+                FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
         }
 
     }

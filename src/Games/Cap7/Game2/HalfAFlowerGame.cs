@@ -117,10 +117,10 @@ namespace Games.Cap7.Game2
             }
             else
             {
-                fScreen.FadeInOut(0.7f, 0.5f);
+                fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
                 // Waits the 0.7 s fade-in so the new question is built while the screen is
                 // covered.
-                yield return new WaitForSeconds(0.7f);
+                yield return new WaitForSeconds(FADE_IN_OUT_DURATION);
 
                 AskQuestion();
             }

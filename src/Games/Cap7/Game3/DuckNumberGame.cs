@@ -150,7 +150,7 @@ namespace Games.Cap7.Game3
         }
 
         private void DuckNumberGame_ParticleSystemDone(ParticleSystemEvent target) {
-			FSCreen.FadeInOut(0.7f, 0.5f);
+			FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
         }
     }
 }

@@ -111,8 +111,8 @@ namespace Games.Cap7.Game4
             yield return new WaitForSeconds(2f);
             // asked is increased in AskQuestion, so this checks questions already shown.
             if(asked < toAsk) {
-                fScreen.FadeInOut(0.7f, 0.5f);
-                yield return new WaitForSeconds(0.7f);
+                fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
+                yield return new WaitForSeconds(FADE_IN_OUT_DURATION);
                 // Resets the butterfly during the covered part of the fade before the next
                 // sentence appears.
                 target.GetComponent<ObjectResetter>().DoReset();

@@ -135,10 +135,10 @@ namespace Games.Cap7.Game5
             DOTween.To(() => houseBirdRenderer.color, c => houseBirdRenderer.SetColorWithChildren(c), Color.white, 1f).SetEase(Ease.Linear);
             yield return new WaitForSeconds(2f);
             if(asked < toAsk) {
-                fScreen.FadeInOut(0.7f, 0.5f);
+                fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
                 // The new question is set up at the midpoint of the 0.7 s fade while the screen is
                 // covered.
-                yield return new WaitForSeconds(0.7f);
+                yield return new WaitForSeconds(FADE_IN_OUT_DURATION);
                 AskQuestion();
                 yield return new WaitForSeconds(0.7f);
                 canClick = true;

@@ -131,7 +131,7 @@ namespace Games.Cap7.Game6
         }
 
         private void OwlExercisesGame_ParticleSystemDone(ParticleSystemEvent target) {
-			FSCreen.FadeInOut(0.7f, 0.5f);
+			FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
         }
 
         void GetExercise() {

@@ -122,9 +122,9 @@ namespace Games.Cap8.Game1
             // questions.
             if (asked < toAsk)
             {
-                fScreen.FadeInOut(0.7f, 0.5f);
+                fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
                 // Waits for the screen to be covered so the swap to the next calc cannot be seen.
-                yield return new WaitForSeconds(0.7f);
+                yield return new WaitForSeconds(FADE_IN_OUT_DURATION);
                 AskQuestion();
             }
             else

@@ -119,7 +119,7 @@ namespace Games.Cap8.Game2
 
         void SentenceKidGame_ParticleSystemDone(ParticleSystemEvent target)
         {
-            FSCreen.FadeInOut(0.7f, 0.5f);
+            FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
         }
 
         void DoAsk()

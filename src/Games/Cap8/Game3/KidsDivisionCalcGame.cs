@@ -147,7 +147,7 @@ namespace Games.Cap8.Game3
             }
             else
             {
-                FSCreen.FadeInOut(0.7f, 0.5f);
+                FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
             }
         }
         void CreateCalc()

@@ -130,7 +130,7 @@ namespace Games.Cap8.Game4
             }
             else
             {
-                FSCreen.FadeInOut(0.7f, 0.5f);
+                FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
             }
         }
         public void CreateCalc()

@@ -126,7 +126,7 @@ namespace Games.Cap8.Game5
                 return;
             }
             
-            FSCreen.FadeInOut(0.7f, 0.5f);
+            FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
         }
 
         private void Ask()

@@ -154,11 +154,11 @@ namespace Games.Cap8.Game6
             // asked is increased in GenerateLevel, so it already includes the level just finished.
             if (asked < toAsk)
             {
-                fScreen.FadeInOut(0.7f, 0.5f);
+                fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
 
                 // Waits for the fade to cover the screen before resetting the character and
                 // rebuilding the level.
-                yield return new WaitForSeconds(0.7f);
+                yield return new WaitForSeconds(FADE_IN_OUT_DURATION);
 
                 character.character.setCurrentChildIndex(0);
                 character.resetter.DoReset();

@@ -283,7 +283,7 @@ namespace Games.Cap9.Game1
                 }
             }
 
-            FSCreen.FadeInOut(0.7f, 0.5f);
+            FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
         }
 
         /// <summary>

@@ -142,7 +142,7 @@ namespace Games.Cap9.Game2
                 return;
             }
 
-            FSCreen.FadeInOut(0.7f, 0.5f);
+            FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
         }
 
         /// <summary>

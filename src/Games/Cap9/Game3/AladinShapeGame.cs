@@ -237,7 +237,7 @@ namespace Games.Cap9.Game3
                 }
                 else {
                     // The level data is reloaded in FSCreen_FadeEvent once the screen is covered.
-                    FSCreen.FadeInOut(0.7f, 0.5f);
+                    FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
                 }
             }
             else {

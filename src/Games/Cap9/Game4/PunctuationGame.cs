@@ -149,9 +149,9 @@ namespace Games.Cap9.Game4
         /// </summary>
         IEnumerator DoFade()
         {
-            fScree.FadeInOut(0.7f, 0.5f);
+            fScree.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
 
-            yield return new WaitForSeconds(0.7f);
+            yield return new WaitForSeconds(FADE_IN_OUT_DURATION);
 
             AskQuestion();
         }
