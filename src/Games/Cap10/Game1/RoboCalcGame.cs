@@ -138,7 +138,7 @@ namespace Games.Cap10.Game1
 					.OnComplete(() =>
 					{
 						ParticleSystemEvent system1 =
-							Instantiate(starsFX, Vector3.zero, transform.rotation) as ParticleSystemEvent;
+							Instantiate(starsFX, Vector3.zero, transform.rotation);
 						system1.ParticleSystemDone += PathDone;
 					});
 				RegisterAnswer(true, selectedRobot.currentNumber);
@@ -232,7 +232,7 @@ namespace Games.Cap10.Game1
 					blinker.blinkerRenderer.color = blinker.fullColor;
 				}
 				
-				ParticleSystemEvent system1 = Instantiate(starsFX, Vector3.zero, transform.rotation) as ParticleSystemEvent;
+				ParticleSystemEvent system1 = Instantiate(starsFX, Vector3.zero, transform.rotation);
 				system1.ParticleSystemDone += PlayingCardsCalcGame_ParticleSystemDone;
 				RegisterAnswer(true, resultTerm.currentNumber);
 				// Carries the accepted sum forward so the next step adds onto it.

@@ -57,7 +57,7 @@ namespace Games.Cap7.Game5
             Randomizer ran = new Randomizer(Houses[0].house.children, false);
             currentCalc = calcGen.GenerateCalc(true);
             Debug.Log(currentCalc.ToString());
-            int result = (int)currentCalc.getResult();
+            int result = currentCalc.getResult();
             List<SimpleCalc> newResults = new List<SimpleCalc>();
             newResults.Add(currentCalc);
             int maxDifr = 8;

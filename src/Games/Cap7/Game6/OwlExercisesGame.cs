@@ -93,7 +93,7 @@ namespace Games.Cap7.Game6
                     Debug.Log("Good!");
                     goodFXSoundClip.Play();
 
-                    resultNumber = Instantiate(resultNumberPrefab, currentExercise.sign.transform.localPosition, transform.rotation) as ObjectSequenceNumberDisplay;
+                    resultNumber = Instantiate(resultNumberPrefab, currentExercise.sign.transform.localPosition, transform.rotation);
                     resultNumber.currentNumber = currentExercise.GetResult();
 
 					float twoDigitOffset = 0.30f;
