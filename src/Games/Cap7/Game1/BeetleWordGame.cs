@@ -35,7 +35,7 @@ namespace Games.Cap7.Game1
         bool canClick = true;
 
         Randomizer wordRandom, ladyBirdRandom;
-        ObjectSequence tempGroup;
+        ObjectSequence answerSlot;
 
         FadeScreen FSCreen;
 
@@ -85,8 +85,8 @@ namespace Games.Cap7.Game1
 
             // Index 1 is taken because GetComponentsInChildren includes the sequence itself at
             // index 0; this second sequence shows the answer once it is found.
-            tempGroup = currentWordSequence.GetComponentsInChildren<ObjectSequence>(true)[1];
-            tempGroup.gameObject.SetActive(false);
+            answerSlot = currentWordSequence.GetComponentsInChildren<ObjectSequence>(true)[1];
+            answerSlot.gameObject.SetActive(false);
 
             foreach(var child in currentWordSequence.CurrentChild.transform.GetChildrenAsGameObjects())
             {
@@ -96,12 +96,12 @@ namespace Games.Cap7.Game1
 
             // The int overload of Random.Range excludes its upper bound, so any ladybird may hold
             // the correct group.
-            int r = UnityEngine.Random.Range(0, lady_birds.Length);
+            int correctLadyBird = UnityEngine.Random.Range(0, lady_birds.Length);
 
-            var Randomizer1 = new Randomizer(words.children);
+            var decoyRandom = new Randomizer(words.children);
 
-           // The decoy randomizer blocks the correct group so only ladybird r shows it.
-           Randomizer1.randomRule.addBlock(wordRandom.randomRule.getLastBlock());
+           // The decoy randomizer blocks the correct group so only the correct ladybird shows it.
+           decoyRandom.randomRule.addBlock(wordRandom.randomRule.getLastBlock());
 
             for (int i = 0; i < lady_birds.Length; i++)
             {
@@ -115,21 +115,21 @@ namespace Games.Cap7.Game1
                 // never appears on a wrong ladybird.
                 if (wordRandom.randomRule.getLastBlock() == 4)
                 {
-                    Randomizer1.randomRule.addBlock(5);
+                    decoyRandom.randomRule.addBlock(5);
                 }else if(wordRandom.randomRule.getLastBlock() == 5)
                 {
-                    Randomizer1.randomRule.addBlock(4);
+                    decoyRandom.randomRule.addBlock(4);
                 }
 
 
                 var ladyBirdGroup = lady_birds[i].CurrentChild.GetComponentInChildren<ObjectSequence>();
 
-                if (i == r)
+                if (i == correctLadyBird)
                 {
                     ladyBirdGroup.setCurrentChildIndex(wordRandom.randomRule.getLastBlock());
                 }
                 else
-                    ladyBirdGroup.setCurrentChildIndex(Randomizer1.getRandom());
+                    ladyBirdGroup.setCurrentChildIndex(decoyRandom.getRandom());
 
                 // Resets the alpha that a previous correct or wrong click faded to zero.
                 ladyBirdGroup.CurrentChild.GetComponent<SpriteRenderer>().DOFade(1, 0f);
@@ -174,7 +174,7 @@ namespace Games.Cap7.Game1
 
                     copy.CurrentChild.GetComponent<SpriteRenderer>().DOFade(0, 0.5f);
 
-                    copy.transform.DOMove(tempGroup.transform.position, 0.5f).OnComplete(() =>
+                    copy.transform.DOMove(answerSlot.transform.position, 0.5f).OnComplete(() =>
                     {
                         StartCoroutine(resetLadyBird(defaultSprite, target));
 
@@ -182,10 +182,10 @@ namespace Games.Cap7.Game1
                
                         // The answer slot takes the clicked group's index, which equals the word
                         // index here.
-                        tempGroup.setCurrentChildIndex(targetGroup.CurrentChildIndex);
+                        answerSlot.setCurrentChildIndex(targetGroup.CurrentChildIndex);
 
-                        Instantiate(starsFX, tempGroup.transform.position, transform.rotation).ParticleSystemDone += BeetleWordGame_ParticleSystemDone;
-                        tempGroup.gameObject.SetActive(true);
+                        Instantiate(starsFX, answerSlot.transform.position, transform.rotation).ParticleSystemDone += BeetleWordGame_ParticleSystemDone;
+                        answerSlot.gameObject.SetActive(true);
 
                         foreach (var child in words.CurrentChild.GetComponent<ObjectSequence>().CurrentChild.transform.GetChildrenAsGameObjects())
                         {

@@ -74,9 +74,9 @@ namespace Games.Cap7.Game3
         }
         void DoAsk() {
             // Distractors come from 1-30 with multiples of three blocked in advance.
-            Randomizer r = new Randomizer(1, 30, false);
+            Randomizer distractorRandom = new Randomizer(1, 30, false);
             foreach (int i in acceptedAnswers)
-                r.randomRule.addBlock(i);
+                distractorRandom.randomRule.addBlock(i);
 
             ArrayUtils.randomize<ObjectSequence>(ref ducks);
 
@@ -84,9 +84,9 @@ namespace Games.Cap7.Game3
             // Random.Range with ints excludes the upper bound, so 2, 3 or 4 good ducks.
             goodDucks = Random.Range(2, 5);
             while(index < duckCount) {
-				ObjectSequence hhmm = ducks[index].CurrentChild.GetComponent<ObjectSequence>();
-				hhmm.setCurrentChildIndex (0);
-                ObjectSequenceNumberDisplay number = hhmm.GetComponentInChildren<ObjectSequenceNumberDisplay>();
+				ObjectSequence duck = ducks[index].CurrentChild.GetComponent<ObjectSequence>();
+				duck.setCurrentChildIndex (0);
+                ObjectSequenceNumberDisplay number = duck.GetComponentInChildren<ObjectSequenceNumberDisplay>();
                 if(!numberRandom.randomRule.hasNumbersLeft()) {
                     numberRandom.randomRule.Reset();
                     // The pool is refilled mid-round so the round can finish, and the end flag is
@@ -99,15 +99,15 @@ namespace Games.Cap7.Game3
                 }
                 else {
                     do {
-                        if(!r.randomRule.hasNumbersLeft()) {
-                            r.randomRule.Reset();
+                        if(!distractorRandom.randomRule.hasNumbersLeft()) {
+                            distractorRandom.randomRule.Reset();
                         }
-                        r.getRandom(false);
-                    } while(r.randomRule.getLastBlock() % 3 == 0);
-                    number.setNumber(r.randomRule.getLastBlock());
+                        distractorRandom.getRandom(false);
+                    } while(distractorRandom.randomRule.getLastBlock() % 3 == 0);
+                    number.setNumber(distractorRandom.randomRule.getLastBlock());
                 }
                 // Keyed by the head object that receives clicks, reading back its number.
-                duckList.Add(hhmm.CurrentChild, number.currentNumber);
+                duckList.Add(duck.CurrentChild, number.currentNumber);
                 index++;
             }
             RegisterQuestion(false);

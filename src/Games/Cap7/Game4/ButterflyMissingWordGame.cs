@@ -59,8 +59,8 @@ namespace Games.Cap7.Game4
             sauRandom = new Randomizer(0, 14, false);
             s_auRandom = new Randomizer(15, 29, false);
             while(questions.Count < toAsk) {
-                Randomizer ran = first?sauRandom:s_auRandom;
-                questions.Add(ran.getRandom(false));
+                Randomizer wordRandom = first?sauRandom:s_auRandom;
+                questions.Add(wordRandom.getRandom(false));
                 first = !first;
             }
             ArrayUtils.randomizeList<int>(ref questions);
@@ -96,10 +96,10 @@ namespace Games.Cap7.Game4
             FlowerSentence fSentence = sentences.GetCurrentSavedComponent<FlowerSentence>();
             target.transform.GetChild(0).gameObject.SetActive(false);
             // Flight time depends on distance, so the wait below matches the move.
-            float hmm = tCalc.calcTime(target.transform.position, fSentence.missingFlower.transform.position);
-            target.transform.DOMove(fSentence.missingFlower.transform.position, hmm).SetEase(Ease.Linear);
-            target.transform.DOScale(0.3f, hmm).SetEase(Ease.Linear);
-            yield return new WaitForSeconds(hmm);
+            float flightTime = tCalc.calcTime(target.transform.position, fSentence.missingFlower.transform.position);
+            target.transform.DOMove(fSentence.missingFlower.transform.position, flightTime).SetEase(Ease.Linear);
+            target.transform.DOScale(0.3f, flightTime).SetEase(Ease.Linear);
+            yield return new WaitForSeconds(flightTime);
 
             target.gameObject.GetComponent<SpriteRenderer>().DOColor(transparent, 0.3f).SetEase(Ease.Linear);
             yield return new WaitForSeconds(0.3f);

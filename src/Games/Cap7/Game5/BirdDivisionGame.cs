@@ -54,7 +54,7 @@ namespace Games.Cap7.Game5
             AskQuestion();
         }
         void AskQuestion() {
-            Randomizer ran = new Randomizer(Houses[0].house.children, false);
+            Randomizer houseRandom = new Randomizer(Houses[0].house.children, false);
             currentCalc = calcGen.GenerateCalc(true);
             Debug.Log(currentCalc.ToString());
             int result = currentCalc.getResult();
@@ -65,8 +65,8 @@ namespace Games.Cap7.Game5
             // this loops until every house has a calculation.
             while(newResults.Count < Houses.Length) {
                 SimpleCalc newCalc = calcGen.GenerateCalc(false);
-                int hmm = Mathf.Abs(newCalc.getResult() - result);
-                if(hmm==0 || hmm > maxDifr)
+                int difference = Mathf.Abs(newCalc.getResult() - result);
+                if(difference==0 || difference > maxDifr)
                     continue;
                 if(!newResults.Contains(newCalc))
                     newResults.Add(newCalc);
@@ -81,7 +81,7 @@ namespace Games.Cap7.Game5
                 BirdHouse current = houses[i];
                 current.firstTerm.setNumber(newResults[i].FirstTerm);
                 current.secondTerm.setNumber(newResults[i].SecondTerm);
-                current.house.setCurrentChildIndex(ran.getRandom(false));
+                current.house.setCurrentChildIndex(houseRandom.getRandom(false));
                 current.bird.gameObject.SetActive(false);
 
             }
@@ -121,12 +121,12 @@ namespace Games.Cap7.Game5
         IEnumerator DoGoodAnim(BirdHouse target) {
             // The house shows the same bird variant as the one on the branch.
             target.bird.setCurrentChildIndex(BirdOnBranch.CurrentChildIndex);
-            Bird BirdOrigin = BirdOnBranch.GetCurrentSavedComponent<Bird>();
-            Bird BirdTarget = target.bird.GetCurrentSavedComponent<Bird>();
-            BirdTarget.number.setNumber(BirdOrigin.number.currentNumber);
+            Bird branchBird = BirdOnBranch.GetCurrentSavedComponent<Bird>();
+            Bird houseBird = target.bird.GetCurrentSavedComponent<Bird>();
+            houseBird.number.setNumber(branchBird.number.currentNumber);
             target.bird.gameObject.SetActive(true);
-            SpriteRenderer birdRenderer = BirdOrigin.gameObject.GetComponent<SpriteRenderer>();
-            SpriteRenderer houseBirdRenderer = BirdTarget.gameObject.GetComponent<SpriteRenderer>();
+            SpriteRenderer birdRenderer = branchBird.gameObject.GetComponent<SpriteRenderer>();
+            SpriteRenderer houseBirdRenderer = houseBird.gameObject.GetComponent<SpriteRenderer>();
             Color color = new Color(1, 1, 1, 0);
             // The house bird starts transparent and cross-fades in while the branch bird fades out
             // over one second.

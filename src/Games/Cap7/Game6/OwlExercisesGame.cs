@@ -141,12 +141,12 @@ namespace Games.Cap7.Game6
                 exerciseRandom.randomRule.Reset();
             }
             // In test mode the same exercise index is used every round.
-            int currentExercise = test?testExerciseIndex:exerciseRandom.getRandom(false);
-            exercise.setCurrentChildIndex(currentExercise);
+            int exerciseIndex = test?testExerciseIndex:exerciseRandom.getRandom(false);
+            exercise.setCurrentChildIndex(exerciseIndex);
             this.currentExercise = exercise.CurrentChild.GetComponent<OwlExercise>();
             this.currentExercise.ShowNumbers();
             this.currentExercise.sign.SetActive(true);
-            exerciseType = (ExerciseType)currentExercise;
+            exerciseType = (ExerciseType)exerciseIndex;
 
             // Resetters restore positions moved by the number offsets below, so the shifts do not
             // accumulate across rounds.
@@ -163,15 +163,15 @@ namespace Games.Cap7.Game6
                         this.currentExercise.Numbers[0].currentNumber = this.currentExercise.acceptedAnswers[index];
                         // Builds the first nine multiples of that value; with 4 this gives 4, 8,
                         // ..., 36, one of which becomes the second number.
-                        int[] _answers = new int[9];
-                        int __answer = this.currentExercise.acceptedAnswers[index];
-                        int diff = __answer;
+                        int[] answers = new int[9];
+                        int answer = this.currentExercise.acceptedAnswers[index];
+                        int diff = answer;
                         for(int i = 0; i < 9; i++) {
-                            _answers[i] = __answer;
-                            __answer += diff;
+                            answers[i] = answer;
+                            answer += diff;
                         }
-                        Randomizer r = new Randomizer(_answers, false);
-                        this.currentExercise.Numbers[1].currentNumber = _answers[r.getRandom(false)];
+                        Randomizer answerRandom = new Randomizer(answers, false);
+                        this.currentExercise.Numbers[1].currentNumber = answers[answerRandom.getRandom(false)];
                         // One-digit numbers are nudged left to stay centred in a two-digit slot.
                         if(this.currentExercise.Numbers[1].currentNumber <=9) {
 							float offset = 0.45f;
@@ -196,21 +196,21 @@ namespace Games.Cap7.Game6
 					{
                         // The divisor is picked at random from the accepted answers; lastValue
                         // reads the same pick back.
-                        Randomizer ran = new Randomizer(this.currentExercise.acceptedAnswers, false);
-                        this.currentExercise.Numbers[1].currentNumber = this.currentExercise.acceptedAnswers[ran.getRandom(false)];
-                        int lastValue = this.currentExercise.acceptedAnswers[ran.randomRule.getLastBlock()];
+                        Randomizer divisorRandom = new Randomizer(this.currentExercise.acceptedAnswers, false);
+                        this.currentExercise.Numbers[1].currentNumber = this.currentExercise.acceptedAnswers[divisorRandom.getRandom(false)];
+                        int lastValue = this.currentExercise.acceptedAnswers[divisorRandom.randomRule.getLastBlock()];
                         // The dividend is one of the first nine multiples of the divisor, so the
                         // quotient is always a whole number from 1 to 9; with divisor 3 the
                         // dividend is 3, 6, ..., 27.
                         int[] answers = new int[9];
-                        int answ = lastValue;
-                        int diff = answ;
+                        int answer = lastValue;
+                        int diff = answer;
                         for(int i = 0; i < answers.Length; i++) {
-                            answers[i] = answ;
-                            answ += diff;
+                            answers[i] = answer;
+                            answer += diff;
                         }
-                        Randomizer numberRan = new Randomizer(answers, false);
-                        this.currentExercise.Numbers[0].currentNumber = answers[numberRan.getRandom(false)];
+                        Randomizer dividendRandom = new Randomizer(answers, false);
+                        this.currentExercise.Numbers[0].currentNumber = answers[dividendRandom.getRandom(false)];
                         if(this.currentExercise.Numbers[0].currentNumber <= 9) {
 							float offset = 0.45f;
                             Vector3 result = new Vector3(this.currentExercise.Numbers[0].transform.localPosition.x - offset, this.currentExercise.Numbers[0].transform.localPosition.y, 0);
