@@ -48,8 +48,8 @@ namespace Games.Cap8.Game1
         /// </summary>
         public void setCorrectAnswer(int correctAnswer, NumberRange answerRange)
         {
-            var _wrongAnswers = SimpleCalcGenerator.GenerateCloseNumbers(correctAnswer, answerRange, 2);
-            System.Collections.Generic.List<int> answers = new System.Collections.Generic.List<int>(_wrongAnswers);
+            var wrongAnswers = SimpleCalcGenerator.GenerateCloseNumbers(correctAnswer, answerRange, 2);
+            System.Collections.Generic.List<int> answers = new System.Collections.Generic.List<int>(wrongAnswers);
             answers.Add(correctAnswer);
             ArrayUtils.randomizeList(ref answers);
             for (int i = 0; i < options.Length; i++)

@@ -102,8 +102,8 @@ namespace Games.Cap8.Game1
         /// </summary>
         IEnumerator DoGoodAnim(Lantern target)
         {
-            Color invisble = Color.white;
-            invisble.a = 0;
+            Color invisible = Color.white;
+            invisible.a = 0;
             DOTween.To(() => target.effect._EffectAmount, val => target.effect._EffectAmount = val, 0.0f, 0.5f).SetEase(Ease.Linear);
             foreach (LanternCalc calc in calcs)
             {
@@ -111,7 +111,7 @@ namespace Games.Cap8.Game1
                 {
                     if (target != lant)
                     {
-                        DOTween.To(() => lant.sRenderer.color, val => lant.sRenderer.SetColorWithChildren(val), invisble, 0.5f).SetEase(Ease.Linear);
+                        DOTween.To(() => lant.sRenderer.color, val => lant.sRenderer.SetColorWithChildren(val), invisible, 0.5f).SetEase(Ease.Linear);
                     }
                 }
             }

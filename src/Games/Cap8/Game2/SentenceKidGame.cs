@@ -134,7 +134,7 @@ namespace Games.Cap8.Game2
             // The correct word is the answer child named after the sentence plus "_1"; its sibling
             // index is the good index. Box order is shuffled after this, so every box shares the
             // same child list.
-            goodIndex = answerBox[0].children.Where(temp => (temp.name == fullName)).FirstOrDefault().transform.GetSiblingIndex();
+            goodIndex = answerBox[0].children.Where(child => (child.name == fullName)).FirstOrDefault().transform.GetSiblingIndex();
 
             ArrayUtils.randomize(ref answerBox);
 

@@ -45,7 +45,7 @@ namespace Games.Cap8.Game4
             CreateCalc();
 
             keyboard.MathKeyPressed += Keyboard_MathKeyPressed;
-            checkButton.AddComponent<MouseEventSystem>().MouseEvent += DoCkeck;
+            checkButton.AddComponent<MouseEventSystem>().MouseEvent += DoCheck;
             FSCreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
             FSCreen.FadeEvent += FSCreen_FadeEvent;
         }
@@ -86,7 +86,7 @@ namespace Games.Cap8.Game4
         }
 
 
-        void DoCkeck(GameObject target, MouseEventType type)
+        void DoCheck(GameObject target, MouseEventType type)
         {
             if (type == MouseEventType.CLICK && canType)
             {

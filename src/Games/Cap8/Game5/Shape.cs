@@ -57,14 +57,14 @@ namespace Games.Cap8.Game5
         /// </summary>
         public bool isGoodAnswer()
         {
-            string tempS = questions[selectedQuestion];
+            string question = questions[selectedQuestion];
 
             bool contiguous = true;
 
             int expectedCount = 0;
 
 
-            switch (tempS)
+            switch (question)
             {
                 case "1-2":
                 case "o-doime":
@@ -77,7 +77,7 @@ namespace Games.Cap8.Game5
 
                         // On shapes cut into four, a half is two parts that must share an x or a y
                         // position.
-                        if (tempS == "o-jumatate" &&
+                        if (question == "o-jumatate" &&
                             (name == "Cerc_in4" || name == "Dreptunghi_in4_patrate" || name == "Patrat_in4"))
                         {
                             contiguous = false;
@@ -86,11 +86,11 @@ namespace Games.Cap8.Game5
 
                             for (int i = 0; i < selectedShapes.Count - 1; i++)
                             {
-                                Transform tempOpt = selectedShapes[i].transform;
-                                Transform tempNext = selectedShapes[i + 1].transform;
+                                Transform current = selectedShapes[i].transform;
+                                Transform next = selectedShapes[i + 1].transform;
 
-                                if (tempNext.localPosition.x == tempOpt.localPosition.x ||
-                                    tempNext.localPosition.y == tempOpt.localPosition.y)
+                                if (next.localPosition.x == current.localPosition.x ||
+                                    next.localPosition.y == current.localPosition.y)
                                 {
                                     contiguous = true;
                                 }
@@ -98,7 +98,7 @@ namespace Games.Cap8.Game5
                         }
 
                         // On this shape a half must be parts 0 and 1, or parts 2 and 3.
-                        if (tempS == "o-jumatate" && (name == "Dreptunghi_in4_orizontala"))
+                        if (question == "o-jumatate" && (name == "Dreptunghi_in4_orizontala"))
                         {
                             expectedCount = 2;
                             contiguous = false;
@@ -106,8 +106,8 @@ namespace Games.Cap8.Game5
                             var columnshape1 = new GameObject[] { clickableParts[0], clickableParts[1] };
                             var columnshape2 = new GameObject[] { clickableParts[2], clickableParts[3] };
 
-                            contiguous = columnshape1.All(tempShape => selectedShapes.Contains(tempShape))
-                                         || columnshape2.All(tempShape => selectedShapes.Contains(tempShape));
+                            contiguous = columnshape1.All(part => selectedShapes.Contains(part))
+                                         || columnshape2.All(part => selectedShapes.Contains(part));
 
                         }
                     }
@@ -154,13 +154,13 @@ namespace Games.Cap8.Game5
             }
         }
 
-        private void DoColor(bool _full, GameObject target)
+        private void DoColor(bool full, GameObject target)
         {
-            SpriteRenderer s = target.GetComponent<SpriteRenderer>();
+            SpriteRenderer spriteRenderer = target.GetComponent<SpriteRenderer>();
 
-            if (s != null)
+            if (spriteRenderer != null)
             {
-                s.color = _full ? fullColor : triggerColor;
+                spriteRenderer.color = full ? fullColor : triggerColor;
             }
         }
     }

@@ -138,7 +138,7 @@ namespace Games.Cap8.Game5
 
             // Questions marked as not accepted for this shape are blocked from the draw. If every
             // accepted question has been used, the do-while loop never ends.
-            Randomizer r = new Randomizer(currentShape.questionDefintions);
+            Randomizer questionRandom = new Randomizer(currentShape.questionDefintions);
             int index;
             string questionName;
 
@@ -146,13 +146,13 @@ namespace Games.Cap8.Game5
             {
                 if (!currentShape.questionDefintions[i].accepted)
                 {
-                    r.randomRule.addBlock(i);
+                    questionRandom.randomRule.addBlock(i);
                 }
             }
 
             do
             {
-                index = r.getRandom();
+                index = questionRandom.getRandom();
                 // Assumes bubble children are ordered the same as the shape's question
                 // definitions.
                 questionName = bubble.children[index].name;

@@ -76,7 +76,7 @@ namespace Games.Cap8.Game6
                     character.character.setCurrentChildIndex(0);
                     RegisterAnswer(true, target.calc.getResult());
                     target.clicked = true;
-                    bool good = true;
+                    bool allFound = true;
 
                     // The level is complete only when no unclicked mushroom with the target result
                     // remains.
@@ -84,11 +84,11 @@ namespace Games.Cap8.Game6
                     {
                         if (shroom.calc.getResult() == result && shroom.clicked == false)
                         {
-                            good = false;
+                            allFound = false;
                         }
                     }
 
-                    if (good)
+                    if (allFound)
                     {
                         canClick = false;
                         StartCoroutine(DoGoodAnim());
@@ -145,11 +145,11 @@ namespace Games.Cap8.Game6
                 yield return new WaitForSeconds(0.5f);
             }
 
-            float time2 = tCalc.calcTime(character.transform.position, FinalJumpPosition.position);
+            float finalJumpTime = tCalc.calcTime(character.transform.position, FinalJumpPosition.position);
             character.character.setCurrentChildIndex(2);
-            character.transform.DOJump(FinalJumpPosition.position, jumpPower, 1, time2).SetEase(Ease.Linear);
+            character.transform.DOJump(FinalJumpPosition.position, jumpPower, 1, finalJumpTime).SetEase(Ease.Linear);
 
-            yield return new WaitForSeconds(time2);
+            yield return new WaitForSeconds(finalJumpTime);
 
             // asked is increased in GenerateLevel, so it already includes the level just finished.
             if (asked < toAsk)
