@@ -219,11 +219,11 @@ namespace Games.Cap9.Game1
             {
                 
                 SimpleCalc calc;
-                string s = calcController.GetCalc();
+                string typed = calcController.GetCalc();
                 int ans;
 
                 // A plain integer is checked first because it may not parse as a calculation.
-                if (int.TryParse(s, out ans) && currentCalc.calc.getResult() == ans)
+                if (int.TryParse(typed, out ans) && currentCalc.calc.getResult() == ans)
                 {
                     calcController.canType = false;
                     canClick = false;
@@ -231,10 +231,10 @@ namespace Games.Cap9.Game1
                         GhostShapeCalcGame_ParticleSystemDone;
                     Debug.Log("GOOD!");
                     goodFXSoundClip.Play();
-                    RegisterAnswer(true, s);
+                    RegisterAnswer(true, typed);
                     return;
                 }
-                var result = SimpleCalc.FromString(s, out calc);
+                var result = SimpleCalc.FromString(typed, out calc);
 
                 if (result == SimpleCalc.ParseResult.OK) {
                     Debug.Log(string.Format("Written calculation:{0}", calc));
@@ -245,13 +245,13 @@ namespace Games.Cap9.Game1
                             GhostShapeCalcGame_ParticleSystemDone;
                         Debug.Log("GOOD!");
                         goodFXSoundClip.Play();
-                        RegisterAnswer(true, s);
+                        RegisterAnswer(true, typed);
                         return;
                     }
                     // A wrong answer is recorded and sounded only the first time it is given.
                     // Repeats are ignored.
-                    if (IsUniqueBadAnswer(s)) {
-                        RegisterAnswer(false, s);
+                    if (IsUniqueBadAnswer(typed)) {
+                        RegisterAnswer(false, typed);
                         Debug.Log("BAD!");
                         badFXSoundClip.Play();
                         return;
@@ -302,36 +302,36 @@ namespace Games.Cap9.Game1
             NumberRange oneDigitRange = new NumberRange(1, 9);
             // Multiplication uses range index 2, which is 1..9. Range 1..90 is paired with index
             // 3, division, but only as the first term.
-            NumberRange oneDigitMultyRange = new NumberRange(1, 90);
+            NumberRange dividendRange = new NumberRange(1, 90);
 
             List<NumberRange> ranges = new List<NumberRange>
             {
-                twoDigitRange,twoDigitRange,oneDigitRange,oneDigitMultyRange
+                twoDigitRange,twoDigitRange,oneDigitRange,dividendRange
             };
 
             Randomizer randomOp = new Randomizer(0, 3);
 
             while (generatedCalcs.Count < 4)
             {
-                int rRange = randomOp.getRandom();
+                int operationIndex = randomOp.getRandom();
 
-                calcGenerator.useAddition = rRange == 0;
-                calcGenerator.useSubstraction = rRange == 1;
-                calcGenerator.useMultiplication = rRange == 2;
-                calcGenerator.useDivision = rRange == 3;
+                calcGenerator.useAddition = operationIndex == 0;
+                calcGenerator.useSubstraction = operationIndex == 1;
+                calcGenerator.useMultiplication = operationIndex == 2;
+                calcGenerator.useDivision = operationIndex == 3;
 
-                calcGenerator.firstTermRange = ranges[rRange];
+                calcGenerator.firstTermRange = ranges[operationIndex];
 
                 // For division the second term is 1..9 and the result 1..10, so the dividend stays
                 // at most 90, for example 72/8=9.
-                if (rRange == 3)
+                if (operationIndex == 3)
                 {
                     calcGenerator.secondTermRange = new NumberRange(1, 9);
                     calcGenerator.resultRange = new NumberRange(1, 10);
                 }
                 else
                 {
-                    calcGenerator.secondTermRange = ranges[rRange];
+                    calcGenerator.secondTermRange = ranges[operationIndex];
                     calcGenerator.resultRange = new NumberRange(1, 100);
                 }
 

@@ -357,11 +357,11 @@ namespace Games.Cap9.Game3
             // are added as blocks, so those bubbles are meant to be excluded.
             questionRandom = new Randomizer(bubbleSequence.children);
 
-            AladinLevel _aladinLevel = levels[currentLevelIndex];
+            AladinLevel level = levels[currentLevelIndex];
 
-            for (int i = 0; i < _aladinLevel.levelShapeDefinitions.Count; i++)
+            for (int i = 0; i < level.levelShapeDefinitions.Count; i++)
             {
-                if (!_aladinLevel.levelShapeDefinitions[i].accepted)
+                if (!level.levelShapeDefinitions[i].accepted)
                 {
                     questionRandom.randomRule.addBlock(i);
                 }

@@ -36,7 +36,7 @@ namespace Games.Cap9.Game4
         [ReadOnly]
         public int asked = 0;
 
-        private FadeScreen fScree;
+        private FadeScreen fScreen;
         private PunctuationSentence[][] sentences;
         private Randomizer[] sentenceRandomList;
         private Randomizer setRandom;
@@ -53,7 +53,7 @@ namespace Games.Cap9.Game4
             goodFXSoundClip = SoundManager.getInstance().addSound(goodFXClip);
             badFXSoundClip = SoundManager.getInstance().addSound(badFXClip);
 
-            fScree = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
+            fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
 
             // Slot 1 is left null, so set indexes stay aligned with the child order of the symbol
             // sequences and the Image sequence; every loop over sets must skip null.
@@ -149,7 +149,7 @@ namespace Games.Cap9.Game4
         /// </summary>
         IEnumerator DoFade()
         {
-            fScree.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
+            fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
 
             yield return new WaitForSeconds(FADE_IN_OUT_DURATION);
 
@@ -159,11 +159,11 @@ namespace Games.Cap9.Game4
         void AskQuestion()
         {
             // Hides every sentence of every set so only the newly chosen one is visible.
-            foreach (var ar in sentences)
+            foreach (var sentenceSet in sentences)
             {
-                if (ar != null)
+                if (sentenceSet != null)
                 {
-                    foreach (var item in ar)
+                    foreach (var item in sentenceSet)
                     {
                         item.gameObject.SetActive(false);
                     }
