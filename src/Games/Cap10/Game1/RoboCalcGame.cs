@@ -85,7 +85,7 @@ namespace Games.Cap10.Game1
 			}
 
 			kBoard.MathKeyPressed += Keyboard_MathKeyPressed;
-			checkButton.AddComponent<MouseEventSystem>().MouseEvent += DoCkeck;
+			checkButton.AddComponent<MouseEventSystem>().MouseEvent += DoCheck;
 			
 			foreach (var robot in robots)
 			{
@@ -137,9 +137,9 @@ namespace Games.Cap10.Game1
 				target.transform.DOPath(way, 5f, PathType.CatmullRom, pathMode: PathMode.Full3D, resolution: 10)
 					.OnComplete(() =>
 					{
-						ParticleSystemEvent system1 =
+						ParticleSystemEvent stars =
 							Instantiate(starsFX, Vector3.zero, transform.rotation);
-						system1.ParticleSystemDone += PathDone;
+						stars.ParticleSystemDone += PathDone;
 					});
 				RegisterAnswer(true, selectedRobot.currentNumber);
 			}
@@ -212,15 +212,15 @@ namespace Games.Cap10.Game1
 		}
 
 
-		private void DoCkeck(GameObject target, MouseEventType type)
+		private void DoCheck(GameObject target, MouseEventType type)
 		{
 			if (!canType || type != MouseEventType.CLICK) return;
 
 			// The first term is the running sum carried from the previous step, not the path's own
 			// first number.
-			var calc = firstTermNumber + secondTerm.currentNumber;
+			var sum = firstTermNumber + secondTerm.currentNumber;
 
-			if (resultTerm.currentNumber == calc)
+			if (resultTerm.currentNumber == sum)
 			{
 				canType = false;
 				Debug.Log("GOOD!");
@@ -232,11 +232,11 @@ namespace Games.Cap10.Game1
 					blinker.blinkerRenderer.color = blinker.fullColor;
 				}
 				
-				ParticleSystemEvent system1 = Instantiate(starsFX, Vector3.zero, transform.rotation);
-				system1.ParticleSystemDone += PlayingCardsCalcGame_ParticleSystemDone;
+				ParticleSystemEvent stars = Instantiate(starsFX, Vector3.zero, transform.rotation);
+				stars.ParticleSystemDone += RoboCalcGame_ParticleSystemDone;
 				RegisterAnswer(true, resultTerm.currentNumber);
 				// Carries the accepted sum forward so the next step adds onto it.
-				firstTermNumber = calc;
+				firstTermNumber = sum;
 			}
 			else
 			{
@@ -256,7 +256,7 @@ namespace Games.Cap10.Game1
 			}			
 		}
 
-		private void PlayingCardsCalcGame_ParticleSystemDone(ParticleSystemEvent target)
+		private void RoboCalcGame_ParticleSystemDone(ParticleSystemEvent target)
 		{
 
 			currentWay.HideNumbers();
@@ -322,8 +322,8 @@ namespace Games.Cap10.Game1
 				if (currentTypingPosition <= 0) return;
 				// Clear removes the most recent digit, the highest one: with two digits typed, 43
 				// % 10 leaves 3.
-				var c = (int)Mathf.Pow(10, currentTypingPosition - 1);
-				resultTerm.setNumber(resultTerm.currentNumber % c);
+				var divisor = (int)Mathf.Pow(10, currentTypingPosition - 1);
+				resultTerm.setNumber(resultTerm.currentNumber % divisor);
 				currentTypingPosition--;
 				if (currentTypingPosition <= 0)
 				{
@@ -436,12 +436,12 @@ namespace Games.Cap10.Game1
 			{
 				foreach (var target in targets)
 				{
-					var anotherTarget = target as Transform;
+					var targetTransform = target as Transform;
 
 					var targetPosition =
-						new Vector3(anotherTarget.position.x - calcOffsetX, anotherTarget.position.y);
+						new Vector3(targetTransform.position.x - calcOffsetX, targetTransform.position.y);
 
-					anotherTarget.position = targetPosition;
+					targetTransform.position = targetPosition;
 				}
 			}
 			else

@@ -87,12 +87,12 @@ namespace Games.Cap10.Game1
 
 		public Vector3[] GetWayPoints()
 		{
-			Vector3[] wp = new Vector3[waypoints.Length];
-			for (int i = 0; i < wp.Length; i++)
+			Vector3[] points = new Vector3[waypoints.Length];
+			for (int i = 0; i < points.Length; i++)
 			{
-				wp[i] = waypoints[i].position;
+				points[i] = waypoints[i].position;
 			}
-			return wp;
+			return points;
 		}
 
 		public void GenerateCalc()

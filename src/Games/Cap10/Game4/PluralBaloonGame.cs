@@ -159,7 +159,7 @@ namespace Games.Cap10.Game4 {
         public void CreateKeyboard(string word) {
             string vocalsWithDot = "euioaăîâ";
             string consoWithDot = "rtpsdfghjklzxcvbnmșț";
-            string vowels = "aăâbcdefghiîjklmnopqrsștțuvwxyz";
+            string alphabet = "aăâbcdefghiîjklmnopqrsștțuvwxyz";
 
             Randomizer consoRandom = new Randomizer(consoWithDot.ToCharArray());
 
@@ -208,7 +208,7 @@ namespace Games.Cap10.Game4 {
                     keys[i].setCurrentChildIndex(ȘKEY_ID);
                 } else {
                     // Other letters use their position in the alphabet string as the sprite index.
-                    keys[i].setCurrentChildIndex(vowels.IndexOf(randomKeys[i]));
+                    keys[i].setCurrentChildIndex(alphabet.IndexOf(randomKeys[i]));
                 }
             }
         }

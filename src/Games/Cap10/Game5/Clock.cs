@@ -87,9 +87,9 @@ namespace Games.Cap10.Game5
 			selectedNeedle.AutoLook = false;
 			// Only the held needle is snapped; both times are then read from whichever marks are
 			// closest to each needle head.
-			selectedNeedle.LookAtObject(GetClosesTargetHour(currentSelectedNeedleHead).gameObject);
-			Hour minuteHand = GetClosesTargetHour(minutesNeedleHead);
-			Hour hourHand = GetClosesTargetHour(hourNeedleHead);
+			selectedNeedle.LookAtObject(GetClosestTargetHour(currentSelectedNeedleHead).gameObject);
+			Hour minuteHand = GetClosestTargetHour(minutesNeedleHead);
+			Hour hourHand = GetClosestTargetHour(hourNeedleHead);
 
 			hourNeedle.currentHours = hourHand.hours;
 			minutesNeedle.currentMinutes = minuteHand.minutes;
@@ -99,10 +99,10 @@ namespace Games.Cap10.Game5
 			selectedNeedle = null;
 		}
 
-		private Hour GetClosesTargetHour(Transform target)
+		private Hour GetClosestTargetHour(Transform target)
 		{
 			// Remains null if hours is empty, so callers would fail reading it.
-			Hour minuteHand = null;
+			Hour closest = null;
 			
 			float oldDist = Mathf.Infinity;
 			Vector3 targetPos = target.position;
@@ -111,12 +111,12 @@ namespace Games.Cap10.Game5
 				float newDist = Vector3.Distance(h.transform.position, targetPos);
 				if (newDist < oldDist)
 				{
-					minuteHand = h;
+					closest = h;
 					oldDist = newDist;
 				}
 			}
 
-			return minuteHand;
+			return closest;
 		}
 
 		public void DoReset()

@@ -229,15 +229,15 @@ namespace Games.Cap10.Game5 {
 
                     // Snaps the minute needle to the nearest 5-minute step: a rotation of 270
                     // gives (360-270)/30 = 3, times 5 = 15 minutes.
-                    int index = Mathf.RoundToInt((360 - clock.minutesNeedle.transform.get2DRotation()) / 30) * 5;
+                    int snappedMinutes = Mathf.RoundToInt((360 - clock.minutesNeedle.transform.get2DRotation()) / 30) * 5;
 
                     // A full turn rounds to 60, which is folded back to 0 so the hour needle gets
                     // no extra offset.
-                    index = (index == 60) ? 0 : index;
+                    snappedMinutes = (snappedMinutes == 60) ? 0 : snappedMinutes;
 
                     // The hour needle moves 30 degrees per hour, so 15 minutes shifts it 30 *
                     // 15/60 = 7.5 degrees.
-                    float rotateAmount = 30f * (index / 60f);
+                    float rotateAmount = 30f * (snappedMinutes / 60f);
 
                     clock.hourNeedle.transform.set2DRotation(clock.hourNeedle.transform.get2DRotation() - rotateAmount);
 

@@ -40,7 +40,7 @@ namespace Games.Cap10.Game6
 
 		private int currentItemIndex;
 
-		private bool canCick;
+		private bool canClick;
 
 		private FadeScreen fScreen;
 		
@@ -49,13 +49,13 @@ namespace Games.Cap10.Game6
 		/// </summary>
 		private bool CanClick
 		{
-			get { return canCick;}
+			get { return canClick;}
 			set
 			{
-				canCick = value;
-				foreach (BanknoteControler contol in allControlers)
+				canClick = value;
+				foreach (BanknoteControler controller in allControlers)
 				{
-					contol.canClick = canCick;
+					controller.canClick = canClick;
 				}
 			}
 		}
@@ -74,14 +74,14 @@ namespace Games.Cap10.Game6
 			itemRandom = new Randomizer(items.children);
 			
 			List<int> baseValues = new List<int>();
-			foreach (BanknoteControler contol in allControlers)
+			foreach (BanknoteControler controller in allControlers)
 			{
-				contol.CheckValue = NewValueIsValid;
-				contol.OperationClick += NoteControler_OperationClick;
-				contol.canClick = false;
-				contol.Init();
+				controller.CheckValue = NewValueIsValid;
+				controller.OperationClick += NoteControler_OperationClick;
+				controller.canClick = false;
+				controller.Init();
 
-				baseValues.Add(contol.baseValue);
+				baseValues.Add(controller.baseValue);
 			}
 
 			bool done = false;
@@ -171,9 +171,9 @@ namespace Games.Cap10.Game6
 
 		public void AskQuestion()
 		{
-			foreach (BanknoteControler contol in allControlers)
+			foreach (BanknoteControler controller in allControlers)
 			{
-				contol.currentCount = 0;
+				controller.currentCount = 0;
 			}
 
 			DisplayTotal();
@@ -224,27 +224,27 @@ namespace Games.Cap10.Game6
 
 		private void DisplayTotal()
 		{
-			int val = 0;
+			int total = 0;
 
-			foreach (BanknoteControler contol in allControlers)
+			foreach (BanknoteControler controller in allControlers)
 			{
-				val += contol.ActualValue;
+				total += controller.ActualValue;
 			}
 
-			cashDrawerNumberDisplay.setNumber(val);
+			cashDrawerNumberDisplay.setNumber(total);
 		}
 
 		private bool NewValueIsValid(int newValue, BanknoteControler targetControler)
 		{
-			int val = 0;
+			int total = 0;
 
-			foreach (BanknoteControler contol in allControlers)
+			foreach (BanknoteControler controller in allControlers)
 			{
-				val += contol != targetControler ? contol.ActualValue : newValue;
+				total += controller != targetControler ? controller.ActualValue : newValue;
 			}
 
 			// Total across all notes must stay within three digits, 999.
-			if (val > 999)
+			if (total > 999)
 			{
 				return false;
 			}
