@@ -49,9 +49,7 @@ namespace Games.Cap10.Game1
 				RoboCalc calc = new RoboCalc();
 				var term1 = numberCalcs[i];
 				var term2 = numberCalcs[i + 1];
-				var f = term1.currentNumber;
-				var s = term2.currentNumber;
-				calc.SetCalc(f, s);
+				calc.SetCalc(term1.currentNumber, term2.currentNumber);
 				calcs.Add(calc);
 				numberCalcs[i].gameObject.SetActive(false);
 			}

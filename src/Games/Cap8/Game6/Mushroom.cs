@@ -31,9 +31,7 @@ namespace Games.Cap8.Game6
 
             set
             {
-                Color tempC = new Color(1f, 1f, 1f, value ? 0.7f : 1f);
-
-                shroom.GetSavedComponentAt<SpriteRenderer>(0).color = tempC;
+                shroom.GetSavedComponentAt<SpriteRenderer>(0).color = new Color(1f, 1f, 1f, value ? 0.7f : 1f);
 
                 // Un-clicking also restores the intact sprite and shows the terms again, ready for
                 // a new level.
