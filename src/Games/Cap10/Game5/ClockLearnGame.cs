@@ -77,7 +77,7 @@ namespace Games.Cap10.Game5 {
             clock.OnClockSet += new UnityEngine.Events.UnityAction<HourNeedle, MinutesNeedle>(Clock_OnClockSet);
 
             currentClockHours = new int[] { 15, 3 };
-            currentClockMinutes = 0;
+            currentClockMinutes = defaultClockMinutes;
 
             DoAsk();
         }
