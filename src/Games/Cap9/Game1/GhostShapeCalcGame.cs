@@ -112,7 +112,7 @@ namespace Games.Cap9.Game1
         }
         
         /// <summary>
-        /// WHOLE_CYCLE fires while the screen is covered, so the next question is swapped in
+        /// VISIBLE fires while the screen is covered, so the next question is swapped in
         /// unseen. Input is re-enabled only once the screen is INVISIBLE again.
         /// </summary>
         private void FSCreen_FadeEvent(FadeScreen target, FadeState state)
