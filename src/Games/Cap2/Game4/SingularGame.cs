@@ -67,7 +67,7 @@ namespace Games.Cap2.Game4
                     RegisterAnswer(true, wordRenderer.Word);
                     // Input stays locked until the fade has brought the next word.
                     canType = false;
-                    fScreen.FadeInOut(0.7F, 0.5F);
+                    fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
 
                 }
                 else

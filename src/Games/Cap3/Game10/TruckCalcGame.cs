@@ -284,7 +284,7 @@ namespace Games.Cap3.Game10
             calcGenerator.canHaveTrecere = true;
             calcGenerator.mustHaveTrecere = true;
             calcGenerator.Configure();
-            FScreen.FadeInOut(0.7f, 0.5f);
+            FScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
         }
 
         /// <summary>

@@ -235,7 +235,7 @@ namespace Games.Cap3.Game11
             calcGenerator.mustHaveTrecere = true;
 
             calcGenerator.Configure();
-            FScreen.FadeInOut(.7f, .5f);
+            FScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
         }
 
         private void CreateCalc()

@@ -129,7 +129,7 @@ namespace Games.Cap3.Game3
                     }
                     else
                     {
-                        fScreen.FadeInOut(0.7f);
+                        fScreen.FadeInOut(FADE_IN_OUT_DURATION);
                     }
                 });
         }

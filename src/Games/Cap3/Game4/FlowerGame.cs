@@ -136,8 +136,8 @@ namespace Games.Cap3.Game4
 
             word.GetCurrentSavedComponent<SpriteRenderer>().DOColor(Color.white, 0.7f).SetEase(Ease.Linear);
             yield return new WaitForSeconds(0.7f);
-            fScreen.FadeInOut(0.7f);
-            yield return new WaitForSeconds(0.7f);
+            fScreen.FadeInOut(FADE_IN_OUT_DURATION);
+            yield return new WaitForSeconds(FADE_IN_OUT_DURATION);
             if (asked >= toAsk)
             {
                 Debug.Log("end game");

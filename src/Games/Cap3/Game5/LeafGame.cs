@@ -109,7 +109,7 @@ namespace Games.Cap3.Game5
                         Debug.Log("good answer");
                         goodFXSoundClip.Play();
 
-                        fScreen.FadeInOut(0.7f);
+                        fScreen.FadeInOut(FADE_IN_OUT_DURATION);
                     }
                     else
                     {

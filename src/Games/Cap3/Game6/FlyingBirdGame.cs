@@ -123,8 +123,8 @@ namespace Games.Cap3.Game6
                 }
             }
 
-            fScreen.FadeInOut(0.7f);
-            yield return new WaitForSeconds(0.7f);
+            fScreen.FadeInOut(FADE_IN_OUT_DURATION);
+            yield return new WaitForSeconds(FADE_IN_OUT_DURATION);
 
             // Once toAskPerLevel sentences are done, the level advances and the sentence
             // randomizer is dropped so the next level builds its own.

@@ -223,9 +223,9 @@ namespace Games.Cap3.Game7
 
 			yield return new WaitForSeconds (2.5f);
 
-			fScreen.FadeInOut (0.7f, 0.5f);
+			fScreen.FadeInOut (FADE_IN_OUT_DURATION, FADE_TARGET);
 
-			yield return new WaitForSeconds (0.7f);
+			yield return new WaitForSeconds (FADE_IN_OUT_DURATION);
 
 			// askedThisLevel was already incremented in AskQuestion, so this counts the question
 			// just answered.

@@ -122,9 +122,9 @@ namespace Games.Cap3.Game9
 
 			// The fade is started before the reset below; buttons move back only after the 0.7 s
 			// wait, hidden behind the fade.
-			fScreen.FadeInOut (0.7f, 0.5f);
+			fScreen.FadeInOut (FADE_IN_OUT_DURATION, FADE_TARGET);
 
-			yield return new WaitForSeconds (0.7f);
+			yield return new WaitForSeconds (FADE_IN_OUT_DURATION);
 
 			// reset buttons pos
 			for (int i = 0; i < buttons.Length; i++)
