@@ -59,7 +59,7 @@ namespace Games.Cap3.Game12
             badFXSoundClip = SoundManager.getInstance().addSound(badFXClip, "SFX");
             clickFXSoundClip = SoundManager.getInstance().addSound(clickFXClip, "SFX");
 
-            // The fade screen starts invisible. Its TRANSITIONING event swaps in the next sum
+            // The fade screen starts invisible. Its VISIBLE event swaps in the next sum
             // while the screen is covered.
             FScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
             FScreen.FadeEvent += FScreen_FadeEvent;
