@@ -47,9 +47,9 @@ namespace Games.Cap4.Game4
 			FScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE,"foreground9");
 			FScreen.FadeEvent += new FadeScreen.FadeDeleage(FScreen_FadeEvent);
 
-			keyboard.MathKeyPressed += new MathKeyboard.MathKeyDelegate(Keyboard_MathKeyPressed);
+			keyboard.MathKeyPressed += Keyboard_MathKeyPressed;
 
-			checkButton.AddComponent<MouseEventSystem>().MouseEvent+=new GenericMouseEvent<GameObject>.MouseDelegate(DoCalcCheck);
+			checkButton.AddComponent<MouseEventSystem>().MouseEvent+=DoCalcCheck;
 
 			calcGenerator.Configure ();
 			CreateCalc ();
@@ -67,7 +67,7 @@ namespace Games.Cap4.Game4
                     canType = false;
 
 					// The next step waits for the stars effect to end.
-					Instantiate (starsFX, Vector3.zero, transform.rotation).ParticleSystemDone+=new EduUtils.Events.ParticleSystemEvent.ParticlySystemDoneDelegate(SantaCalcGame_ParticleSystemDone);
+					Instantiate (starsFX, Vector3.zero, transform.rotation).ParticleSystemDone+=SantaCalcGame_ParticleSystemDone;
 				} else {
 					ResetResult ();
 					// A repeated wrong number is not recorded or sounded again.

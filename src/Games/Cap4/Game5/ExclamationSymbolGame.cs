@@ -61,7 +61,7 @@ namespace Games.Cap4.Game5
 				frame.transform.GetChild (1).gameObject.SetActive (false);
 				symbol.transform.DOMove (Vector3.zero, 0.5f);
 
-				Instantiate (starsFX, bubbleSentence.transform.position, transform.rotation).ParticleSystemDone+=new EduUtils.Events.ParticleSystemEvent.ParticlySystemDoneDelegate(ParticleSystemDone);
+				Instantiate (starsFX, bubbleSentence.transform.position, transform.rotation).ParticleSystemDone+=ParticleSystemDone;
 
 				RegisterAnswer (true, frame);
 			} else {

@@ -52,12 +52,12 @@ namespace Games.Cap4.Game6
 			FScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE,"foreground9");
 			FScreen.FadeEvent += new FadeScreen.FadeDeleage(FScreen_FadeEvent);
 
-			keyboard.MathKeyPressed += new MathKeyboard.MathKeyDelegate(Keyboard_MathKeyPressed);
+			keyboard.MathKeyPressed += Keyboard_MathKeyPressed;
 
-			checkButton.AddComponent<MouseEventSystem>().MouseEvent+=new GenericMouseEvent<GameObject>.MouseDelegate(DoCalcCheck);
+			checkButton.AddComponent<MouseEventSystem>().MouseEvent+=DoCalcCheck;
 
             // The ball's collider reports hits, and only a collider tagged "wall" rings the bell.
-            ball.gameObject.AddComponent<ColliderEventSystem>().ColliderEntered+=new ColliderEventSystem.ColliderDelegate(OnBallHitBell);
+            ball.gameObject.AddComponent<ColliderEventSystem>().ColliderEntered+=OnBallHitBell;
 
 			calcGenerator.Configure ();
 			CreateCalc ();

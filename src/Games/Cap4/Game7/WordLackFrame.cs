@@ -20,7 +20,7 @@ namespace Games.Cap4.Game7
 		}
 		public void Start ()
 		{
-			gameObject.AddComponent<MouseEventSystem>().MouseEvent += new GenericMouseEvent<GameObject>.MouseDelegate(OnFrameClick);
+			gameObject.AddComponent<MouseEventSystem>().MouseEvent += OnFrameClick;
 			// Hover rotation needs ENTER/EXIT events, which rely on move events being captured.
 			MouseEventProccessor.Instance.captureMouseMouveEvents = true;
 		}
