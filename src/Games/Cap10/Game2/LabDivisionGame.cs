@@ -49,7 +49,7 @@ namespace Games.Cap10.Game2 {
             fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
 
             calcGen.Configure();
-            checkBtn.gameObject.GetOrAddComponent<MouseEventSystem>().MouseEvent += new GenericMouseEvent<GameObject>.MouseDelegate(doCheckMarkClick);
+            checkBtn.gameObject.GetOrAddComponent<MouseEventSystem>().MouseEvent += doCheckMarkClick;
 
             AskQuestion();
         }

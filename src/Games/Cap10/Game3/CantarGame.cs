@@ -80,7 +80,7 @@ namespace Games.Cap10.Game3 {
             System.Array.Sort(multiplications, calcCompare);
 
             foreach(var kid in this.kids) {
-                kid.gameObject.GetOrAddComponent<SequenceMouseEvent>().MouseEvent += new GenericMouseEvent<ObjectSequence>.MouseDelegate(doKidClick);
+                kid.gameObject.GetOrAddComponent<SequenceMouseEvent>().MouseEvent += doKidClick;
             }
 
             AskQuestion();

@@ -49,11 +49,11 @@ namespace Games.Cap10.Game4 {
             clickFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(clickFXClip, "SFX");
 
             foreach(var key in keys) {
-                key.gameObject.AddComponent<SequenceMouseEvent>().MouseEvent += new GenericMouseEvent<ObjectSequence>.MouseDelegate(doKeyClick);
+                key.gameObject.AddComponent<SequenceMouseEvent>().MouseEvent += doKeyClick;
             }
 
-            ereaser.AddComponent<MouseEventSystem>().MouseEvent += new GenericMouseEvent<GameObject>.MouseDelegate(doEreaserClick);
-            checkButton.GetOrAddComponent<MouseEventSystem>().MouseEvent += new GenericMouseEvent<GameObject>.MouseDelegate(doCheckClick);
+            ereaser.AddComponent<MouseEventSystem>().MouseEvent += doEreaserClick;
+            checkButton.GetOrAddComponent<MouseEventSystem>().MouseEvent += doCheckClick;
 
             wordRandom = new Randomizer(question.children);
 

@@ -73,7 +73,7 @@ namespace Games.Cap10.Game5 {
             FSCreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground99");
             FSCreen.FadeEvent += new FadeScreen.FadeDeleage(FSCreen_FadeEvent);
 
-            checkButton.AddComponent<MouseEventSystem>().MouseEvent += new GenericMouseEvent<GameObject>.MouseDelegate(DoCheck);
+            checkButton.AddComponent<MouseEventSystem>().MouseEvent += DoCheck;
             clock.OnClockSet += new UnityEngine.Events.UnityAction<HourNeedle, MinutesNeedle>(Clock_OnClockSet);
 
             currentClockHours = new int[] { 15, 3 };
@@ -225,7 +225,7 @@ namespace Games.Cap10.Game5 {
                     // register again while the round fades out.
                     RegisterAnswer(true, timeString);
 
-                    GameObject.Instantiate(starsFX, Vector3.zero, transform.rotation).ParticleSystemDone += new ParticleSystemEvent.ParticlySystemDoneDelegate(ClockLearnGame_ParticleSystemDone);
+                    GameObject.Instantiate(starsFX, Vector3.zero, transform.rotation).ParticleSystemDone += ClockLearnGame_ParticleSystemDone;
 
                     // Snaps the minute needle to the nearest 5-minute step: a rotation of 270
                     // gives (360-270)/30 = 3, times 5 = 15 minutes.
