@@ -55,7 +55,7 @@ namespace Games.Cap3.Game10
         private int currentTypingPosition;
 
         private SimpleCalc currentQuestion;
-        private FadeScreen FScreen;
+        private FadeScreen fScreen;
 
         private Truck currentTruck;
 
@@ -68,8 +68,8 @@ namespace Games.Cap3.Game10
             goodFXSoundClip = SoundManager.getInstance().addSound(goodFXClip, "SFX");
             badFXSoundClip = SoundManager.getInstance().addSound(badFXClip, "SFX");
 
-            FScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
-            FScreen.FadeEvent += FScreen_FadeEvent;
+            fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
+            fScreen.FadeEvent += FScreen_FadeEvent;
             keyboard.MathKeyPressed += Keyboard_MathKeyPressed;
             checkButton.AddComponent<MouseEventSystem>().MouseEvent += DoCalcCheck;
 
@@ -284,7 +284,7 @@ namespace Games.Cap3.Game10
             calcGenerator.canHaveTrecere = true;
             calcGenerator.mustHaveTrecere = true;
             calcGenerator.Configure();
-            FScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
+            fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace Games.Cap3.Game11
         [SerializeField]
         private int currentTypingPosition = 0;
 
-        private FadeScreen FScreen;
+        private FadeScreen fScreen;
 
         SoundClip goodFXSoundClip;
         SoundClip badFXSoundClip;
@@ -53,8 +53,8 @@ namespace Games.Cap3.Game11
             badFXSoundClip = SoundManager.getInstance().addSound(badFXClip, "SFX");
             clickFXSoundClip = SoundManager.getInstance().addSound(clickFXClip, "SFX");
 
-            FScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
-            FScreen.FadeEvent += FScreen_FadeEvent;
+            fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
+            fScreen.FadeEvent += FScreen_FadeEvent;
 
             keyboard.MathKeyPressed += Keyboard_MathKeyPressed;
 
@@ -235,7 +235,7 @@ namespace Games.Cap3.Game11
             calcGenerator.mustHaveTrecere = true;
 
             calcGenerator.Configure();
-            FScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
+            fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
         }
 
         private void CreateCalc()

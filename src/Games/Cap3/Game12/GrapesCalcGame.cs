@@ -45,7 +45,7 @@ namespace Games.Cap3.Game12
 
         private SimpleCalc currentQuestion;
 
-        private FadeScreen FScreen;
+        private FadeScreen fScreen;
 
 
         SoundClip goodFXSoundClip;
@@ -61,8 +61,8 @@ namespace Games.Cap3.Game12
 
             // The fade screen starts invisible. Its VISIBLE event swaps in the next sum
             // while the screen is covered.
-            FScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
-            FScreen.FadeEvent += FScreen_FadeEvent;
+            fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
+            fScreen.FadeEvent += FScreen_FadeEvent;
 
             keyboard.MathKeyPressed += Keyboard_MathKeyPressed;
 
@@ -261,7 +261,7 @@ namespace Games.Cap3.Game12
             calcGenerator.mustHaveTrecere = true;
 
             calcGenerator.Configure();
-            FScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
+            fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
         }
 
         private void CreateCalc()
