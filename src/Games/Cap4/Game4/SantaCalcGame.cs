@@ -32,7 +32,7 @@ namespace Games.Cap4.Game4
 		private int currentTypingPosition;
 		private SimpleCalc currentQuestion;
 
-		private FadeScreen FScreen;
+		private FadeScreen fScreen;
 
 		private SoundClip goodFXSoundClip,badFXSoundClip,clickFXSoundClip;
 
@@ -44,8 +44,8 @@ namespace Games.Cap4.Game4
             badFXSoundClip = SoundManager.getInstance().addSound(badFXClip, "SFX");
 			clickFXSoundClip = SoundManager.getInstance().addSound(clickFXClip, "SFX");
 
-			FScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE,"foreground9");
-			FScreen.FadeEvent += new FadeScreen.FadeDeleage(FScreen_FadeEvent);
+			fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE,"foreground9");
+			fScreen.FadeEvent += new FadeScreen.FadeDeleage(FScreen_FadeEvent);
 
 			keyboard.MathKeyPressed += Keyboard_MathKeyPressed;
 
@@ -171,7 +171,7 @@ namespace Games.Cap4.Game4
 				calcGenerator.Configure ();
 
 				// CreateCalc runs while the screen is covered, and typing returns once it clears.
-				FScreen.FadeInOut (FADE_IN_OUT_DURATION, FADE_TARGET);
+				fScreen.FadeInOut (FADE_IN_OUT_DURATION, FADE_TARGET);
 			}
 		}
 

@@ -36,7 +36,7 @@ namespace Games.Cap4.Game6
 		private int currentTypingPosition;
 		private SimpleCalc currentQuestion;
 
-		private FadeScreen FScreen;
+		private FadeScreen fScreen;
 
 		private SoundClip goodFXSoundClip,badFXSoundClip,clickFXSoundClip,bellFXSoundClip;
 
@@ -49,8 +49,8 @@ namespace Games.Cap4.Game6
 			clickFXSoundClip = SoundManager.getInstance().addSound(clickFXClip, "SFX");
             bellFXSoundClip = SoundManager.getInstance().addSound(bellFXClip, "SFX");
 
-			FScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE,"foreground9");
-			FScreen.FadeEvent += new FadeScreen.FadeDeleage(FScreen_FadeEvent);
+			fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE,"foreground9");
+			fScreen.FadeEvent += new FadeScreen.FadeDeleage(FScreen_FadeEvent);
 
 			keyboard.MathKeyPressed += Keyboard_MathKeyPressed;
 
@@ -126,7 +126,7 @@ namespace Games.Cap4.Game6
                 calcGenerator.mustHaveTrecere = true;
                 calcGenerator.Configure();
 
-                FScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
+                fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
             }
         }
 

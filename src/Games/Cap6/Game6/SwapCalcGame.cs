@@ -114,7 +114,7 @@ namespace Games.Cap6.Game6
         SoundClip swapFXSoundClip;
         SoundClip clickFXSoundClip;
 
-        FadeScreen FSCreen;
+        FadeScreen fScreen;
 
         public void Start()
         {
@@ -126,9 +126,9 @@ namespace Games.Cap6.Game6
             clickFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(clickFXClip, "SFX");
             swapFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(swapFXClip, "SFX");
 
-            FSCreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
+            fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
 
-            FSCreen.FadeEvent += FSCreen_FadeEvent;
+            fScreen.FadeEvent += FScreen_FadeEvent;
 
             foreach (var star in stars)
             {
@@ -140,7 +140,7 @@ namespace Games.Cap6.Game6
             CreateCalc();
         }
 
-        private void FSCreen_FadeEvent(FadeScreen target, FadeState state)
+        private void FScreen_FadeEvent(FadeScreen target, FadeState state)
         {
             if (state == FadeState.INVISIBLE)
             {
@@ -278,7 +278,7 @@ namespace Games.Cap6.Game6
                 die();
             }
             else
-                FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
+                fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
         }
 
         void CreateCalc()
