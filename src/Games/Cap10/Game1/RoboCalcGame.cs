@@ -62,7 +62,7 @@ namespace Games.Cap10.Game1
 
 		private bool canClick;
 
-		private FadeScreen FSCreen;
+		private FadeScreen fScreen;
 		
 
 		private SoundClip goodFXSoundClip;
@@ -92,8 +92,8 @@ namespace Games.Cap10.Game1
 				robot.AddComponent<MouseEventSystem>().MouseEvent += OnRobotClick;
 			}
 			
-			FSCreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
-			FSCreen.FadeEvent += FSCreen_FadeEvent;
+			fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
+			fScreen.FadeEvent += FScreen_FadeEvent;
 			
 			LoadWays();
 
@@ -180,13 +180,13 @@ namespace Games.Cap10.Game1
 				Destroy(waysMaps[i].gameObject);
 			}
 
-			FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
+			fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
 		}
 
 		/// <summary>
 		/// Fires when the fade finishes, and the next round is built only on INVISIBLE.
 		/// </summary>
-		private void FSCreen_FadeEvent(FadeScreen target, FadeState state)
+		private void FScreen_FadeEvent(FadeScreen target, FadeState state)
 		{
 			if (state == FadeState.INVISIBLE)
 			{

@@ -42,7 +42,7 @@ namespace Games.Cap10.Game5 {
         Randomizer questionRandom;
         Randomizer hourRandom;
         Randomizer minutesRandom;
-        FadeScreen FSCreen;
+        FadeScreen fScreen;
 
         int askedHour;
         int askedMinutes;
@@ -70,8 +70,8 @@ namespace Games.Cap10.Game5 {
             minutesRandom = new Randomizer(minutes);
             questionRandom = new Randomizer(bubbleQuestions.children);
 
-            FSCreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground99");
-            FSCreen.FadeEvent += new FadeScreen.FadeDeleage(FSCreen_FadeEvent);
+            fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground99");
+            fScreen.FadeEvent += new FadeScreen.FadeDeleage(FScreen_FadeEvent);
 
             checkButton.AddComponent<MouseEventSystem>().MouseEvent += DoCheck;
             clock.OnClockSet += new UnityEngine.Events.UnityAction<HourNeedle, MinutesNeedle>(Clock_OnClockSet);
@@ -82,7 +82,7 @@ namespace Games.Cap10.Game5 {
             DoAsk();
         }
 
-        private void FSCreen_FadeEvent(FadeScreen target, FadeState state) {
+        private void FScreen_FadeEvent(FadeScreen target, FadeState state) {
             if(state == FadeState.INVISIBLE) {
                 canClick = true;
             } else if(state == FadeState.VISIBLE) {
@@ -260,7 +260,7 @@ namespace Games.Cap10.Game5 {
                 Debug.Log("END GAME!");
                 die();
             } else {
-                FSCreen.FadeInOut(FADE_IN_OUT_DURATION, 1f);
+                fScreen.FadeInOut(FADE_IN_OUT_DURATION, 1f);
             }
 
         }

@@ -37,7 +37,7 @@ namespace Games.Cap7.Game1
         Randomizer wordRandom, ladyBirdRandom;
         ObjectSequence answerSlot;
 
-        FadeScreen FSCreen;
+        FadeScreen fScreen;
 
         SoundClip goodFXSoundClip;
         SoundClip badFXSoundClip;
@@ -50,11 +50,11 @@ namespace Games.Cap7.Game1
             goodFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(goodFXClip, "SFX");
             badFXSoundClip = EduUtils.Sound.SoundManager.getInstance().addSound(badFXClip, "SFX");
 
-            FSCreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
+            fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
 
             // A fade's VISIBLE state builds the next question while the screen is covered;
             // INVISIBLE turns clicking back on.
-            FSCreen.FadeEvent += FSCreen_FadeEvent;
+            fScreen.FadeEvent += FScreen_FadeEvent;
 
             ladyBirdRandom = new Randomizer(lady_birds[0].children);
             wordRandom = new Randomizer(words.children);
@@ -62,7 +62,7 @@ namespace Games.Cap7.Game1
             DoAsk();
         }
 
-        private void FSCreen_FadeEvent(FadeScreen target, FadeState state)
+        private void FScreen_FadeEvent(FadeScreen target, FadeState state)
         {
             if(state == FadeState.VISIBLE)
             {
@@ -240,7 +240,7 @@ namespace Games.Cap7.Game1
                 die();
             }
             else
-                FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
+                fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
         }
 
     }

@@ -35,7 +35,7 @@ namespace Games.Cap7.Game3
         Dictionary<GameObject, int> duckList = new Dictionary<GameObject, int>();
         public int goodFound = 0;
         bool canClick = true;
-        FadeScreen FSCreen;
+        FadeScreen fScreen;
 		SoundClip goodFXSoundClip;
 		SoundClip badFXSoundClip;
         public void Start() {
@@ -49,12 +49,12 @@ namespace Games.Cap7.Game3
             }
             numberRandom = new Randomizer(acceptedAnswers, false);
             duckCount = ducks.Length;
-            FSCreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
-            FSCreen.FadeEvent += FSCreen_FadeEvent;
+            fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
+            fScreen.FadeEvent += FScreen_FadeEvent;
             DoAsk();
         }
 
-        private void FSCreen_FadeEvent(FadeScreen target, FadeState state) {
+        private void FScreen_FadeEvent(FadeScreen target, FadeState state) {
             if (state == FadeState.VISIBLE) {
                 this.duckList.Clear();
                 // A fresh map is built for the next round; old heads must not match.
@@ -150,7 +150,7 @@ namespace Games.Cap7.Game3
         }
 
         private void DuckNumberGame_ParticleSystemDone(ParticleSystemEvent target) {
-			FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
+			fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
         }
     }
 }

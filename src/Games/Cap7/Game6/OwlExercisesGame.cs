@@ -35,7 +35,7 @@ namespace Games.Cap7.Game6
             HALF, QUARTER, QUOTIENT, DEVISION_TO_3, COMPARISON
         }
         Randomizer exerciseRandom;
-		FadeScreen FSCreen;
+		FadeScreen fScreen;
         public ExerciseType exerciseType;
         OwlExercise currentExercise;
 		SoundClip goodFXSoundClip;
@@ -54,12 +54,12 @@ namespace Games.Cap7.Game6
                 // the child matching the digit it stands for.
                 child.gameObject.AddComponent<SequenceMouseEvent>().MouseEvent += OnKeyClick;
             }
-            FSCreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
-            FSCreen.FadeEvent += FSCreen_FadeEvent;
+            fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
+            fScreen.FadeEvent += FScreen_FadeEvent;
             GetExercise();
         }
 
-        private void FSCreen_FadeEvent(FadeScreen target, FadeState state) {
+        private void FScreen_FadeEvent(FadeScreen target, FadeState state) {
             // The next exercise is swapped in only while the fade covers the screen, so the change
             // is never seen.
             if (state == FadeState.VISIBLE) {
@@ -131,7 +131,7 @@ namespace Games.Cap7.Game6
         }
 
         private void OwlExercisesGame_ParticleSystemDone(ParticleSystemEvent target) {
-			FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
+			fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
         }
 
         void GetExercise() {

@@ -29,7 +29,7 @@ namespace Games.Cap8.Game2
         ObjectSequence sentenceBox;
         bool canClick;
 
-        FadeScreen FSCreen;
+        FadeScreen fScreen;
         SoundClip goodFXSoundClip;
         SoundClip badFXSoundClip;
         // Use this for initialization
@@ -43,8 +43,8 @@ namespace Games.Cap8.Game2
                 box.gameObject.AddComponent<SequenceMouseEvent>().MouseEvent += DoBoxClick;
             }
             sentenceRandom = new Randomizer(sentence.children);
-            FSCreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
-            FSCreen.FadeEvent += FSCreen_FadeEvent;
+            fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
+            fScreen.FadeEvent += FScreen_FadeEvent;
             DoAsk();
         }
 
@@ -52,7 +52,7 @@ namespace Games.Cap8.Game2
         /// The next sentence is chosen while the screen is covered; clicks are allowed again only
         /// once it is fully visible.
         /// </summary>
-        void FSCreen_FadeEvent(FadeScreen target, FadeState state)
+        void FScreen_FadeEvent(FadeScreen target, FadeState state)
         {
             if (state == FadeState.VISIBLE)
             {
@@ -119,7 +119,7 @@ namespace Games.Cap8.Game2
 
         void SentenceKidGame_ParticleSystemDone(ParticleSystemEvent target)
         {
-            FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
+            fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
         }
 
         void DoAsk()

@@ -26,7 +26,7 @@ namespace Games.Cap8.Game3
         public Transform[] boyStars;
         SoundClip _goodFXSoundClip;
         SoundClip _badFXSoundClip;
-        FadeScreen FSCreen;
+        FadeScreen fScreen;
         public GameObject[] bubbles;
         SimpleCalc girlCalc, boyCalc;
         int girlScore, boyScore;
@@ -45,8 +45,8 @@ namespace Games.Cap8.Game3
             SoundManager.reset();
             _goodFXSoundClip = SoundManager.getInstance().addSound(goodFXClip, "SFX");
             _badFXSoundClip = SoundManager.getInstance().addSound(badFXClip, "SFX");
-            FSCreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
-            FSCreen.FadeEvent += FSCreen_FadeEvent;
+            fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
+            fScreen.FadeEvent += FScreen_FadeEvent;
             _calcGenerator.Configure();
             // Builds ten entries of alternating 0 and 1, then drops one of the first two, leaving
             // nine with one kid favoured by one extra round. Each entry says which kid gets the
@@ -68,7 +68,7 @@ namespace Games.Cap8.Game3
             CreateCalc();
         }
 
-        void FSCreen_FadeEvent(FadeScreen target, FadeState state)
+        void FScreen_FadeEvent(FadeScreen target, FadeState state)
         {
             if (state == FadeState.INVISIBLE)
                 canClick = true;
@@ -147,7 +147,7 @@ namespace Games.Cap8.Game3
             }
             else
             {
-                FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
+                fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
             }
         }
         void CreateCalc()

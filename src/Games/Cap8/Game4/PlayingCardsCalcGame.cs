@@ -33,7 +33,7 @@ namespace Games.Cap8.Game4
         private SoundClip goodFXSoundClip;
         private SoundClip badFXSoundClip;
 
-        private FadeScreen FSCreen;
+        private FadeScreen fScreen;
 
         // Use this for initialization
         public void Start()
@@ -46,15 +46,15 @@ namespace Games.Cap8.Game4
 
             keyboard.MathKeyPressed += Keyboard_MathKeyPressed;
             checkButton.AddComponent<MouseEventSystem>().MouseEvent += DoCheck;
-            FSCreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
-            FSCreen.FadeEvent += FSCreen_FadeEvent;
+            fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
+            fScreen.FadeEvent += FScreen_FadeEvent;
         }
 
         /// <summary>
         /// A fade-out swaps in the next sum while the screen is covered; typing is allowed again
         /// only once the screen is fully visible.
         /// </summary>
-        private void FSCreen_FadeEvent(FadeScreen target, FadeState state)
+        private void FScreen_FadeEvent(FadeScreen target, FadeState state)
         {
             if (state == FadeState.VISIBLE)
                 CreateCalc();
@@ -130,7 +130,7 @@ namespace Games.Cap8.Game4
             }
             else
             {
-                FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
+                fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
             }
         }
         public void CreateCalc()

@@ -41,7 +41,7 @@ namespace Games.Cap8.Game5
         [SerializeField]
         private List<string> UsedQuestions = new List<string>();
 
-        private FadeScreen FSCreen;
+        private FadeScreen fScreen;
 
         private bool canClick = true;
 
@@ -63,8 +63,8 @@ namespace Games.Cap8.Game5
 
             shapeRandom = new Randomizer(shape.children);
 
-            FSCreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
-            FSCreen.FadeEvent += FSCreen_FadeEvent;
+            fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
+            fScreen.FadeEvent += FScreen_FadeEvent;
 
             // Enabled so that part clicks receive mouse-move processing.
             MouseEventProccessor.Instance.captureMouseMouveEvents = true;
@@ -72,7 +72,7 @@ namespace Games.Cap8.Game5
             Ask();
         }
 
-        private void FSCreen_FadeEvent(FadeScreen target, FadeState state)
+        private void FScreen_FadeEvent(FadeScreen target, FadeState state)
         {
             if (state == FadeState.VISIBLE)
             {
@@ -126,7 +126,7 @@ namespace Games.Cap8.Game5
                 return;
             }
             
-            FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
+            fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
         }
 
         private void Ask()

@@ -43,7 +43,7 @@ namespace Games.Cap9.Game1
         private Randomizer questionRandom;
         private Randomizer shapeRandom;
         private TempCalc currentCalc;
-        private FadeScreen FSCreen;
+        private FadeScreen fScreen;
 
         private Shape[] shapes;
 
@@ -68,8 +68,8 @@ namespace Games.Cap9.Game1
             checkButton.AddComponent<MouseEventSystem>().MouseEvent +=
                 Check;
 
-            FSCreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
-            FSCreen.FadeEvent += FSCreen_FadeEvent;
+            fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
+            fScreen.FadeEvent += FScreen_FadeEvent;
 
             // Picks which carpet layout is shown each round, drawing from the carpet's children.
             shapeRandom = new Randomizer(carpet.children);
@@ -115,7 +115,7 @@ namespace Games.Cap9.Game1
         /// VISIBLE fires while the screen is covered, so the next question is swapped in
         /// unseen. Input is re-enabled only once the screen is INVISIBLE again.
         /// </summary>
-        private void FSCreen_FadeEvent(FadeScreen target, FadeState state)
+        private void FScreen_FadeEvent(FadeScreen target, FadeState state)
         {
             if (state == FadeState.VISIBLE)
             {
@@ -283,7 +283,7 @@ namespace Games.Cap9.Game1
                 }
             }
 
-            FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
+            fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace Games.Cap9.Game2
         public int asked;
 
         /// <summary>
-        /// The counter check in FSCreen_FadeEvent means the first level gets one more question than
+        /// The counter check in FScreen_FadeEvent means the first level gets one more question than
         /// later ones.
         /// </summary>
         private int askPerLevel = 2;
@@ -54,7 +54,7 @@ namespace Games.Cap9.Game2
 
         private int currentAsked;
 
-        private FadeScreen FSCreen;
+        private FadeScreen fScreen;
 
         SoundClip goodFXSoundClip;
         SoundClip badFXSoundClip;
@@ -65,15 +65,15 @@ namespace Games.Cap9.Game2
             badFXSoundClip = SoundManager.getInstance().addSound(badFXClip);
 
             keyboard.MathKeyPressed += Keyboard_MathKeyPressed;
-            FSCreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground99");
-            FSCreen.FadeEvent += FSCreen_FadeEvent;
+            fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground99");
+            fScreen.FadeEvent += FScreen_FadeEvent;
 
             DoAsk();
 
             canType = true;
         }
 
-        private void FSCreen_FadeEvent(FadeScreen target, FadeState state)
+        private void FScreen_FadeEvent(FadeScreen target, FadeState state)
         {
             // Typing is blocked from a correct answer until the fade has fully cleared.
             if (state == FadeState.INVISIBLE)
@@ -142,7 +142,7 @@ namespace Games.Cap9.Game2
                 return;
             }
 
-            FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
+            fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
         }
 
         /// <summary>

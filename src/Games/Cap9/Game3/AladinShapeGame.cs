@@ -39,7 +39,7 @@ namespace Games.Cap9.Game3
 
         private int currentLevelIndex = 0;
 
-        private FadeScreen FSCreen;
+        private FadeScreen fScreen;
 
         private bool canClick = true;
 
@@ -70,8 +70,8 @@ namespace Games.Cap9.Game3
 
             #endregion
 
-            FSCreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
-            FSCreen.FadeEvent += FSCreen_FadeEvent;
+            fScreen = FadeScreen.CreateFadeScreen(FadeState.INVISIBLE, "foreground9");
+            fScreen.FadeEvent += FScreen_FadeEvent;
             // Initialize the the MouseEvents on the grid
 
             int j = 5;
@@ -96,7 +96,7 @@ namespace Games.Cap9.Game3
             DoAsk();
         }
 
-        private void FSCreen_FadeEvent(FadeScreen target, FadeState state)
+        private void FScreen_FadeEvent(FadeScreen target, FadeState state)
         {
             if (state == FadeState.VISIBLE)
             {
@@ -236,8 +236,8 @@ namespace Games.Cap9.Game3
                     return;
                 }
                 else {
-                    // The level data is reloaded in FSCreen_FadeEvent once the screen is covered.
-                    FSCreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
+                    // The level data is reloaded in FScreen_FadeEvent once the screen is covered.
+                    fScreen.FadeInOut(FADE_IN_OUT_DURATION, FADE_TARGET);
                 }
             }
             else {
