@@ -106,14 +106,14 @@ namespace Games.Cap5.Game1
             // The plain word must be invisible before the completed word sprite is laid over it.
             yield return new WaitForSeconds(0.3f); //wait for transparent animation to finish
 
-            SpriteRenderer zebraWordRenderer = Instantiate(wordRendererPrefab);
-            zebraWordRenderer.transform.position = words.transform.position;
+            SpriteRenderer completedWordRenderer = Instantiate(wordRendererPrefab);
+            completedWordRenderer.transform.position = words.transform.position;
             // The overlay is parented to the current word so it is hidden along with that word on
             // the next question.
-            zebraWordRenderer.transform.parent = words.CurrentChild.transform;
-            zebraWordRenderer.SetColorWithChildren(transparent);
-            zebraWordRenderer.DOColor(Color.white, 0.3f).SetEase(Ease.OutQuad);
-            zebraWordRenderer.sprite = GetSprite(words.CurrentChild.name);
+            completedWordRenderer.transform.parent = words.CurrentChild.transform;
+            completedWordRenderer.SetColorWithChildren(transparent);
+            completedWordRenderer.DOColor(Color.white, 0.3f).SetEase(Ease.OutQuad);
+            completedWordRenderer.sprite = GetSprite(words.CurrentChild.name);
 
             zapaFace.setCurrentChildIndex(2);
             // Each word object needs a child named "pata"; Find returns null and this line throws
